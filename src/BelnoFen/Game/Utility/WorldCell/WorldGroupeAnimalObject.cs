@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace BelnoFen.Game.Utility.WorldCell {
+	/// <summary>
+	/// Marker component: active children of this object are saved as animals.
+	/// </summary>
+	public class WorldGroupeAnimalObject : MonoBehaviour {
+		
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace BelnoFen.Game.Utility.WorldCell {
+	/// <summary>
+	/// Marker component: active children of this object are saved as unique items.
+	/// </summary>
+	public class WorldGroupeUniqueObject : MonoBehaviour {
+		
+	}
+	
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GPGSBtn : MonoBehaviour
+{
+    void Awake()
+    {
+        // On the Amazon market the button is hidden and never subscribes to login events.
+        if (BuildSettings.Market == TargetMarket.AMAZON)
+        {
+            SetActive(false);
+        }
+        else
+        {
+            Events.instance.AddListener<EventGPGSLogin>(GPGSLoginListener);
+        }
+    }
+    void OnDestroy()
+    {
+        Events.instance.RemoveListener<EventGPGSLogin>(GPGSLoginListener);
+    }
+    void GPGSLoginListener(EventGPGSLogin arg)
+    {
+    }
+    void SetInteractable(bool value)
+    {
+        // The object may have no Button, and in that case the call does nothing.
+        Button b = GetComponent<Button>();
+        if (b != null)
+            b.interactable = value;
+    }
+    void SetActive(bool value)
+    {
+        gameObject.SetActive(value);
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Timers;
+using UnityEngine;
+
+/// <summary>
+/// OpenUrl calls the action with true at once. After 1 s it calls the action once more with false,
+/// unless focus was lost in between.
+/// </summary>
+public class MyOpenURL
+{
+    private static MyOpenURL _instance;
+    protected System.Timers.Timer aTimer;
+    protected Action<bool> lastAction;
+    protected bool isWaiting;
+
+    public static MyOpenURL instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new MyOpenURL();
+            }
+            return _instance;
+        }
+    }
+
+    public static void OnApplicationFocus(bool focusStatus)
+    {
+        if (!focusStatus)
+        {
+            // Losing focus cancels the pending false call and allows the next OpenUrl.
+            instance.isWaiting = false;
+        }
+    }
+
+    // Specify what you want to happen when the Elapsed event is raised. 
+    protected void OnTimedEvent(System.Object sender, System.EventArgs e)
+    {
+        // isWaiting stays true after the timer fires, and only losing focus clears it.
+        if (instance.isWaiting)
+        {
+            // System.Timers.Timer raises Elapsed on a pool thread, so the callback is queued to
+            // the main thread.
+            DoOnMainThread.AddAction(() =>
+            {
+                lastAction(false);
+            });
+        }
+    }
+
+    public static void OpenUrl(Action<bool> action)
+    {
+        // A call made while waiting is dropped, and the earlier action is kept.
+        if (instance.isWaiting)
+            return;
+
+        instance.lastAction = action;
+        instance.lastAction(true);
+        instance.isWaiting = true;
+
+        instance.aTimer = new System.Timers.Timer(1000);
+        instance.aTimer.Elapsed -= instance.OnTimedEvent;
+        instance.aTimer.Elapsed += instance.OnTimedEvent;
+        // Fires only once.
+        instance.aTimer.AutoReset = false;
+        instance.aTimer.Enabled = true;
+    }
+
+    public static void OpenUrlMoreApps()
+    {
+        OpenUrl((bool val) =>
+        {
+            Debug.Log(GameURL.urlMoreApps(val));
+        });
+    }
+
+    public static void OpenUrlReview()
+    {
+        OpenUrl((bool val) =>
+        {
+            Debug.Log(GameURL.urlReview(val));
+        });
+    }
+
+    public static void OpenUrlHelp()
+    {
+        OpenUrl((bool val) =>
+        {
+            Debug.Log(GameURL.urlHelp(val));
+        });
+    }
+
+    public static void OpenUrlVKontakte()
+    {
+        OpenUrl((bool val) =>
+        {
+            Debug.Log(GameURL.urlVK(val));
+        });
+    }
+
+    public static void OpenUrlFacebook()
+    {
+        OpenUrl((bool val) =>
+        {
+            Debug.Log(GameURL.urlFB(val));
+        });
+    }
+}

@@ -1,0 +1,151 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System;
+
+using Debug = UnityEngine.Debug;
+
+/// <summary>
+/// Holds the player's chests keyed by id; each chest keeps at most MAX_SIZE stacks.
+/// </summary>
+public class PlayerChestManager
+{
+	public static int MAX_SIZE = 10;
+
+	public Dictionary<int, DropBox> boxs = new Dictionary<int, DropBox>();
+	public PlayerChestManager()
+	{
+
+	}
+
+	public void Load()
+	{
+		foreach (int id in boxs.Keys)
+		{
+			DropBox dropBox = boxs[id];
+			WorldEvents.DropItem(dropBox);
+		}
+	}
+
+	/// <summary>
+	/// Replaces a chest's contents wholesale, creating the chest if the id is new; no stack limit
+	/// is checked here.
+	/// </summary>
+	public void Set(int id, List<SavePlayerItems> items)
+	{
+		DropBox dropBox;
+		if (boxs.ContainsKey(id))
+		{
+			dropBox = boxs[id];
+			dropBox.items.Clear();
+			dropBox.items.AddRange(items);
+		}
+		else
+		{
+			dropBox = new DropBox();
+			dropBox.id = id;
+			dropBox.items.AddRange(items);
+			boxs.Add(dropBox.id, dropBox);
+		}
+	}
+
+	/// <summary>
+	/// Dry run of Add: tops up partial stacks, then counts new stacks needed. Example: max_stack
+	/// 20, one stack of 15, adding 30 fills 5, leaving 25, which needs 2 new stacks.
+	/// </summary>
+	public bool CheckAdd(int id, SavePlayerItems item)
+	{
+		DropBox dropBox = Get(id);
+		int itemcount = item.itemCount;
+		ItemTemplate template = ParseObjects.instance.items.GetTemplate(item.itemTemplateId);
+		foreach (SavePlayerItems t in dropBox.items)
+		{
+			if (t.itemTemplateId == template.itemId && t.itemCount < template.max_stack)
+			{
+				int cc = Mathf.Min(itemcount, template.max_stack - t.itemCount);
+				itemcount -= cc;
+				if (itemcount <= 0)
+				{
+					break;
+				}
+			}
+		}
+		int need_cell = 0;
+		while (itemcount > 0)
+		{
+			int c = Mathf.Min(itemcount, template.max_stack);
+			itemcount -= c;
+			need_cell++;
+		}
+		if (dropBox.items.Count + need_cell <= MAX_SIZE)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Consumes item.itemCount down to zero, so the caller's object is changed. Fullest stacks are
+	/// topped up first.
+	/// </summary>
+	public void Add(int id, SavePlayerItems item)
+	{
+		DropBox dropBox = Get(id);
+		ItemTemplate template = ParseObjects.instance.items.GetTemplate(item.itemTemplateId);
+		List<SavePlayerItems> itemsOne = dropBox.items.FindAll(r =>
+		{
+			return r.itemTemplateId == item.itemTemplateId;
+		});
+		itemsOne.Sort((v1, v2) => v2.itemCount.CompareTo(v1.itemCount));
+		foreach (SavePlayerItems t in itemsOne)
+		{
+			if (t.itemCount < template.max_stack)
+			{
+				int cc = Mathf.Min(item.itemCount, template.max_stack - t.itemCount);
+				Debug.Log(cc);
+				t.itemCount += cc;
+				item.itemCount -= cc;
+				if (item.itemCount <= 0)
+				{
+					break;
+				}
+			}
+		}
+		while (item.itemCount > 0)
+		{
+			int c = Mathf.Min(item.itemCount, template.max_stack);
+			item.itemCount -= c;
+			dropBox.items.Add(new SavePlayerItems(item, c));
+		}
+	}
+
+	public void Delete(int id, SavePlayerItems item)
+	{
+		DropBox dropBox = Get(id);
+		dropBox.items.Remove(item);
+	}
+
+	/// <summary>
+	/// Creates and registers an empty chest on a miss, so callers never get null.
+	/// </summary>
+	public DropBox Get(int id)
+	{
+		if (boxs.ContainsKey(id))
+		{
+			return boxs[id];
+		}
+		DropBox dropBox = new DropBox();
+		dropBox.id = id;
+		dropBox.items.Clear();
+		boxs.Add(dropBox.id, dropBox);
+		return dropBox;
+	}
+
+	public int GetItemsCount(int id)
+	{
+		if (!boxs.TryGetValue(id, out DropBox box))
+		{
+			return 0;
+		}
+		return box.items.Count;
+	}
+}

@@ -1,0 +1,65 @@
+using UnityEngine;
+
+namespace Survival.Building
+{
+    //FLoor
+    public class BuildBlockType0 : BuildBlock
+    {
+        public GameObject childObj;
+        /// <summary>
+        /// Names that may not be under a floor. CheckDown needs a hit (&gt; 0), so a floor also
+        /// needs ground or a piece under it.
+        /// </summary>
+        string[] NotBuildOn = { "Roof", "Stairs", "Interior" };
+
+        ///////////// 자식 함수 ///////////////////////////////
+        protected override void InitObjectAction()
+        {
+            if(childObj != null)
+            {
+                childObj.SetActive(false);
+            }
+        }
+
+        /// <summary>
+        /// The child object is shown again only if the spawn controller reports its cell as free.
+        /// </summary>
+        protected override void DestroyObjectAction()
+        {
+            base.DestroyObjectAction();
+            if(childObj != null
+               && !SceneIsland.instance.spawnBuildingController.CheckPosition(-1, childObj.transform.position))
+            {
+                childObj.SetActive(true);
+            }
+        }
+
+        protected override bool Checks()
+        {
+            bool flag = !CheckCollision();
+
+            int isDown = CheckDown(NotBuildOn);
+
+            flag &= (isDown > 0);
+
+            return flag;
+        }
+
+        public override Vector3 GetCellPos(Vector3 Pos)
+        {
+            var tempPos = Pos;
+            // The (int) cast truncates toward zero, so negative coordinates snap toward the
+            // origin, e.g. x = -5.5 with size 4 gives -4.
+            tempPos.x = blockSize.x * (int)(tempPos.x / blockSize.x);
+            // y is rounded to the nearest layer by adding half a block before truncating.
+            tempPos.y = blockSize.y * (int)((tempPos.y + blockSize.y / 2.0f) / blockSize.y);
+            tempPos.z = blockSize.z * (int)(tempPos.z / blockSize.z);
+
+            if(clickObject && clickObject.name.Contains("Floor"))
+            {
+                tempPos.y -= clickObject.blockSize.y / 2f;
+            }
+            return tempPos;
+        }
+    }
+}

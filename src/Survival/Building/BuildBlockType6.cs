@@ -1,0 +1,38 @@
+using UnityEngine;
+namespace Survival.Building
+{
+    // Roof, Deco, Interior
+    public class BuildBlockType6 : BuildBlock
+    {
+        string[] NotBuildOn = { "Roof", "Stairs", "Wall", "Interior" };
+
+        ///////////// 자식 함수 ///////////////////////////////
+
+        protected override void DestroyObjectAction()
+        {
+            base.DestroyObjectAction();
+        }
+
+        /// <summary>
+        /// Not snapped: it follows the pointer freely and keeps isInvalidPos as it was.
+        /// </summary>
+        public override Vector3 GetCellPos(Vector3 Pos)
+        {
+            return Pos;
+        }
+
+        protected override bool Checks()
+        {
+            bool flag = !CheckCollision();
+            if(!flag)
+            {
+                return false;
+            }
+
+            int isDown = CheckDown(NotBuildOn);
+            // Needs something solid below that does not match NotBuildOn.
+            flag &= (isDown > 0);
+            return flag;
+        }
+    }
+}

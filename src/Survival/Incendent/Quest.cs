@@ -1,0 +1,53 @@
+using System;
+using System.Xml.Serialization;
+
+namespace Survival.Incendent
+{
+    /// <summary>
+    /// A quest's runtime state: the claimed and looked flags sit beside its display properties.
+    /// </summary>
+    [Serializable]
+    [XmlType("quest")]
+    public class Quest
+    {
+        [XmlElement("properties")] public QuestProperties Properties;
+        [XmlAttribute("claimed")] public bool Claimed;
+        [XmlAttribute("looked")] public bool Looked;
+    }
+
+    [XmlType("properties")]
+    public class QuestProperties
+    {
+        [XmlAttribute("icon")] public string Icon;
+        [XmlAttribute("description")] public string Description;
+    }
+
+    [XmlType("repeats")]
+    public class IncendentRepeatProperties
+    {
+        /// <summary>
+        /// Nullable, so an attribute absent from the XML stays null rather than becoming 0, and
+        /// callers can tell "not set" from zero.
+        /// </summary>
+        [XmlAttribute("repeat")] public int? Repeats;
+        [XmlAttribute("cost")] public float? Cost;
+        [XmlAttribute("ratio")] public float Ratio;
+        [XmlAttribute("count")] public int? Count;
+        [XmlAttribute("currency")] public Currency Currency;
+    }
+
+    [XmlType("timer")]
+    public class IncendentTimerProperties
+    {
+        [XmlAttribute("timer")] public float Timer;
+        [XmlAttribute("cost")] public float? Cost;
+        [XmlAttribute("ratio")] public float Ratio;
+        [XmlAttribute("count")] public int Count;
+        [XmlAttribute("currency")] public Currency Currency;
+        /// <summary>
+        /// Parsed from the attribute text; the value must be in a form Guid accepts or
+        /// deserialization fails.
+        /// </summary>
+        [XmlAttribute("guid")] public Guid TimerGuid;
+    }
+}

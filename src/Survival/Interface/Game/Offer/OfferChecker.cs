@@ -1,0 +1,1636 @@
+using DG.Tweening;
+using Survival.Incendent;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Survival.Interface.Game.Offer
+{
+	public class OfferChecker : MonoBehaviour
+	{
+		/// <summary>
+		/// Offers are matched by Name only, so reloaded or updated copies of an offer count as the
+		/// same offer. Null never equals anything, not even null.
+		/// </summary>
+		public class OfferNameComparer : IEqualityComparer<Offer>
+		{
+			public bool Equals(Offer x, Offer y)
+			{
+				bool result;
+				if (x == null || y == null)
+				{
+					result = false;
+				}
+				else if (x.Name == y.Name)
+				{
+					result = true;
+				}
+				else
+				{
+					result = false;
+				}
+				return result;
+			}
+			public int GetHashCode(Offer offer)
+			{
+				if (object.ReferenceEquals(offer, null))
+				{
+					return 0;
+				}
+				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
+				return num;
+			}
+		}
+		public class TimedOfferNameComparer : IEqualityComparer<TimedOffer>
+		{
+			public bool Equals(TimedOffer x, TimedOffer y)
+			{
+				bool result;
+				if (x == null || y == null)
+				{
+					result = false;
+				}
+				else if (x.Name == y.Name)
+				{
+					result = true;
+				}
+				else
+				{
+					result = false;
+				}
+				return result;
+			}
+			public int GetHashCode(TimedOffer offer)
+			{
+				if (object.ReferenceEquals(offer, null))
+				{
+					return 0;
+				}
+				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
+				return num;
+			}
+		}
+		public class SubscriptionNameComparer : IEqualityComparer<Subscription>
+		{
+			public bool Equals(Subscription x, Subscription y)
+			{
+				bool result;
+				if (x == null || y == null)
+				{
+					result = false;
+				}
+				else if (x.Name == y.Name)
+				{
+					result = true;
+				}
+				else
+				{
+					result = false;
+				}
+				return result;
+			}
+			public int GetHashCode(Subscription offer)
+			{
+				if (object.ReferenceEquals(offer, null))
+				{
+					return 0;
+				}
+				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
+				return num;
+			}
+		}
+		public class AutoOfferNameComparer : IEqualityComparer<AutoOffer>
+		{
+			public bool Equals(AutoOffer x, AutoOffer y)
+			{
+				bool result;
+				if (x == null || y == null)
+				{
+					result = false;
+				}
+				else if (x.Name == y.Name)
+				{
+					result = true;
+				}
+				else
+				{
+					result = false;
+				}
+				return result;
+			}
+			public int GetHashCode(AutoOffer offer)
+			{
+				if (object.ReferenceEquals(offer, null))
+				{
+					return 0;
+				}
+				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
+				return num;
+			}
+		}
+		public class OfferModelComparer : IEqualityComparer<OfferScroll.OfferModel>
+		{
+			public bool Equals(OfferScroll.OfferModel x, OfferScroll.OfferModel y)
+			{
+				bool result;
+				if (x == null || y == null)
+				{
+					result = false;
+				}
+				else if (x.Name == y.Name)
+				{
+					result = true;
+				}
+				else
+				{
+					result = false;
+				}
+				return result;
+			}
+			public int GetHashCode(OfferScroll.OfferModel offer)
+			{
+				if (object.ReferenceEquals(offer, null))
+				{
+					return 0;
+				}
+				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
+				return num;
+			}
+		}
+		/// <summary>
+		/// Offers with a Sort value come first in ascending order; offers without one follow.
+		/// Between two offers without a Sort value, an auto offer comes before a timed offer.
+		/// </summary>
+		public class OfferSortComparer : IComparer<Offer>
+		{
+			public int Compare(Offer x, Offer y)
+			{
+				int num;
+				if (x.Sort == null)
+				{
+					if (y.Sort == null)
+					{
+						AutoOffer autoOffer;
+						TimedOffer timedOffer;
+						if (CastHelper.Cast<AutoOffer>(x, out autoOffer) && CastHelper.Cast<TimedOffer>(y, out timedOffer))
+						{
+							num = -1;
+						}
+						else if (CastHelper.Cast<TimedOffer>(x, out timedOffer) && CastHelper.Cast<AutoOffer>(y, out autoOffer))
+						{
+							num = 1;
+						}
+						else
+						{
+							num = 0;
+						}
+					}
+					else
+					{
+						num = 1;
+					}
+				}
+				else if (y.Sort == null)
+				{
+					num = -1;
+				}
+				else if (x.Sort.Value == y.Sort.Value)
+				{
+					num = 0;
+				}
+				else if (x.Sort.Value < y.Sort.Value)
+				{
+					num = -1;
+				}
+				else if (x.Sort.Value > y.Sort.Value)
+				{
+					num = 1;
+				}
+				else
+				{
+					num = 0;
+				}
+				return num;
+			}
+		}
+		private UniRx.BoolReactiveProperty _notLookedOffers;
+
+		public BoolReactiveProperty HasOffers;
+		public GameObject OfferButtonObject;
+		public GameObject OfferIndicatorObject;
+		public Sprite BoxWithoutCheckSprite;
+		public Sprite BoxWithCheckSprite;
+		[HideInInspector]
+		public DateTime FirstTimeLaunch;
+		[HideInInspector]
+		public List<TimedOffer> CurrentTimedOffers;
+		[HideInInspector]
+		public List<Subscription> CurrentSubscriptions;
+		[HideInInspector]
+		public List<TimedOffer> CachedTimedOffers;
+		[HideInInspector]
+		public List<Subscription> CachedSubscriptions;
+		[HideInInspector]
+		public ReactiveCollection<Offer> BuyedOffers;
+		[HideInInspector]
+		public List<Offer> LookedOffers;
+		[HideInInspector]
+		public List<AutoOffer> ActiveAutoOffers;
+		[HideInInspector]
+		public List<IndividualOffersCollection> CachedAutoOfferLists;
+		[HideInInspector]
+		public List<Offer> ExpiredOffers;
+		public PanelOfferBuy OfferPanel;
+		public static OfferChecker Instance;
+		public IntReactiveProperty OfferIndex;
+		public ReactiveProperty<Offer> SelectedOffer;
+		public ReactiveCollection<Offer> PresentedOffers;
+		public IntReactiveProperty CardIntervalNum = new IntReactiveProperty();
+		private readonly CompositeDisposable _disposables = new CompositeDisposable();
+		public bool StartEndTimesCheck(Offer offer, DateTime time)
+		{
+			bool result;
+			if (time >= this.FirstTimeLaunch.Add(TimeSpan.FromSeconds((double)offer.TimeParams.AfterStart)) && time >= offer.TimeParams.StartTime && offer.TimeParams.EndTime >= time)
+			{
+				result = true;
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+		/// <summary>
+		/// Returns true when at least one limited reward can still be given, or when no reward has
+		/// a stock limit at all. Returns false only when every limited reward is used up.
+		/// </summary>
+		public bool InstockCheck(Offer offer)
+		{
+			bool result;
+			if (offer.ValuableRewards == null)
+			{
+				result = true;
+			}
+			else
+			{
+				bool flag = false;
+				if (offer.ValuableRewards.Items != null)
+				{
+					ShopTemplateActionsItems[] items = offer.ValuableRewards.Items;
+					for (int i = 0; i < items.Length; i++)
+					{
+						ShopTemplateActionsItems shopTemplateActionsItems = items[i];
+						if (shopTemplateActionsItems.InStock != null)
+						{
+							int itemCountByTemplateId = MyPlayer.instance.items.GetItemCountByTemplateId(shopTemplateActionsItems.name);
+							int? inStock = shopTemplateActionsItems.InStock;
+							if (inStock != null && inStock.Value > itemCountByTemplateId)
+							{
+								result = true;
+								return result;
+							}
+							flag = true;
+						}
+					}
+				}
+				if (offer.ValuableRewards.Money != null)
+				{
+					ShopTemplateActionsMoney[] money = offer.ValuableRewards.Money;
+					for (int j = 0; j < money.Length; j++)
+					{
+						ShopTemplateActionsMoney shopTemplateActionsMoney = money[j];
+						if (shopTemplateActionsMoney.InStock != null)
+						{
+							string name = shopTemplateActionsMoney.name;
+							float? num = null;
+							if (name != null)
+							{
+								int? inStock2;
+								// Currency names other than GOLD and CRYSTAL_EGG are skipped and
+								// do not count as limited.
+								if (!(name == "GOLD"))
+								{
+									if (!(name == "CRYSTAL_EGG"))
+									{
+										continue;
+									}
+									inStock2 = shopTemplateActionsMoney.InStock;
+									float? num2 = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
+									num = num2;
+									if (num != null && num.Value > Balance.crystalEgg)
+									{
+										result = true;
+										return result;
+									}
+								}
+								else
+								{
+									inStock2 = shopTemplateActionsMoney.InStock;
+									float? num3 = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
+									num = num3;
+									if (num != null && num.Value > Balance.golds)
+									{
+										result = true;
+										return result;
+									}
+								}
+								flag = true;
+							}
+						}
+					}
+				}
+				if (offer.ValuableRewards.Pet != null)
+				{
+					ShopTemplateActionsPet[] pet = offer.ValuableRewards.Pet;
+					for (int k = 0; k < pet.Length; k++)
+					{
+						ShopTemplateActionsPet shopTemplateActionsPet = pet[k];
+						if (shopTemplateActionsPet.InStock != null)
+						{
+							bool flag2 = MyPlayer.instance.petCollection.isTame(shopTemplateActionsPet.name);
+							int? inStock = shopTemplateActionsPet.InStock;
+							// A limited pet counts as available only while that pet is not yet
+							// tamed.
+							if (inStock != null && inStock.Value > 0 && !flag2)
+							{
+								result = true;
+								return result;
+							}
+							flag = true;
+						}
+					}
+				}
+				if (flag)
+				{
+					result = false;
+				}
+				else
+				{
+					result = true;
+				}
+			}
+			return result;
+		}
+		/// <summary>
+		/// The end is the later of the offer's own window and, when bought, the end of its card.
+		/// Example: CardStart plus IntervalDuration 86400 s times Quantity 7 keeps a bought card
+		/// alive for 7 days even after the offer window closes.
+		/// </summary>
+		public DateTime EndTime(Offer offer, DateTime time)
+		{
+			DateTime dateTime;
+			if (this.BuyedOffers.Contains<Offer>(offer, new OfferChecker.OfferNameComparer()) && offer.Card != null)
+			{
+				if (offer.Card.Quantity != null)
+				{
+					dateTime = offer.Card.CardStart.AddSeconds((double)(offer.Card.IntervalDuration * offer.Card.Quantity.Value));
+				}
+				else
+				{
+					dateTime = offer.TimeParams.EndTime;
+				}
+			}
+			else
+			{
+				dateTime = DateTime.MinValue;
+			}
+			DateTime dateTime2;
+			if (offer.TimeParams.Duration == null)
+			{
+				dateTime2 = offer.TimeParams.EndTime;
+			}
+			else if (offer.TimeParams.Duration.Value < 1.40129846E-45f)
+			{
+				dateTime2 = new DateTime(3000, 1, 1);
+			}
+			else
+			{
+				dateTime2 = offer.TimeParams.ActualStartTime.AddSeconds((double)offer.TimeParams.Duration.Value);
+			}
+			DateTime result;
+			if (dateTime2 > dateTime)
+			{
+				result = dateTime2;
+			}
+			else
+			{
+				result = dateTime;
+			}
+			return result;
+		}
+		/// <summary>
+		/// Time left until the current card interval ends. It reads the interval length from
+		/// SelectedOffer but the start from `offer`, so both must be the same offer.
+		/// </summary>
+		public TimeSpan EndInterval(Offer offer, DateTime time)
+		{
+			this.CheckCardInterval();
+			DateTime dateTime;
+			if (offer.Card.Quantity != null)
+			{
+				dateTime = offer.Card.CardStart.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
+			}
+			else
+			{
+				dateTime = offer.TimeParams.StartTime.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
+			}
+			return dateTime - time;
+		}
+		public TimeSpan LeftDuration(Offer offer, DateTime time)
+		{
+			DateTime d = this.EndTime(offer, time);
+			return d - time;
+		}
+		public DateTime StartTime(Offer offer)
+		{
+			DateTime result;
+			if (offer.TimeParams.Duration == null)
+			{
+				result = offer.TimeParams.StartTime;
+			}
+			else
+			{
+				result = offer.TimeParams.ActualStartTime;
+			}
+			return result;
+		}
+		public TimeSpan AfterStartTime(Offer offer, DateTime time)
+		{
+			DateTime d = this.StartTime(offer);
+			return time - d;
+		}
+		public bool DurationCheck(Offer offer, DateTime time)
+		{
+			bool result;
+			if (this.AfterStartTime(offer, time) >= TimeSpan.Zero && this.LeftDuration(offer, time) > TimeSpan.Zero)
+			{
+				result = true;
+			}
+			else
+			{
+				// An expiring ad offer gets a new delay when its time check fails, and one ad view
+				// is used up.
+				if (offer.AdsProperty != null && offer.AdsProperty.Count > 0f)
+				{
+					this.AdsPropertyDelayCountSets(offer);
+				}
+				result = false;
+			}
+			return result;
+		}
+		public bool OneBuyCheck(Offer offer)
+		{
+			return offer.OneBuy;
+		}
+		public bool NoAdsCheck(Offer offer)
+		{
+			return offer.IsNoAds;
+		}
+		public bool OneVisionCheck(Offer offer)
+		{
+			return offer.OneVision;
+		}
+		public bool SimpleRewardCheck(Offer offer)
+		{
+			bool result;
+			if (offer.SimpleRewards == null)
+			{
+				result = false;
+			}
+			else if (offer.SimpleRewards.Items != null && offer.SimpleRewards.Items.Length > 0)
+			{
+				result = true;
+			}
+			else if (offer.SimpleRewards.Money != null && offer.SimpleRewards.Money.Length > 0)
+			{
+				result = true;
+			}
+			else if (offer.SimpleRewards.Pet != null && offer.SimpleRewards.Pet.Length > 0)
+			{
+				result = true;
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+		public bool TimedOfferFire(TimedOffer timedOffer, DateTime time)
+		{
+			bool result;
+			if (this.CurrentTimedOffers.Contains(timedOffer, new OfferChecker.TimedOfferNameComparer()))
+			{
+				result = false;
+			}
+			else if (timedOffer.OneBuy && this.BuyedOffers.Contains(timedOffer, new OfferChecker.OfferNameComparer()))
+			{
+				result = false;
+			}
+			else if (timedOffer.IsNoAds && Balance.noAds)
+			{
+				result = false;
+			}
+			else if (timedOffer.OneVision && this.ExpiredOffers.Contains(timedOffer, new OfferChecker.OfferNameComparer()))
+			{
+				result = false;
+			}
+			else if (timedOffer.Currency == Currency.REAL && !MyIAP.instance.GetProductIsInit(timedOffer.Name))
+			{
+				result = false;
+			}
+			else if (!this.InstockCheck(timedOffer))
+			{
+				result = false;
+			}
+			else if (timedOffer.ChainParams != null && timedOffer.ChainParams.ChainName != string.Empty)
+			{
+				List<Offer> matchedOffer = (from q in this.BuyedOffers.AsEnumerable<Offer>()
+				where q.Name == timedOffer.ChainParams.ChainName
+				select q).ToList<Offer>();
+				if (matchedOffer.Any<Offer>() && time > timedOffer.ChainParams.CurrentChainTime)
+				{
+					result = true;
+				}
+				else
+				{
+					result = false;
+				}
+			}
+			else if (this.StartEndTimesCheck(timedOffer, time))
+			{
+				result = true;
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+		/// <summary>
+		/// Once a chain's parent offer is bought, each follower is scheduled for a random time
+		/// within its TimeMin/TimeMax after the purchase. A TimeMax of about zero means exactly
+		/// TimeMin.
+		/// </summary>
+		private void CheckChain(DateTime now, Offer offer)
+		{
+			List<TimedOffer> matchedOffer = (from q in this.CachedTimedOffers.AsEnumerable<TimedOffer>()
+			where q.ChainParams != null && q.ChainParams.ChainName == offer.Name
+			select q).ToList<TimedOffer>();
+			foreach (TimedOffer current in matchedOffer)
+			{
+				float num = (Math.Abs(current.ChainParams.TimeMax) < 1.40129846E-45f) ? current.ChainParams.TimeMin : UnityEngine.Random.Range(current.ChainParams.TimeMin, current.ChainParams.TimeMax);
+				current.ChainParams.CurrentChainTime = now.AddSeconds((double)num);
+			}
+		}
+		private void TimedOfferCheck()
+		{
+			DateTime timeUTC = MyNetworkTime.Instance.GetTimeUTC();
+			foreach (TimedOffer current in this.CachedTimedOffers)
+			{
+				if (this.TimedOfferFire(current, timeUTC))
+				{
+					current.TimeParams.ActualStartTime = timeUTC;
+					current.ActiveNow = true;
+					this.CurrentTimedOffers.Add(current);
+				}
+			}
+		}
+		/// <summary>
+		/// Gate for auto offers. Every rejecting check runs before any time check, so a rejected
+		/// offer is never shown even if it is within its time window.
+		/// </summary>
+		public bool AutoOfferConditionsCheck(AutoOffer offer, DateTime time)
+		{
+			bool result;
+			if (Balance.noAds && offer.IsNoAds)
+			{
+				result = false;
+			}
+			else if (offer.OneBuy && this.BuyedOffers.Contains(offer, new OfferChecker.OfferNameComparer()))
+			{
+				result = false;
+			}
+			else if (offer.OneVision && this.ExpiredOffers.Contains(offer, new OfferChecker.OfferNameComparer()))
+			{
+				result = false;
+			}
+			else if (this.ActiveAutoOffers.Contains(offer, new OfferChecker.AutoOfferNameComparer()))
+			{
+				result = false;
+			}
+			else if (offer.Currency == Currency.REAL && !MyIAP.instance.GetProductIsInit(offer.Name))
+			{
+				result = false;
+			}
+			else if (!this.InstockCheck(offer))
+			{
+				result = false;
+			}
+			else if (time >= this.FirstTimeLaunch.AddSeconds((double)ParseObjects.instance.Offers.AfterStart))
+			{
+				result = true;
+			}
+			else if (this.StartEndTimesCheck(offer, time))
+			{
+				result = true;
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+		/// <summary>
+		/// Picks one auto offer from the collection by weighted random choice among those that pass
+		/// AutoOfferConditionsCheck, then sets when the collection may draw again.
+		/// </summary>
+		public void AutoOfferFire(IndividualOffersCollection collection, DateTime time)
+		{
+			// A collection draws a new offer only once its NextStart has passed. NextStart is
+			// pushed forward after each draw, after a purchase and after an offer is removed.
+			if (time < collection.NextStart)
+			{
+				return;
+			}
+
+			float num = 0f;
+			List<float> first = new List<float>();
+			List<AutoOffer> list = new List<AutoOffer>();
+			foreach (AutoOffer current in collection.IndividualAutoOffers)
+			{
+				if (this.AutoOfferConditionsCheck(current, time))
+				{
+					float num2 = num + current.Weight;
+					list.Add(current);
+					first.Add(num2);
+					num = num2;
+				}
+			}
+			// Any offer of this collection still in ActiveAutoOffers is retired before a new one
+			// is drawn, so each collection shows at most one auto offer at a time.
+			List<AutoOffer> matchedOffer = (from q in collection.IndividualAutoOffers.Intersect(this.ActiveAutoOffers, new OfferChecker.AutoOfferNameComparer())
+			select q).ToList<AutoOffer>();
+			if (matchedOffer.Any<AutoOffer>())
+			{
+				AutoOffer autoOffer = matchedOffer.First<AutoOffer>();
+				autoOffer.ActiveNow = false;
+				this.ActiveAutoOffers.Remove(autoOffer);
+			}
+			// The roll is taken before the empty check, so with no eligible offer it is discarded.
+			// The currently active offer of this collection has already been removed by then, so
+			// an empty round leaves the collection with nothing shown.
+			float num3 = UnityEngine.Random.Range(0f, num);
+			if (first.Count < 1)
+			{
+				return;
+			}
+			int i = 0;
+			// Walks the running totals to the first bucket whose upper bound reaches the roll.
+			// Example: weights 2, 3, 5 give totals 2, 5, 10; a roll of 4.2 stops at index 1. A
+			// roll equal to a bound belongs to the lower bucket.
+			while (num3 > first[i])
+			{
+				i++;
+			}
+			list[i].ActiveNow = true;
+			list[i].TimeParams.ActualStartTime = MyNetworkTime.Instance.GetTimeUTC();
+			// The down time reuses the roll variable. A DownTimeMax of about zero means a fixed
+			// DownTimeMin gap; otherwise the gap is drawn between min and max.
+			num3 = ((collection.DownTimeMax < 1.40129846E-45f) ? collection.DownTimeMin : UnityEngine.Random.Range(collection.DownTimeMin, collection.DownTimeMax));
+			// Without a Duration the next draw waits for the offer's EndTime. With one it waits
+			// for start + Duration + down time. Example: Duration 3600 s and down time 600 s give
+			// a next start 4200 s after activation.
+			if (list[i].TimeParams.Duration == null)
+			{
+				collection.NextStart = list[i].TimeParams.EndTime;
+			}
+			else
+			{
+				collection.NextStart = list[i].TimeParams.ActualStartTime.AddSeconds((double)list[i].TimeParams.Duration.Value).AddSeconds((double)num3);
+			}
+			this.ActiveAutoOffers.Add(list[i]);
+		}
+		private void AutoOfferCheck()
+		{
+			DateTime timeUTC = MyNetworkTime.Instance.GetTimeUTC();
+			foreach (IndividualOffersCollection current in CachedAutoOfferLists)
+			{
+				this.AutoOfferFire(current, timeUTC);
+			}
+		}
+		public bool SubscriptionFire(Subscription subscription, DateTime time)
+		{
+			bool result;
+			if (this.CurrentSubscriptions.Contains(subscription, new OfferChecker.SubscriptionNameComparer()))
+			{
+				result = false;
+			}
+			else if (subscription.IsNoAds && Balance.noAds)
+			{
+				result = false;
+			}
+			else if (!MyIAP.instance.GetProductIsInit(subscription.Name))
+			{
+				result = false;
+			}
+			else if (!this.InstockCheck(subscription))
+			{
+				result = false;
+			}
+			else if (subscription.ChainParams != null && subscription.ChainParams.ChainName != string.Empty)
+			{
+				List<Offer> matchedOffer = (from q in this.BuyedOffers.AsEnumerable<Offer>()
+				where q.Name == subscription.ChainParams.ChainName
+				select q).ToList<Offer>();
+				if (matchedOffer.Any<Offer>() && time > subscription.ChainParams.CurrentChainTime)
+				{
+					result = true;
+				}
+				else
+				{
+					result = false;
+				}
+			}
+			else if (this.StartEndTimesCheck(subscription, time))
+			{
+				result = true;
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+		private void SubscriptionsCheck()
+		{
+			DateTime timeUTC = MyNetworkTime.Instance.GetTimeUTC();
+			foreach (Subscription current in this.CachedSubscriptions)
+			{
+				if (this.SubscriptionFire(current, timeUTC))
+				{
+					current.TimeParams.ActualStartTime = timeUTC;
+					current.ActiveNow = true;
+					this.CurrentSubscriptions.Add(current);
+				}
+			}
+		}
+		public void ClaimCard(Offer offer, int number)
+		{
+			offer.Card.ClaimedIntervals.Add(number);
+		}
+		/// <summary>
+		/// Searches backwards from interval `number` for the nearest interval that has rewards,
+		/// stopping at 1. With `number` 0 or below it checks only that interval once. Example:
+		/// intervals 3 and 4 are empty and interval 2 has gold; a call with 4 returns the gold.
+		/// </summary>
+		public void CheckCard(Offer offer, int number, out ShopTemplateActionsItems[] items, out ShopTemplateActionsMoney[] moneys, out ShopTemplateActionsPet[] pets)
+		{
+			while (true)
+			{
+				if (offer.Card.Items == null)
+				{
+					items = new ShopTemplateActionsItems[0];
+				}
+				else
+				{
+					items = (from q in offer.Card.Items
+					where q.IntervalNumber == number
+					select q).ToArray<ShopTemplateActionsItems>();
+				}
+				if (offer.Card.Money == null)
+				{
+					moneys = new ShopTemplateActionsMoney[0];
+				}
+				else
+				{
+					moneys = (from q in offer.Card.Money
+					where q.IntervalNumber == number
+					select q).ToArray<ShopTemplateActionsMoney>();
+				}
+				if (offer.Card.Pet == null)
+				{
+					pets = new ShopTemplateActionsPet[0];
+				}
+				else
+				{
+					pets = (from q in offer.Card.Pet
+					where q.IntervalNumber == number
+					select q).ToArray<ShopTemplateActionsPet>();
+				}
+				number--;
+				if (number <= 0 || (items.Length != 0 || moneys.Length != 0 || pets.Length != 0))
+				{
+					break;
+				}
+			}
+		}
+		public DateTime CardStartTime(Offer offer)
+		{
+			DateTime result;
+			if (offer.Card.Quantity == null)
+			{
+				result = offer.TimeParams.StartTime;
+			}
+			else
+			{
+				result = offer.Card.CardStart;
+			}
+			return result;
+		}
+		public TimeSpan CardAfterStartTime(Offer offer, DateTime time)
+		{
+			DateTime d = this.CardStartTime(offer);
+			return time - d;
+		}
+		/// <summary>
+		/// Gives the 1-based interval that contains the current time: the smallest n with n *
+		/// IntervalDuration &gt;= elapsed. Example: IntervalDuration 86400 s and 1.5 days elapsed
+		/// give 2. It loops forever if IntervalDuration is 0 and time has passed.
+		/// </summary>
+		public int GetInterval()
+		{
+			TimeSpan timeSpan = this.CardAfterStartTime(this.SelectedOffer.Value, MyNetworkTime.Instance.GetTimeUTC());
+			int num = 1;
+			while (TimeSpan.FromSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * num)) < timeSpan)
+			{
+				num++;
+			}
+			return num;
+		}
+		/// <summary>
+		/// CardIntervalNum is 0 for an offer that has not been bought; interval numbers start at 1
+		/// only after purchase. It throws when the selected offer has no card.
+		/// </summary>
+		public void CheckCardInterval()
+		{
+			if (this.SelectedOffer.Value.Card == null)
+			{
+				throw new Exception("There is no Card!");
+			}
+			if (!this.BuyedOffers.Contains(this.SelectedOffer.Value, new OfferChecker.OfferNameComparer()))
+			{
+				this.CardIntervalNum.Value = 0;
+			}
+			else
+			{
+				this.CardIntervalNum.Value = this.GetInterval();
+			}
+		}
+		private void ResetAutoOfferList(Offer offer)
+		{
+			AutoOffer autoOffer;
+			if (!CastHelper.Cast<AutoOffer>(offer, out autoOffer))
+			{
+				return;
+			}
+			List<IndividualOffersCollection> list = (from q in this.CachedAutoOfferLists
+			where q.IndividualAutoOffers.Contains(autoOffer, new OfferChecker.AutoOfferNameComparer())
+			select q).ToList<IndividualOffersCollection>();
+			if (list.Any<IndividualOffersCollection>())
+			{
+				float d = (list[0].DownTimeMax < 1.40129846E-45f) ? list[0].DownTimeMin : UnityEngine.Random.Range(list[0].DownTimeMin, list[0].DownTimeMax);
+				list[0].NextStart = MyNetworkTime.Instance.GetTimeUTC().AddSeconds((double)d);
+			}
+		}
+		public void CheckBuyOffer(Offer buyedOffer)
+		{
+			TimedOffer timedOffer;
+			// Buying a non-timed offer restarts its collection's down time and clears the auto
+			// offer's start time.
+			if (!CastHelper.Cast<TimedOffer>(buyedOffer, out timedOffer))
+			{
+				this.ResetAutoOfferList(buyedOffer);
+				AutoOffer autoOffer;
+				if (CastHelper.Cast<AutoOffer>(buyedOffer, out autoOffer))
+				{
+					autoOffer.TimeParams.ActualStartTime = DateTime.MinValue;
+				}
+			}
+			if (!this.BuyedOffers.Contains(buyedOffer, new OfferChecker.OfferNameComparer()))
+			{
+				this.BuyedOffers.Add(buyedOffer);
+			}
+			// Buying a card offer restarts its card, even if it was bought before.
+			if (buyedOffer.Card != null)
+			{
+				buyedOffer.Card.CardStart = MyNetworkTime.Instance.GetTimeUTC();
+			}
+			this.SaveAllOffers();
+		}
+		private bool CheckBuySimple()
+		{
+			bool result;
+			if (OfferChecker.Instance.SelectedOffer.Value == null)
+			{
+				result = false;
+			}
+			else if (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards == null)
+			{
+				result = false;
+			}
+			else if (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items.Length + OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money.Length + OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet.Length == 0)
+			{
+				result = false;
+			}
+			else
+			{
+				result = true;
+			}
+			return result;
+		}
+		/// <summary>
+		/// Returns every unweighted action plus one weighted action picked at random. A null input
+		/// gives an empty array.
+		/// </summary>
+		private T[] RandomReward<T>(T[] actions) where T : ShopTemplateAction
+		{
+			List<T> list = new List<T>();
+			if (actions == null)
+			{
+				return list.ToArray();
+			}
+			float num = 0f;
+			List<float> first = new List<float>();
+			List<T> weighted = new List<T>();
+			foreach (T current in actions)
+			{
+				if (current.Weight == null)
+				{
+					list.Add(current);
+				}
+				else
+				{
+					float num2 = num + current.Weight.Value;
+					first.Add(num2);
+					weighted.Add(current);
+					num = num2;
+				}
+			}
+			if (first.Count > 0)
+			{
+				// Same cumulative-weight walk as in AutoOfferFire. Actions with no Weight are
+				// always granted; exactly one weighted action is added on top of them when any
+				// exist.
+				float num3 = UnityEngine.Random.Range(0f, num);
+				int i = 0;
+				while (num3 > first[i])
+				{
+					i++;
+				}
+				list.Add(weighted[i]);
+			}
+			return list.ToArray();
+		}
+		public void GetGoodsCollections(Offer offer, out ShopTemplateActionsItems[] items, out ShopTemplateActionsMoney[] moneys, out ShopTemplateActionsPet[] pets)
+		{
+			Debug.Log(offer.Name);
+            if (offer.Card != null)
+			{
+				// Interval 0 holds the rewards given right at purchase. It is marked claimed even
+				// when empty, and the current interval is used only if interval 0 has nothing.
+				OfferChecker.Instance.CheckCard(offer, 0, out items, out moneys, out pets);
+				OfferChecker.Instance.ClaimCard(offer, 0);
+				if (!items.Any<ShopTemplateActionsItems>() && !moneys.Any<ShopTemplateActionsMoney>() && !pets.Any<ShopTemplateActionsPet>())
+				{
+					// GetInterval reads SelectedOffer, not `offer`, so this assumes that the offer
+					// being paid out is the selected one.
+					int interval = OfferChecker.Instance.GetInterval();
+					OfferChecker.Instance.CheckCard(offer, interval, out items, out moneys, out pets);
+					OfferChecker.Instance.ClaimCard(offer, interval);
+				}
+			}
+			else
+			{
+				ShopTemplateAction[] args;
+				if (this.CheckBuySimple())
+				{
+					List<ShopTemplateAction> first = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items);
+					List<ShopTemplateAction> second = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money);
+					List<ShopTemplateAction> second2 = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet);
+					args = this.RandomReward<ShopTemplateAction>(first.Union(second).Union(second2).ToArray<ShopTemplateAction>());
+				}
+				else
+				{
+					List<ShopTemplateAction> first2 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items);
+					List<ShopTemplateAction> second3 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money);
+					List<ShopTemplateAction> second4 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet);
+					args = this.RandomReward<ShopTemplateAction>(first2.Union(second3).Union(second4).ToArray<ShopTemplateAction>());
+				}
+				List<ShopTemplateActionsPet> list = new List<ShopTemplateActionsPet>();
+				List<ShopTemplateActionsItems> list2 = new List<ShopTemplateActionsItems>();
+				List<ShopTemplateActionsMoney> list3 = new List<ShopTemplateActionsMoney>();
+				foreach (ShopTemplateAction current in args)
+				{
+					if (current is ShopTemplateActionsItems)
+					{
+						list2.Add(current as ShopTemplateActionsItems);
+					}
+					if (current is ShopTemplateActionsMoney)
+					{
+						list3.Add(current as ShopTemplateActionsMoney);
+					}
+					if (current is ShopTemplateActionsPet)
+					{
+						list.Add(current as ShopTemplateActionsPet);
+					}
+				}
+				items = list2.ToArray();
+				moneys = list3.ToArray();
+				pets = list.ToArray();
+			}
+		}
+		public void OnAdsShow(Offer offer)
+		{
+			this.GetGoodsCollections(offer, out ShopTemplateActionsItems[] shopTemplateActionsItems, out ShopTemplateActionsMoney[] shopTemplateActionsMoney, out ShopTemplateActionsPet[] shopTemplateActionsPet);
+			Analytics.OfferStatistic("ADS", OfferChecker.Instance.SelectedOffer.Value.Name);
+			Analytics.ShowAds("Offer", OfferChecker.Instance.SelectedOffer.Value.Name);
+			OfferChecker.Instance.AdsPropertyDelayCountSets(OfferChecker.Instance.SelectedOffer.Value);
+			if (SceneIsland.instance != null)
+			{
+				AtomicSpend atomicSpend = new AtomicSpend
+				{
+					Position = new Coordinate
+					{
+						X = SceneIsland.instance.player.position.x,
+						Z = SceneIsland.instance.player.position.z
+					},
+					Time = MyNetworkTime.Instance.GetTimeUTC(),
+					From = new ActionEntityWhereFromOffer
+					{
+						Name = OfferChecker.Instance.SelectedOffer.Value.Currency.ToString()
+					},
+					What = new ActionEntityWhatCurrency
+					{
+						Name = OfferChecker.Instance.SelectedOffer.Value.Currency.ToString(),
+						Subtype = OfferChecker.Instance.SelectedOffer.Value.Currency,
+						Amount = OfferChecker.Instance.SelectedOffer.Value.Cost
+					}
+				};
+				AtomicActionChecker.AddAction(atomicSpend);
+				AtomicImplement atomicImplement = new AtomicImplement
+				{
+					Time = MyNetworkTime.Instance.GetTimeUTC(),
+					Position = new Coordinate
+					{
+						X = SceneIsland.instance.player.position.x,
+						Z = SceneIsland.instance.player.position.z
+					},
+					What = new ActionEntityWhatOffer
+					{
+						Amount = 1f,
+						Name = OfferChecker.Instance.SelectedOffer.Value.Name
+					}
+				};
+				AtomicActionChecker.AddAction(atomicImplement);
+			}
+			this.OfferPanel.RewardPanel.Show(shopTemplateActionsItems, shopTemplateActionsMoney, shopTemplateActionsPet, OfferChecker.Instance.SelectedOffer.Value.Currency, new ActionEntityWhereFromOffer
+			{
+				Name = OfferChecker.Instance.SelectedOffer.Value.Name
+			});
+			this.OfferPanel.UpdateBuyOffer();
+		}
+		private void AddNewOffersToCache()
+		{
+			// Offers that are already running are excluded by name, so a saved running offer is
+			// not added to the cache a second time.
+			IEnumerable<TimedOffer> enumerable = ParseObjects.instance.Offers.CommonDateOffers.Except<TimedOffer>(ParseObjects.instance.CurrentUserOffers.CurrentTimedOffers, new OfferChecker.TimedOfferNameComparer());
+			foreach (TimedOffer current in enumerable)
+			{
+				this.CachedTimedOffers.Add(current);
+			}
+			IEnumerable<Subscription> enumerable2 = ParseObjects.instance.Offers.Subscriptions.Except<Subscription>(ParseObjects.instance.CurrentUserOffers.CurrentSubscriptions, new OfferChecker.SubscriptionNameComparer());
+			foreach (Subscription current2 in enumerable2)
+			{
+				this.CachedSubscriptions.Add(current2);
+			}
+			IEnumerable<IndividualOffersCollection> enumerable3 = ParseObjects.instance.Offers.AutoOfferLists.Except<IndividualOffersCollection>(ParseObjects.instance.CurrentUserOffers.CachedAutoOfferLists, new IndividualOffersCollectionComparer());
+			foreach (IndividualOffersCollection current3 in enumerable3)
+			{
+				this.CachedAutoOfferLists.Add(current3);
+			}
+			foreach (IndividualOffersCollection current4 in this.CachedAutoOfferLists)
+			{
+				IndividualOffersCollection individualOffersCollection = ParseObjects.instance.Offers[current4.Name];
+				if (individualOffersCollection != null)
+				{
+					IEnumerable<AutoOffer> enumerable4 = individualOffersCollection.IndividualAutoOffers.Except<AutoOffer>(current4.IndividualAutoOffers, new OfferChecker.AutoOfferNameComparer());
+					foreach (AutoOffer current5 in enumerable4)
+					{
+						current4.IndividualAutoOffers.Add(current5);
+					}
+				}
+			}
+		}
+		private void UpdateOffersInCache()
+		{
+			IEnumerable<TimedOffer> enumerable = this.CachedTimedOffers.Intersect(ParseObjects.instance.Offers.CommonDateOffers, new OfferChecker.TimedOfferNameComparer());
+			foreach (TimedOffer offer in enumerable)
+			{
+				offer.UpdateOfferVersion(ParseObjects.instance.Offers.CommonDateOffers.ToList<TimedOffer>().Find((TimedOffer x) => x.Name == offer.Name));
+			}
+			foreach (IndividualOffersCollection current in this.CachedAutoOfferLists)
+			{
+				IndividualOffersCollection individualOffersCollection = ParseObjects.instance.Offers[current.Name];
+				if (individualOffersCollection != null)
+				{
+					IEnumerable<AutoOffer> enumerable2 = current.IndividualAutoOffers.Intersect(individualOffersCollection.IndividualAutoOffers, new OfferChecker.AutoOfferNameComparer());
+					foreach (AutoOffer offer2 in enumerable2)
+					{
+						offer2.UpdateOfferVersion(ParseObjects.instance.Offers[current.Name].IndividualAutoOffers.Find((AutoOffer x) => x.Name == offer2.Name));
+					}
+				}
+			}
+			using (List<TimedOffer>.Enumerator enumerator4 = this.CurrentTimedOffers.GetEnumerator())
+			{
+				while (enumerator4.MoveNext())
+				{
+					TimedOffer offer3 = enumerator4.Current;
+					// Running offers are separate from the cached ones, so they take their updated
+					// settings from the cache by name.
+					offer3.UpdateOfferVersion(this.CachedTimedOffers.Find((TimedOffer x) => x.Name == offer3.Name));
+				}
+			}
+			List<AutoOffer> autoOffers = new List<AutoOffer>();
+			foreach (IndividualOffersCollection current2 in this.CachedAutoOfferLists)
+			{
+				autoOffers.AddRange(current2.IndividualAutoOffers);
+			}
+			using (List<AutoOffer>.Enumerator enumerator6 = this.ActiveAutoOffers.GetEnumerator())
+			{
+				while (enumerator6.MoveNext())
+				{
+					AutoOffer offer = enumerator6.Current;
+					offer.UpdateOfferVersion(autoOffers.Find((AutoOffer x) => x.Name == offer.Name));
+				}
+			}
+		}
+		private void LoadOffers()
+		{
+			CurrentUserOffers currentUserOffers = ParseObjects.instance.CurrentUserOffers;
+			this.BuyedOffers = new ReactiveCollection<Offer>(currentUserOffers.BuyedOffers);
+			this.LookedOffers = new List<Offer>(currentUserOffers.LookedOffers);
+			this.ActiveAutoOffers = new List<AutoOffer>(currentUserOffers.ActiveAutoOffers);
+			this.CachedAutoOfferLists = new List<IndividualOffersCollection>(currentUserOffers.CachedAutoOfferLists);
+			this.CachedTimedOffers = new List<TimedOffer>(currentUserOffers.CachedTimedOffers);
+			this.CachedSubscriptions = new List<Subscription>(currentUserOffers.CachedSubscriptions);
+			this.ExpiredOffers = new List<Offer>(currentUserOffers.ExpiredOffers);
+			this.CurrentTimedOffers = new List<TimedOffer>(currentUserOffers.CurrentTimedOffers);
+			this.CurrentSubscriptions = new List<Subscription>(currentUserOffers.CurrentSubscriptions);
+			// The first launch is stamped once and kept in the save; every AfterStart delay is
+			// measured from it.
+			if (currentUserOffers.FirstLaunch == DateTime.MinValue)
+			{
+				currentUserOffers.FirstLaunch = MyNetworkTime.Instance.GetTimeUTC();
+			}
+			this.FirstTimeLaunch = currentUserOffers.FirstLaunch;
+			// Cached offers are merged with and updated from the server's offer definitions only
+			// when CheckVersion reports a change, so saved progress such as start times stays on
+			// the cached objects.
+			if (CurrentUserOffers.CheckVersion(ParseObjects.instance.CurrentUserOffers, ParseObjects.instance.Offers))
+			{
+				this.AddNewOffersToCache();
+				this.UpdateOffersInCache();
+			}
+		}
+		private void SetAds(Offer offer, DateTime now)
+		{
+			if (offer.AdsProperty == null)
+			{
+				return;
+			}
+			// The view count refills only when Period is positive and the previous period is over;
+			// a Period of zero never refills it.
+			if (offer.AdsProperty.Period > 1.40129846E-45f && now > offer.AdsProperty.ResetTime)
+			{
+				offer.AdsProperty.SetTime = now;
+				offer.AdsProperty.ResetTime = now.AddSeconds((double)offer.AdsProperty.Period);
+				offer.AdsProperty.CurrentCount = offer.AdsProperty.Count;
+			}
+		}
+		/// <summary>
+		/// Starts the wait until the next ad view, drawn between Delay and DelayMax when a max is
+		/// set, and uses up one view without going below zero.
+		/// </summary>
+		public void AdsPropertyDelayCountSets(Offer offer)
+		{
+			if (offer.AdsProperty == null)
+			{
+				return;
+			}
+			DateTime timeUTC = MyNetworkTime.Instance.GetTimeUTC();
+			float num = (offer.AdsProperty.DelayMax > 1.40129846E-45f) ? UnityEngine.Random.Range(offer.AdsProperty.Delay, offer.AdsProperty.DelayMax) : offer.AdsProperty.Delay;
+			offer.AdsProperty.DelayStop = timeUTC.AddSeconds((double)num);
+			if (offer.AdsProperty.CurrentCount > 0f)
+			{
+				offer.AdsProperty.CurrentCount -= 1f;
+			}
+		}
+		/// <summary>
+		/// True means the ad button should wait: either no views are left, or at least one second
+		/// of delay remains.
+		/// </summary>
+		public bool CheckDelayDuration()
+		{
+			bool result;
+			if (this.SelectedOffer.Value.AdsProperty == null)
+			{
+				result = false;
+			}
+			else if (this.SelectedOffer.Value.AdsProperty.Count > 0f)
+			{
+				if (this.SelectedOffer.Value.AdsProperty.CurrentCount < 1f)
+				{
+					result = true;
+				}
+				else if (this.SelectedOffer.Value.AdsProperty.DelayStop - MyNetworkTime.Instance.GetTimeUTC() < TimeSpan.FromSeconds(1.0))
+				{
+					result = false;
+				}
+				else
+				{
+					result = true;
+				}
+			}
+			else
+			{
+				result = false;
+			}
+			return result;
+		}
+		/// <summary>
+		/// Walks each list backwards so that RemoveAt does not skip the next element. Each pass
+		/// removes offers for one reason: time ran out, ad views are used up, out of stock, no-ads
+		/// already owned, or already bought as a one-time offer.
+		/// </summary>
+		private void CheckRemoveOffers<T>(List<T> offerList, DateTime now) where T : Offer
+		{
+			for (int i = offerList.Count - 1; i > -1; i--)
+			{
+				if (!this.DurationCheck(offerList[i], now))
+				{
+					this.ResetAutoOfferList(offerList[i]);
+					offerList[i].ActiveNow = false;
+					offerList.RemoveAt(i);
+				}
+			}
+			for (int j = offerList.Count - 1; j > -1; j--)
+			{
+				if (offerList[j].AdsProperty != null && !offerList[j].AdsProperty.ViewOffer && offerList[j].AdsProperty.Count > 0f && offerList[j].AdsProperty.CurrentCount < 1f)
+				{
+					this.ResetAutoOfferList(offerList[j]);
+					offerList[j].ActiveNow = false;
+					offerList.RemoveAt(j);
+				}
+			}
+			for (int k = offerList.Count - 1; k > -1; k--)
+			{
+				// An out-of-stock offer that has ad properties stays listed and only starts a new
+				// delay. Any other out-of-stock offer is removed.
+				if (!this.InstockCheck(offerList[k]))
+				{
+					if (offerList[k].AdsProperty != null)
+					{
+						this.AdsPropertyDelayCountSets(offerList[k]);
+					}
+					else
+					{
+						this.ResetAutoOfferList(offerList[k]);
+						offerList[k].ActiveNow = false;
+						offerList.RemoveAt(k);
+					}
+				}
+			}
+			for (int l = offerList.Count - 1; l > -1; l--)
+			{
+				if (Balance.noAds && offerList[l].IsNoAds)
+				{
+					this.ResetAutoOfferList(offerList[l]);
+					offerList[l].ActiveNow = false;
+					offerList.RemoveAt(l);
+				}
+			}
+			for (int m = offerList.Count - 1; m > -1; m--)
+			{
+				// A one-time offer that has a card stays after purchase so its later intervals can
+				// still be claimed.
+				if (offerList[m].OneBuy && this.BuyedOffers.Contains(offerList[m], new OfferChecker.OfferNameComparer()) && offerList[m].Card == null)
+				{
+					this.ResetAutoOfferList(offerList[m]);
+					offerList[m].ActiveNow = false;
+					offerList.RemoveAt(m);
+				}
+			}
+		}
+		/// <summary>
+		/// Claim is available only for a bought card whose current interval is not yet claimed and
+		/// is below Quantity. Once the intervals run out the button returns to Buy, so the card can
+		/// be bought again.
+		/// </summary>
+		public ClaimButtonState ClaimButtonStateCheck()
+		{
+			ClaimButtonState result;
+			if (this.SelectedOffer.Value.Card == null)
+			{
+				result = ClaimButtonState.Buy;
+			}
+			else if (this.BuyedOffers.Contains(this.SelectedOffer.Value, new OfferChecker.OfferNameComparer()))
+			{
+				this.CheckCardInterval();
+				if (this.SelectedOffer.Value.Card.ClaimedIntervals.Contains(this.CardIntervalNum.Value))
+				{
+					result = ClaimButtonState.Locked;
+				}
+				else if (this.SelectedOffer.Value.Card.Quantity != null && this.CardIntervalNum.Value >= this.SelectedOffer.Value.Card.Quantity.Value)
+				{
+					result = ClaimButtonState.Buy;
+				}
+				else
+				{
+					result = ClaimButtonState.Claim;
+				}
+			}
+			else
+			{
+				result = ClaimButtonState.Buy;
+			}
+			return result;
+		}
+        public void CheckOffers()
+        {
+            // Offers are checked only once network time is available, so the device clock cannot
+            // move offer windows.
+            if (!MyNetworkTime.Instance.isNetworkTime)
+            {
+                return;
+            }
+            DateTime now = MyNetworkTime.Instance.GetTimeUTC();
+            this.TimedOfferCheck();
+            this.AutoOfferCheck();
+            this.SubscriptionsCheck();
+            this.CheckRemoveOffers<TimedOffer>(this.CurrentTimedOffers, now);
+            this.CheckRemoveOffers<AutoOffer>(this.ActiveAutoOffers, now);
+            this.HasOffers.Value = (this.ActiveAutoOffers.Any<AutoOffer>() || this.CurrentTimedOffers.Any<TimedOffer>());
+            List<Offer> first = new List<Offer>();
+            foreach (TimedOffer current in this.CurrentTimedOffers)
+            {
+                first.Add(current);
+            }
+            List<Offer> first2 = new List<Offer>();
+            foreach (AutoOffer current2 in this.ActiveAutoOffers)
+            {
+                first2.Add(current2);
+            }
+            List<Offer> second = new List<Offer>();
+            foreach (Subscription current3 in this.CurrentSubscriptions)
+            {
+                second.Add(current3);
+            }
+            IEnumerable<Offer> source = first.Union(first2).Union(second).Except(this.LookedOffers, new OfferChecker.OfferNameComparer());
+            if (source.Any<Offer>())
+            {
+                this._notLookedOffers.Value = true;
+            }
+            else
+            {
+                this._notLookedOffers.Value = false;
+            }
+            foreach (AutoOffer current4 in this.ActiveAutoOffers)
+            {
+                this.SetAds(current4, now);
+            }
+            foreach (TimedOffer current5 in this.CurrentTimedOffers)
+            {
+                this.SetAds(current5, now);
+            }
+            // A new subscription is added on each call, and CheckOffers runs every second. Each
+            // purchase therefore triggers CheckChain once for every subscription made so far.
+            // `now` is the time of the call that subscribed.
+            this.BuyedOffers.ObserveAdd().Subscribe(delegate (CollectionAddEvent<Offer> x)
+            {
+                this.CheckChain(now, x.Value);
+            });
+            // The auto offers are listed first so that, when Sort values are equal or missing, the
+            // ordering keeps them ahead of timed offers.
+            List<Offer> list = first2.Union(first).Union(second).ToList<Offer>();
+            list.Sort(new OfferChecker.OfferSortComparer());
+            this.PresentedOffers = list.ToReactiveCollection<Offer>();
+            if (this.PresentedOffers.Count > 0)
+            {
+                // Selection moves to the first offer only if the selected offer is no longer
+                // presented. Otherwise the selection stays the same across refreshes.
+                if (!this.PresentedOffers.Contains(this.SelectedOffer.Value, new OfferChecker.OfferNameComparer()))
+                {
+                    this.OfferIndex.Value = 0;
+                    this.SelectedOffer.Value = this.PresentedOffers[this.OfferIndex.Value];
+                }
+            }
+            else
+            {
+                this.HasOffers.Value = false;
+            }
+            this.OfferPanel.UpdateOfferScroll();
+        }
+        private void OfferButtonShow(bool show)
+		{
+			this.OfferButtonObject.SetActive(show);
+		}
+		/// <summary>
+		/// Menu variant: same state setup as Init but without UI subscriptions or the one-second
+		/// timer.
+		/// </summary>
+		public void MenuInit()
+		{
+			OfferChecker.Instance = this;
+			this._notLookedOffers = new BoolReactiveProperty(false);
+			this.HasOffers = new BoolReactiveProperty();
+			this.LoadOffers();
+			this.SelectedOffer = new ReactiveProperty<Offer>();
+			if (this.OfferIndex == null)
+			{
+				this.OfferIndex = new IntReactiveProperty();
+			}
+			this.PresentedOffers = new ReactiveCollection<Offer>();
+			this.CheckOffers();
+		}
+		public void Init()
+		{
+			OfferChecker.Instance = this;
+			this._notLookedOffers = new BoolReactiveProperty(false);
+			this._notLookedOffers.Subscribe(delegate (bool x)
+			{
+				this.OfferIndicatorObject.SetActive(x);
+				if (x)
+				{
+					Transform component = this.OfferIndicatorObject.GetComponent<Transform>();
+					component.localScale = Vector3.one;
+					component.DOScale(new Vector3(0.8f, 0.8f, -1f), 0.35f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true).SetEase(Ease.InOutBounce);
+				}
+			});
+			this.HasOffers = new BoolReactiveProperty();
+			this.HasOffers.Subscribe(delegate (bool x)
+			{
+				this.OfferButtonShow(x);
+			});
+			this.LoadOffers();
+			this.SelectedOffer = new ReactiveProperty<Offer>();
+			this.SelectedOffer.Subscribe(delegate (Offer x)
+			{
+				this.OfferPanel.UpdateSelectOffer();
+			});
+			if (this.OfferIndex == null)
+			{
+				this.OfferIndex = new IntReactiveProperty();
+			}
+			this.PresentedOffers = new ReactiveCollection<Offer>();
+			// Changing the index selects the offer, updates the scroll buttons and boxes, and
+			// refreshes at once. Out-of-range indexes are ignored.
+			this.OfferIndex.Subscribe(delegate (int x)
+			{
+				if (this.PresentedOffers != null && this.PresentedOffers.Count >= 1 && this.PresentedOffers.Count > x && x >= 0)
+				{
+					this.OfferPanel.ScrollNextButtonSwitch(true);
+					this.OfferPanel.ScrollPrevButtonSwitch(true);
+					if (x == this.PresentedOffers.Count - 1)
+					{
+						this.OfferPanel.ScrollNextButtonSwitch(false);
+					}
+					if (x == 0)
+					{
+						this.OfferPanel.ScrollPrevButtonSwitch(false);
+					}
+					this.SelectedOffer.Value = this.PresentedOffers[x];
+					using (List<OfferBox>.Enumerator enumerator = this.OfferPanel.OffersScroll.OfferBoxesList.GetEnumerator())
+					{
+						while (enumerator.MoveNext())
+						{
+							OfferBox current = enumerator.Current;
+							current.Selected.Value = false;
+						}
+					}
+					OfferBox offerBox = this.OfferPanel.OffersScroll.OfferBoxesList.Find((OfferBox y) => y.Index == x);
+					if (offerBox != null)
+					{
+						offerBox.Selected.Value = true;
+						offerBox.Looked.Value = true;
+					}
+					this.CheckOffers();
+					this.OfferPanel.OffersScroll.ScrollTo(x, 1.0f);
+					ClickSound.instance.PlayClick1();
+				}
+			});
+			this.CheckOffers();
+			this.CardIntervalNum.Subscribe(delegate (int x)
+			{
+				this.OfferPanel.UpdateSelectOffer();
+			});
+			(from x in Observable.Interval(TimeSpan.FromSeconds(1.0), Scheduler.MainThreadIgnoreTimeScale)
+			select x).Subscribe(delegate (long x)
+			{
+				this.CheckOffers();
+			}).AddTo(this._disposables);
+		}
+		public Offer GetOffer(string name)
+		{
+			List<Offer> first = new List<Offer>();
+			foreach (TimedOffer current in this.CachedTimedOffers)
+			{
+				first.Add(current);
+			}
+			List<Offer> second = new List<Offer>();
+			foreach (Subscription current2 in this.CachedSubscriptions)
+			{
+				second.Add(current2);
+			}
+			List<Offer> list = first.Union(second).ToList<Offer>();
+			using (List<IndividualOffersCollection>.Enumerator enumerator3 = this.CachedAutoOfferLists.GetEnumerator())
+			{
+				while (enumerator3.MoveNext())
+				{
+					IndividualOffersCollection current3 = enumerator3.Current;
+					List<Offer> list2 = new List<Offer>();
+					foreach (AutoOffer current4 in current3.IndividualAutoOffers)
+					{
+						list2.Add(current4);
+					}
+					list = list.Union(list2).ToList<Offer>();
+				}
+				return list.Find((Offer item) => item.Name == name);
+			}
+		}
+		/// <summary>
+		/// Rebuilds the whole save from current lists on each purchase and on quit; FirstLaunch and
+		/// the offers version are carried along.
+		/// </summary>
+		public void SaveAllOffers()
+		{
+			CurrentUserOffers currentUserOffers = new CurrentUserOffers
+			{
+				Version = ParseObjects.instance.Offers.Version
+			};
+			List<Offer> list = new List<Offer>(this.BuyedOffers.Count);
+			for (int i = 0; i < this.BuyedOffers.Count; i++)
+			{
+				list.Add(this.BuyedOffers[i]);
+			}
+			currentUserOffers.BuyedOffers = list.ToArray();
+			list = new List<Offer>(this.LookedOffers.Count);
+			for (int j = 0; j < this.LookedOffers.Count; j++)
+			{
+				list.Add(this.LookedOffers[j]);
+			}
+			currentUserOffers.LookedOffers = list.ToArray();
+			List<AutoOffer> list2 = new List<AutoOffer>(this.ActiveAutoOffers.Count);
+			for (int k = 0; k < this.ActiveAutoOffers.Count; k++)
+			{
+				list2.Add(this.ActiveAutoOffers[k]);
+			}
+			currentUserOffers.ActiveAutoOffers = list2.ToArray();
+			list = new List<Offer>(this.ExpiredOffers.Count);
+			for (int l = 0; l < this.ExpiredOffers.Count; l++)
+			{
+				list.Add(this.ExpiredOffers[l]);
+			}
+			currentUserOffers.ExpiredOffers = list.ToArray();
+			List<TimedOffer> list3 = new List<TimedOffer>(this.CurrentTimedOffers.Count);
+			for (int m = 0; m < this.CurrentTimedOffers.Count; m++)
+			{
+				list3.Add(this.CurrentTimedOffers[m]);
+			}
+			currentUserOffers.CurrentTimedOffers = list3.ToArray();
+			List<IndividualOffersCollection> list4 = new List<IndividualOffersCollection>(this.CachedAutoOfferLists.Count);
+			for (int n = 0; n < this.CachedAutoOfferLists.Count; n++)
+			{
+				list4.Add(this.CachedAutoOfferLists[n]);
+			}
+			currentUserOffers.CachedAutoOfferLists = list4.ToArray();
+			list3 = new List<TimedOffer>(this.CachedTimedOffers.Count);
+			for (int num = 0; num < this.CachedTimedOffers.Count; num++)
+			{
+				list3.Add(this.CachedTimedOffers[num]);
+			}
+			currentUserOffers.CachedTimedOffers = list3.ToArray();
+			List<Subscription> list5 = new List<Subscription>(this.CachedSubscriptions.Count);
+			for (int num2 = 0; num2 < this.CachedSubscriptions.Count; num2++)
+			{
+				list5.Add(this.CachedSubscriptions[num2]);
+			}
+			currentUserOffers.CachedSubscriptions = list5.ToArray();
+			list5 = new List<Subscription>(this.CurrentSubscriptions.Count);
+			for (int num3 = 0; num3 < this.CurrentSubscriptions.Count; num3++)
+			{
+				list5.Add(this.CurrentSubscriptions[num3]);
+			}
+			currentUserOffers.CurrentSubscriptions = list5.ToArray();
+			currentUserOffers.FirstLaunch = this.FirstTimeLaunch;
+			ParseObjects.instance.CurrentUserOffers = currentUserOffers;
+		}
+		private void OnApplicationQuit()
+		{
+			this.SaveAllOffers();
+			this._disposables.Clear();
+		}
+	}
+}

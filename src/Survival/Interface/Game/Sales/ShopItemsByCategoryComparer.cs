@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+
+namespace Survival.Interface.Game.Sales
+{
+    /// <summary>
+    /// Two category params are equal when their categories match, whatever their coefficients.
+    /// </summary>
+    public class ShopItemsByCategoryComparer : IEqualityComparer<CategorySaleParams>
+    {
+        public bool Equals(CategorySaleParams x, CategorySaleParams y)
+        {
+            if (x.SaleCategory == y.SaleCategory)
+                return true;
+
+            return false;
+        }
+
+        public int GetHashCode(CategorySaleParams saleParams)
+        {
+            if (ReferenceEquals(saleParams, null))
+                return 0;
+
+            int hash = saleParams.SaleCategory.GetHashCode();
+            return hash;
+        }
+    }
+}
