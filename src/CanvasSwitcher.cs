@@ -18,7 +18,7 @@ using System;
         canvas.gameObject.SetActive(true);
     }
 
-    public static void SwitchOnCanvas(Canvas canvas, Action showPanel) {
+    public static void SwitchOnCanvas(Canvas canvas, System.Action showPanel) {
         SwitchOn(canvas);
         Observable
             .EveryUpdate()

@@ -250,12 +250,12 @@ public class PlayerItemsColection
 		List<SavePlayerItems> list = new List<SavePlayerItems>();
 		foreach (ResourceAddItem item in items)
 		{
-			Debug.Log(item.name);
-			ItemTemplate template = ParseObjects.instance.items.GetTemplate(item.name);
+			Debug.Log(item.ItemId);
+			ItemTemplate template = ParseObjects.instance.items.GetTemplate(item.ItemId);
 			SavePlayerItems save = new SavePlayerItems();
 			save.itemTemplateId = template.itemId;
 			save.itemObjectId = 0;
-			save.itemCount = item.count;
+			save.itemCount = item.CountItem;
 			save.itemDurability = template.durability;
 			save.isEquipped = false;
 			list.Add(save);

@@ -90,7 +90,7 @@ public class RouletteAwardsTemplate {
     }
 }
 
-[XmlType("add_item")]
+[XmlType("roulette_add_item")]
 public class RouletteAwardsItems{ 
     [XmlAttribute("name")] 
     public string name;
@@ -102,7 +102,7 @@ public class RouletteAwardsItems{
     public bool special;
 }
 
-[XmlType("add_money")]
+[XmlType("roulette_add_money")]
 public class RouletteAwardsMoney{
     [XmlAttribute("currency")]
     public Currency currency;

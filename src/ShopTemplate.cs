@@ -39,13 +39,16 @@ public class ShopTemplate {
     public ShopTemplateProperties properties;
 
     [XmlElement("add_item")]
-    public ShopTemplateActionsItems[] items = new ShopTemplateActionsItems[] { };
+    public ShopTemplateActionsItems[] items { get => _items ?? Array.Empty<ShopTemplateActionsItems>(); set => _items = value; }
+    private ShopTemplateActionsItems[] _items;
 
     [XmlElement("add_money")]
-    public ShopTemplateActionsMoney[] money = new ShopTemplateActionsMoney[] { };
+    public ShopTemplateActionsMoney[] money { get => _money ?? Array.Empty<ShopTemplateActionsMoney>(); set => _money = value; }
+    private ShopTemplateActionsMoney[] _money;
 
     [XmlElement("add_pet")]
-    public ShopTemplateActionsPet[] pet = new ShopTemplateActionsPet[] { };
+    public ShopTemplateActionsPet[] pet { get => _pet ?? Array.Empty<ShopTemplateActionsPet>(); set => _pet = value; }
+    private ShopTemplateActionsPet[] _pet;
 	
     /// <summary>
     /// Icons are looked up under UI/Shop by the properties icon name.
@@ -205,8 +208,12 @@ public abstract class ShopTemplateAction
     [XmlAttribute("int_number")]
     public int IntervalNumber;
 
-    [XmlAttribute("weight")]
+    [XmlIgnore]
     public Nullable<float> Weight;
+    [XmlAttribute("weight")]
+    public float WeightXml { get => Weight.GetValueOrDefault(); set => Weight = value; }
+    [XmlIgnore]
+    public bool WeightXmlSpecified => Weight.HasValue;
 
     /// <summary>
     /// Bonus has no attribute, so it is serialized as an element named Bonus.
@@ -246,8 +253,12 @@ public class ShopTemplateActionsItems : ShopTemplateAction
         set => _itemInfo = value;
     }
 
-	[XmlAttribute("in_stock")]
+	[XmlIgnore]
 	public Nullable<int> InStock;
+	[XmlAttribute("in_stock")]
+	public int InStockXml { get => InStock.GetValueOrDefault(); set => InStock = value; }
+	[XmlIgnore]
+	public bool InStockXmlSpecified => InStock.HasValue;
 
 	/// <summary>
 	/// Defaults to 1 when the XML omits the amount.

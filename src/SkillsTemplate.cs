@@ -1,6 +1,7 @@
 /// <summary>
 /// Plain pair of a skill id and its level.
 /// </summary>
+[System.Serializable]
 public class SkillsTemplate
 {
     public byte skillId;

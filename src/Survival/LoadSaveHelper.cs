@@ -16,8 +16,8 @@ namespace Survival
 	public class LoadSaveHelper
 	{
 		/// <summary>
-		/// Serializes file rotation across concurrent save threads so two saves never move the same
-		/// files at once.
+		/// Serializes writing and file rotation across concurrent save threads so two saves never
+		/// write or move the same files at once.
 		/// </summary>
 		static object _lock = new object();
 
@@ -76,7 +76,8 @@ namespace Survival
 			var threadData = (ThreadStart)Delegate.Combine(
 				act,
 				new ThreadStart(() => MoveTempSave(serializer, tempSavePath, path, pathOldData)));
-			var newThreadData = new Thread(threadData);
+			// The write runs under the lock too: two saves of one file share its temp path.
+			var newThreadData = new Thread(() => { lock (_lock) threadData(); });
 			newThreadData.IsBackground = true;
 			newThreadData.Start();
 		}

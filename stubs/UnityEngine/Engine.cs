@@ -37,6 +37,7 @@ namespace UnityEngine
             RunStarts();
             foreach (var b in Behaviours()) Call(b, "FixedUpdate");
             FixedStep?.Invoke();
+            Physics.StepTriggers();
             ResumeRoutines(r => r.wait is WaitForFixedUpdate);
             RunStarts();
             FrameTick?.Invoke();
@@ -369,6 +370,7 @@ namespace UnityEngine
             if (!(original is GameObject) && !(original is Component))
             {
                 var copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
+                copy.instanceId = Object.NextId();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -397,6 +399,7 @@ namespace UnityEngine
             var go = new GameObject(src.name) { tag = src.tag, layer = src.layer };
             go.activeSelfFlag = src.activeSelfFlag;
             map[src] = go;
+            if (src.transform is RectTransform srt) RectTransform.Ensure(go).CopyRect(srt);
             map[src.transform] = go.transform;
             var t = go.transform;
             t.localPosition = src.transform.localPosition; t.localRotation = src.transform.localRotation; t.localScale = src.transform.localScale;
@@ -405,6 +408,7 @@ namespace UnityEngine
                 if (c is Transform) continue;
                 var copy = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, null);
                 copy.destroyed = false;
+                copy.instanceId = Object.NextId();
                 copy.gameObject = go;
                 go.components.Add(copy);
                 map[c] = copy;
@@ -427,10 +431,12 @@ namespace UnityEngine
                     if (f.FieldType.IsValueType || f.FieldType == typeof(string)) continue;
                     var v = f.GetValue(c);
                     if (v is Object o) { if (map.TryGetValue(o, out var n)) f.SetValue(c, n); }
+                    else if (v is ICloneOnInstantiate k) f.SetValue(c, k.CloneForInstantiate());
                     else if (v is Array arr && !(v is byte[]))
                     {
                         var copy = (Array)arr.Clone();
                         for (int i = 0; i < copy.Length; i++) if (copy.GetValue(i) is Object e && map.TryGetValue(e, out var n)) copy.SetValue(n, i);
+                        for (int i = 0; i < copy.Length; i++) if (copy.GetValue(i) is ICloneOnInstantiate ci) copy.SetValue(ci.CloneForInstantiate(), i);
                         f.SetValue(c, copy);
                     }
                     else if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
@@ -486,4 +492,7 @@ namespace UnityEngine
         public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => predicate();
     }
+
+    /// <summary>A serialized field value that an Instantiate clone gets its own copy of (e.g. a ReactiveProperty).</summary>
+    internal interface ICloneOnInstantiate { object CloneForInstantiate(); }
 }

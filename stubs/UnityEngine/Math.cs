@@ -126,6 +126,12 @@ namespace UnityEngine
             var s = (float)Math.Sin(h);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
         }
+        public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+        {
+            var axis = Vector3.Cross(from, to);
+            if (axis.sqrMagnitude < 1e-10f) axis = Vector3.Dot(from, to) >= 0 ? Vector3.up : Vector3.Cross(from, Math.Abs(from.x) < 0.9f ? Vector3.right : Vector3.up);
+            return AngleAxis(Vector3.Angle(from, to), axis);
+        }
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {

@@ -14,7 +14,8 @@ namespace UnityEngine
         private string _name;
         internal bool destroyed;
         private static int nextId = 1;
-        private readonly int instanceId = nextId++;
+        internal int instanceId = nextId++;
+        internal static int NextId() => nextId++;
         public HideFlags hideFlags;
 
         public virtual string name
@@ -104,6 +105,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
+            if (RectTransform.Wanted(type)) { var rt = RectTransform.Ensure(this); if (typeof(Transform).IsAssignableFrom(type)) return rt; }
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);

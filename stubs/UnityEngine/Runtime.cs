@@ -206,7 +206,7 @@ namespace UnityEngine
     public partial class Material : Object
     {
         public Material() { }
-        public Material(Material source) { name = source?.name; color = source?.color ?? Color.white; }
+        public Material(Material source) { name = source?.name; color = source?.color ?? Color.white; CopyProps(source); }
         public Color color { get; set; } = Color.white;
     }
     public partial class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }

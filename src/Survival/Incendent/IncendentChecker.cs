@@ -90,7 +90,7 @@ namespace Survival.Incendent
 
         public bool CheckTime(DateTime startTime, DateTime endTime, DateTime actTime)
         {
-            var act = MyNetworkTime.Instance.GetTimeUTC();
+            var act = actTime;
             if (act <= endTime && startTime <= act) 
                 return true;
 
@@ -1178,6 +1178,9 @@ namespace Survival.Incendent
             
             if (ActionCastHelper.Cast<CallPet>(action, out var acti6))
                 return PercentGenericEntities(acti6, incendent, out sum);
+            
+            if (ActionCastHelper.Cast<ButtonAction>(action, out var acti8))
+                return PercentGenericEntities(acti8, incendent, out sum);
             
             // Anything not matched above is treated as a Time action.
             ActionCastHelper.Cast<Time>(action, out var acti7);

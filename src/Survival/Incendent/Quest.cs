@@ -29,10 +29,13 @@ namespace Survival.Incendent
         /// Nullable, so an attribute absent from the XML stays null rather than becoming 0, and
         /// callers can tell "not set" from zero.
         /// </summary>
-        [XmlAttribute("repeat")] public int? Repeats;
-        [XmlAttribute("cost")] public float? Cost;
+        [XmlIgnore] public int? Repeats;
+        [XmlAttribute("repeat")] public string RepeatsXml { get => XmlNullable.Text(Repeats); set => Repeats = XmlNullable.Int(value); }
+        [XmlIgnore] public float? Cost;
+        [XmlAttribute("cost")] public string CostXml { get => XmlNullable.Text(Cost); set => Cost = XmlNullable.Float(value); }
         [XmlAttribute("ratio")] public float Ratio;
-        [XmlAttribute("count")] public int? Count;
+        [XmlIgnore] public int? Count;
+        [XmlAttribute("count")] public string CountXml { get => XmlNullable.Text(Count); set => Count = XmlNullable.Int(value); }
         [XmlAttribute("currency")] public Currency Currency;
     }
 
@@ -40,7 +43,8 @@ namespace Survival.Incendent
     public class IncendentTimerProperties
     {
         [XmlAttribute("timer")] public float Timer;
-        [XmlAttribute("cost")] public float? Cost;
+        [XmlIgnore] public float? Cost;
+        [XmlAttribute("cost")] public string CostXml { get => XmlNullable.Text(Cost); set => Cost = XmlNullable.Float(value); }
         [XmlAttribute("ratio")] public float Ratio;
         [XmlAttribute("count")] public int Count;
         [XmlAttribute("currency")] public Currency Currency;

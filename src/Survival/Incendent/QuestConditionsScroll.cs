@@ -37,7 +37,7 @@ namespace Survival.Incendent
             public string MainText;
             public string ConditionCount;
             public int Cost;
-            public Survival.Currency Currency;
+            public Currency Currency;
             public Action Action;
         }
 

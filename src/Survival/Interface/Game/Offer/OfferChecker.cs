@@ -1517,7 +1517,7 @@ namespace Survival.Interface.Game.Offer
 						offerBox.Looked.Value = true;
 					}
 					this.CheckOffers();
-					this.OfferPanel.OffersScroll.ScrollTo(x, 1.0f);
+					this.OfferPanel.OffersScroll.ScrollTo(x + 1, 1.0f);
 					ClickSound.instance.PlayClick1();
 				}
 			});

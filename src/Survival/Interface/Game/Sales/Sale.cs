@@ -42,14 +42,14 @@ namespace Survival.Interface.Game.Sales
 	[XmlType("group_bonus")]
 	public sealed class GroupBonusGoodSale : Sale
 	{
-		[XmlArray("list")]
+		[XmlArray("list"), XmlArrayItem("bonus")]
 		public SoleBonusGoodSale[] SaleGoods;
 	}
 
 	[XmlType("group_discount")]
 	public sealed class GroupDiscountGoodSale : Sale
 	{
-		[XmlArray("list")]
+		[XmlArray("list"), XmlArrayItem("discount")]
 		public SoleDiscountGoodSale[] SaleGoods;
 	}
 
@@ -102,14 +102,14 @@ namespace Survival.Interface.Game.Sales
 		public string ShopName;
     }
 
-	[XmlType("bonus")]
+	[XmlType("sole_bonus")]
     public sealed class SoleBonusGoodSale : SoleGoodSale
 	{
 		[XmlAttribute("amount")]
 		public int AddItemsAmount;
     }
 
-	[XmlType("discount")]
+	[XmlType("sole_discount")]
     public sealed class SoleDiscountGoodSale : SoleGoodSale
 	{
 		/// <summary>

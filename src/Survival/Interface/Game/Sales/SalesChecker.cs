@@ -152,10 +152,10 @@ namespace Survival.Interface.Game.Sales
                 var saleGoodSaleName = catBonus.CategoriesSale.ToList().Find(x => x.SaleCategory == shopItem.Category);
                 if (saleGoodSaleName != null)
                 {
-                    // The bonus counts only the first item. For example, 10 units with a
-                    // coefficient of 1.5 add 5 units, and coefficients below 1 give a negative
-                    // bonus.
-                    addAmount = Mathf.FloorToInt(shopItem.items[0].amount * (saleGoodSaleName.SaleQuantityCoef - 1));
+                    // The bonus counts only the first item (a money pack: its first money). For
+                    // example, 10 units with a coefficient of 1.5 add 5 units, and coefficients
+                    // below 1 give a negative bonus.
+                    addAmount = Mathf.FloorToInt((shopItem.items.Length > 0 ? shopItem.items[0].amount : shopItem.money[0].amount) * (saleGoodSaleName.SaleQuantityCoef - 1));
                     isActiveSale = true;
                 }
             }
@@ -281,10 +281,6 @@ namespace Survival.Interface.Game.Sales
             Instance = this;
         }
 
-        /// <summary>
-        /// CheckSales runs before CurrentSale is assigned from the saved data, so it works on
-        /// whatever CurrentSale held before then.
-        /// </summary>
         public void Init()
         {
             SalesAddon.Init();
@@ -293,15 +289,12 @@ namespace Survival.Interface.Game.Sales
             {
                 SalesButtonShow(x);
             });
-            CheckSales();
             CurrentSale = ParseObjects.instance.CurrentUserSale;
+            CheckSales();
             Observable.Interval(TimeSpan.FromSeconds(3)).Subscribe(x =>
             {
                 CheckSales();
             }).AddTo(_disposables);
-            // The button is forced hidden after the first check. It reappears only when HasSales
-            // changes, because a reactive property ignores an unchanged value.
-            SalesButtonShow(false);
         }
 
         public void SaveAllSales()

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a built piece (tag House) as a crafting place: the player's auto-target picks it up.
+/// </summary>
+public class CraftPlace : MonoBehaviour
+{
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// World objects (animals, resources) taken out of the world, by uniqueId, with the play time they
+/// went; each comes back once respawnDelay(id) seconds of play time have passed.
+/// </summary>
+public class DespawnTracker
+{
+    /// <summary>
+    /// Play seconds before an object comes back; 0 or less keeps it away.
+    /// </summary>
+    public Func<int, long> respawnDelay;
+
+    private readonly Action<int> onSpawn;
+    private readonly Action<int> onDespawn;
+    private List<ResourceDespawed> despawned = new List<ResourceDespawed>();
+
+    public DespawnTracker(long delay, Action<int> onSpawn, Action<int> onDespawn)
+    {
+        respawnDelay = id => delay;
+        this.onSpawn = onSpawn;
+        this.onDespawn = onDespawn;
+    }
+
+    /// <summary>
+    /// Takes the object out now, at the current play time.
+    /// </summary>
+    public void Despawn(int uniqueId)
+    {
+        if (!isNotDespawned(uniqueId))
+            return;
+
+        despawned.Add(new ResourceDespawed(uniqueId, MyPlayer.instance.statistic.time));
+        onDespawn(uniqueId);
+    }
+
+    public void CheckSpawn(long time)
+    {
+        List<ResourceDespawed> back = despawned.FindAll(r =>
+        {
+            long delay = respawnDelay(r.id);
+            return delay > 0 && time - r.time >= delay;
+        });
+
+        foreach (ResourceDespawed r in back)
+        {
+            despawned.Remove(r);
+            onSpawn(r.id);
+        }
+    }
+
+    public List<ResourceDespawed> GetDespawed()
+    {
+        return despawned;
+    }
+
+    public bool isNotDespawned(int uniqueId)
+    {
+        return !despawned.Exists(r => r.id == uniqueId);
+    }
+
+    public void Load(List<ResourceDespawed> list)
+    {
+        despawned = list != null ? new List<ResourceDespawed>(list) : new List<ResourceDespawed>();
+    }
+}

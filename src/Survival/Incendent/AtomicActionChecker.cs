@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using UnityEngine;
+
+namespace Survival.Incendent
+{
+    /// <summary>
+    /// The log of the player's atomic actions, one list per save slot, kept in the player's data
+    /// folder beside the other per-user files.
+    /// </summary>
+    public class AtomicActionChecker : MonoBehaviour
+    {
+        private const int SLOTS = 3;
+        private const string PATH = "data/atomicActions";
+        private const string ROOT = "atomic_actions";
+
+        public static AtomicActionChecker Instance;
+
+        private static AtomicActionLog _log;
+
+        public AtomicActionLog Log
+        {
+            get { return Loaded; }
+        }
+
+        private static AtomicActionLog Loaded
+        {
+            get { return _log ?? (_log = Load()); }
+        }
+
+        void Awake()
+        {
+            Instance = this;
+        }
+
+        /// <summary>
+        /// Logs an action for the current save slot. Outside a slot (no game running) nothing is
+        /// logged.
+        /// </summary>
+        public static void AddAction(AtomicAction action)
+        {
+            var slot = SaveController.CurrentSlot;
+            if (slot < 0 || slot >= SLOTS) return;
+            Loaded.AtomicActionsSlot[slot].Add(action);
+        }
+
+        /// <summary>
+        /// Forgets everything logged in one slot, as a new game there starts from nothing.
+        /// </summary>
+        public void ClearLog(int slot)
+        {
+            if (slot < 0 || slot >= SLOTS) return;
+            Log.AtomicActionsSlot[slot].Clear();
+            Save();
+        }
+
+        void OnApplicationPause(bool pause)
+        {
+            if (pause) Save();
+        }
+
+        void OnApplicationQuit()
+        {
+            Save();
+        }
+
+        void OnDestroy()
+        {
+            Save();
+            if (Instance == this) Instance = null;
+        }
+
+        static XmlSerializer Serializer()
+        {
+            return new XmlSerializer(typeof(AtomicActionLog), new XmlRootAttribute(ROOT));
+        }
+
+        static AtomicActionLog Load()
+        {
+            AtomicActionLog log = null;
+            if (LoadSaveHelper.CheckCurrentAndOld(PATH, out var path, Serializer()))
+            {
+                using (var reader = XmlReader.Create(path))
+                    log = Serializer().Deserialize(reader) as AtomicActionLog;
+            }
+
+            if (log == null) log = new AtomicActionLog();
+            while (log.AtomicActionsSlot.Count < SLOTS)
+                log.AtomicActionsSlot.Add(new List<AtomicAction>());
+            return log;
+        }
+
+        /// <summary>
+        /// Written at once (not on a worker thread), so a save made on quit is not lost.
+        /// </summary>
+        static void Save()
+        {
+            if (_log == null) return;
+            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "data"));
+            using (var writer = new StreamWriter($"{Application.persistentDataPath}/{PATH}.xml", false))
+                Serializer().Serialize(writer, _log);
+        }
+    }
+
+    public class AtomicActionLog
+    {
+        [XmlArray("slots"), XmlArrayItem("slot")]
+        public List<List<AtomicAction>> AtomicActionsSlot = new List<List<AtomicAction>>();
+    }
+}

@@ -1,0 +1,132 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the store knows every product the game adds and
+// answers each purchase request on the next frame: unpaid (OnPurchaseFailed, PaymentDeclined)
+// unless a test marked that product's next purchase paid with TestStore.MarkPaid, in which case
+// the game's ProcessPurchase gets it. Prices are not known here (empty price text).
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, UserCancelled, PaymentDeclined, Unknown }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void InitiatePurchase(string productId);
+    }
+
+    public interface IExtensionProvider { }
+
+    public class ProductDefinition
+    {
+        public string id { get; }
+        public ProductType type { get; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+    }
+
+    public class ProductMetadata
+    {
+        public string localizedPriceString { get; internal set; } = "";
+    }
+
+    public class Product
+    {
+        public ProductDefinition definition { get; }
+        public ProductMetadata metadata { get; } = new ProductMetadata();
+        public bool availableToPurchase => true;
+        internal Product(ProductDefinition definition) { this.definition = definition; }
+    }
+
+    public class ProductCollection
+    {
+        private readonly List<Product> list;
+        internal ProductCollection(IEnumerable<Product> products) { list = products.ToList(); }
+        public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
+    }
+
+    public class PurchaseEventArgs
+    {
+        public Product purchasedProduct { get; }
+        internal PurchaseEventArgs(Product p) { purchasedProduct = p; }
+    }
+
+    public class StandardPurchasingModule
+    {
+        private static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+        public static StandardPurchasingModule Instance() => instance;
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+        public static ConfigurationBuilder Instance(StandardPurchasingModule module) => new ConfigurationBuilder();
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            if (products.All(p => p.id != id)) products.Add(new ProductDefinition(id, type));
+            return this;
+        }
+    }
+
+    public static class UnityPurchasing
+    {
+        /// <summary>The store answers at once: every added product is known and can be bought.</summary>
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var controller = new TestStore.Controller(listener, builder.products.Select(d => new Product(d)));
+            listener.OnInitialized(controller, controller);
+        }
+    }
+
+    /// <summary>The store's test side: what was asked for, and a test's own way to pay a purchase.</summary>
+    public static class TestStore
+    {
+        private static readonly HashSet<string> paid = new HashSet<string>();
+        private static readonly List<string> requests = new List<string>();
+
+        /// <summary>The product ids the game asked to buy, in order.</summary>
+        public static IReadOnlyList<string> Requests => requests;
+
+        /// <summary>Marks the next purchase of this product paid (once).</summary>
+        public static void MarkPaid(string productId) => paid.Add(productId);
+
+        internal sealed class Controller : IStoreController, IExtensionProvider
+        {
+            private readonly IStoreListener listener;
+            public ProductCollection products { get; }
+
+            public Controller(IStoreListener listener, IEnumerable<Product> list)
+            {
+                this.listener = listener;
+                products = new ProductCollection(list);
+            }
+
+            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId, ProductType.Consumable)));
+
+            public void InitiatePurchase(Product product)
+            {
+                requests.Add(product.definition.id);
+                void Answer()
+                {
+                    Engine.FrameTick -= Answer;
+                    if (products.WithID(product.definition.id) == null) { listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable); return; }
+                    if (!paid.Remove(product.definition.id)) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
+                    listener.ProcessPurchase(new PurchaseEventArgs(product));
+                }
+                Engine.FrameTick += Answer;
+            }
+        }
+    }
+}
