@@ -14,14 +14,14 @@ public static class Commands
     private const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
     private static readonly Assembly[] assemblies = { typeof(Commands).Assembly, Assembly.Load("Game"), typeof(GameObject).Assembly };
 
+    /// <summary>A type by full name, else by simple name: the global namespace first, then UnityEngine's, then the game's.</summary>
     public static Type FindType(string name)
     {
-        foreach (var a in assemblies)
-        {
-            var t = a.GetType(name) ?? a.GetTypes().FirstOrDefault(x => x.Name == name || x.FullName == name);
-            if (t != null) return t;
-        }
-        throw new ArgumentException("no type " + name);
+        var all = assemblies.SelectMany(a => a.GetTypes()).ToList();
+        var t = all.FirstOrDefault(x => x.FullName == name)
+                ?? all.Where(x => x.Name == name && !x.IsNested)
+                      .OrderBy(x => x.Namespace == null ? 0 : x.Namespace.StartsWith("UnityEngine") ? 1 : 2).FirstOrDefault();
+        return t ?? throw new ArgumentException("no type " + name);
     }
 
     /// <summary>Resolves "Type.member.member": the live component (or singleton instance) then its members.</summary>

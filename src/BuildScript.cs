@@ -144,9 +144,11 @@ public class BuildScript : MonoBehaviour
     private bool Aim(out RaycastHit nearest)
     {
         nearest = default(RaycastHit);
-        Transform aim = Camera.main.transform;
+        Camera aim = Camera.main;
         bool found = false;
-        foreach (var hit in Physics.RaycastAll(new Ray(aim.position, aim.forward), aimDistance))
+        if (aim == null)
+            return false;
+        foreach (var hit in Physics.RaycastAll(new Ray(aim.transform.position, aim.transform.forward), aimDistance))
         {
             if (block != null && hit.collider.transform.IsChildOf(block.transform))
                 continue;
