@@ -51,6 +51,12 @@ public static class Commands
         for (; i < parts.Length; i++)
         {
             if (cur == null) throw new ArgumentException(parts[i - 1] + " is null");
+            if (int.TryParse(parts[i], out var index) && cur is IEnumerable items)
+            {
+                cur = items.Cast<object>().ElementAt(index);
+                owner = null; last = null;
+                continue;
+            }
             var m = cur.GetType().GetMember(parts[i], All).FirstOrDefault(x => x is FieldInfo || x is PropertyInfo)
                     ?? throw new ArgumentException("no member " + parts[i] + " on " + cur.GetType().Name);
             owner = cur; last = m;
@@ -84,9 +90,44 @@ public static class Commands
         if (t == typeof(bool)) return bool.Parse(text);
         if (Nullable.GetUnderlyingType(t) is Type u) return Convert(text, u);
         if (t == typeof(Vector3)) { var v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray(); return new Vector3(v[0], v[1], v[2]); }
+        if (t == typeof(Quaternion)) { var v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray(); return v.Length == 4 ? new Quaternion(v[0], v[1], v[2], v[3]) : Quaternion.Euler(v[0], v[1], v[2]); }
         if (t == typeof(Vector2)) { var v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray(); return new Vector2(v[0], v[1]); }
         if (t.IsPrimitive || t == typeof(decimal)) return System.Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
         if (text == "null") return null;
+        // a value reached by a path: @Type.member.0...
+        if (text.StartsWith("@")) return Resolve(text.Substring(1), out _, out _);
+        if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+        {
+            var et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+            var values = text.Split(';').Select(x => Convert(x, et)).ToArray();
+            var arr = Array.CreateInstance(et, values.Length);
+            Array.Copy(values, arr, values.Length);
+            return t.IsArray ? arr : Activator.CreateInstance(t, arr);
+        }
+        // a plain data object: "field=value,field=value", or "ConcreteType:field=value,..." for a base type
+        if (t.IsClass && !typeof(Object).IsAssignableFrom(t))
+        {
+            var colon = text.IndexOf(':');
+            var concrete = t;
+            if (colon > 0 || (!text.Contains('=') && t.IsAbstract))
+            {
+                concrete = FindType(colon > 0 ? text.Substring(0, colon) : text);
+                text = colon > 0 ? text.Substring(colon + 1) : "";
+            }
+            if (t.IsAssignableFrom(concrete) && concrete.GetConstructor(Type.EmptyTypes) != null && (text.Contains('=') || text.Length == 0))
+            {
+                var o = Activator.CreateInstance(concrete);
+                foreach (var pair in text.Split(',', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    var kv = pair.Split('=', 2);
+                    var member = concrete.GetMember(kv[0], BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(x => x is FieldInfo || x is PropertyInfo)
+                                 ?? throw new ArgumentException("no member " + kv[0] + " on " + concrete.Name);
+                    if (member is FieldInfo f) f.SetValue(o, Convert(kv[1], f.FieldType));
+                    else ((PropertyInfo)member).SetValue(o, Convert(kv[1], ((PropertyInfo)member).PropertyType));
+                }
+                return o;
+            }
+        }
         // an object argument by name: a live component or a registered asset of that type
         if (typeof(Object).IsAssignableFrom(t))
             return Engine.AllComponents(t, true).FirstOrDefault(o => o.name == text) ?? Resources.Load(text, t);

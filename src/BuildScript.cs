@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class BuildScript : MonoBehaviour
 {
-    public float aimDistance = 15f;
+    public float aimDistance = 25f;
 
     private BuildBlock block;
     private string itemName = string.Empty;
@@ -139,7 +139,7 @@ public class BuildScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Nearest hit of the aim ray that is not the ghost itself.
+    /// Nearest solid hit of the aim ray that is neither the player nor the ghost itself.
     /// </summary>
     private bool Aim(out RaycastHit nearest)
     {
@@ -148,7 +148,8 @@ public class BuildScript : MonoBehaviour
         bool found = false;
         if (aim == null)
             return false;
-        foreach (var hit in Physics.RaycastAll(new Ray(aim.transform.position, aim.transform.forward), aimDistance))
+        int mask = ~(1 << LayerMask.NameToLayer("Player"));
+        foreach (var hit in Physics.RaycastAll(new Ray(aim.transform.position, aim.transform.forward), aimDistance, mask, QueryTriggerInteraction.Ignore))
         {
             if (block != null && hit.collider.transform.IsChildOf(block.transform))
                 continue;

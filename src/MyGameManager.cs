@@ -370,6 +370,7 @@ public class MyGameManager
 
             PlayerPrefs.SetFloat("musicVolume", value);
             save();
+            MyMusic.volume = value;
         }
     }
 

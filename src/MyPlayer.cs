@@ -231,12 +231,11 @@ public class MyPlayer
     }
 
     /// <summary>
-    /// Drops every item not equipped into a loot box where the player stands.
+    /// Drops every item not equipped: DropItems puts them in a loot box ahead of the player.
     /// </summary>
     public void DropNotEqip()
     {
-        List<SavePlayerItems> list = items.GetItemsUneqip().Select(i => i.ItemFoSave()).ToList();
-        dropBox.PlayerDropItem(list, UserControlPerson.instance.position);
+        WorldEvents.PlayerDropItem(items.GetItemsUneqip().Select(i => i.ItemFoSave()).ToList());
     }
 
     public void DeleteNotEqip()

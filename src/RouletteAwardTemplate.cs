@@ -121,8 +121,10 @@ public class RouletteAwardsDaily
     public int count;
     
     [XmlElement("add_item")] 
-    public ShopTemplateActionsItems[] add_item = new ShopTemplateActionsItems[0];
+    public ShopTemplateActionsItems[] add_item { get => _addItem ?? Array.Empty<ShopTemplateActionsItems>(); set => _addItem = value; }
+    private ShopTemplateActionsItems[] _addItem;
 
     [XmlElement("add_money")] 
-    public ShopTemplateActionsMoney[] add_money = new ShopTemplateActionsMoney[0];
+    public ShopTemplateActionsMoney[] add_money { get => _addMoney ?? Array.Empty<ShopTemplateActionsMoney>(); set => _addMoney = value; }
+    private ShopTemplateActionsMoney[] _addMoney;
 }

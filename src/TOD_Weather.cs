@@ -1,3 +1,5 @@
+// Stand-in for the Time of Day asset's weather component: kept with the game's code, because the
+// game's copy of it drives the game's RainController.
 using UnityEngine;
 
 /// <summary>

@@ -17,6 +17,8 @@ namespace UTNotifications
         public string Text;
         public DateTime TriggerAt;
         public int IntervalSeconds;
+
+        public override string ToString() => "#" + Id + " at " + TriggerAt.ToString("yyyy-MM-dd HH:mm") + " every " + IntervalSeconds + " s: " + Title + " / " + Text;
     }
 
     public class Manager

@@ -122,6 +122,8 @@ namespace UniRx
         {
             Engine.FrameTick -= Tick;
             Engine.FrameTick += Tick;
+            if (Time.frameCount < lastFrame) items.Clear(); // the engine was reset: before this stream, not after it
+            lastFrame = Time.frameCount;
             var item = new Item { step = step };
             items.Add(item);
             return item;

@@ -33,6 +33,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of the player loop.</summary>
         public static void Step()
         {
+            FlushDestroy(false); // what was destroyed between frames (a host command) is gone before the next one
             Time.Advance(Step30);
             RunStarts();
             foreach (var b in Behaviours()) Call(b, "FixedUpdate");
@@ -43,7 +44,7 @@ namespace UnityEngine
             FrameTick?.Invoke();
             foreach (var b in Behaviours()) Call(b, "Update");
             RunInvokes();
-            ResumeRoutines(r => r.wait == null || r.wait is WaitForSeconds || r.wait is WaitForSecondsRealtime || r.wait is CustomYieldInstruction || r.wait is Coroutine);
+            ResumeRoutines(r => !(r.wait is WaitForFixedUpdate || r.wait is WaitForEndOfFrame)); // any other yielded value waits a frame, as null does
             foreach (var b in Behaviours()) Call(b, "LateUpdate");
             ResumeRoutines(r => r.wait is WaitForEndOfFrame);
             EndOfFrame?.Invoke();

@@ -66,9 +66,13 @@ namespace Survival.Incendent
             Save();
         }
 
+        /// <summary>
+        /// The log goes with the scene; the next scene reads it back from the file.
+        /// </summary>
         void OnDestroy()
         {
             Save();
+            _log = null;
             if (Instance == this) Instance = null;
         }
 

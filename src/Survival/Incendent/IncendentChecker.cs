@@ -1277,14 +1277,14 @@ namespace Survival.Incendent
         }
 
         /// <summary>
-        /// Takes an index into Started; the caller must go from the end. Repeats is decremented
-        /// with no null check, so this overload expects Repeats and its counter to be set.
+        /// Takes an index into Started; the caller must go from the end.
         /// </summary>
         private void FailIncendent(int i)
         {
             var inc = ParseObjects.instance.CurrentUserIncendents.Started[SaveController.CurrentSlot][i];
 
-            inc.Properties.Repeats.Repeats -= 1;
+            if (inc.Properties.Repeats != null)
+                inc.Properties.Repeats.Repeats -= 1;
             
             ParseObjects.instance.CurrentUserIncendents.Failed[SaveController.CurrentSlot].Add(inc);
             

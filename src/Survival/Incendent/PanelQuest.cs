@@ -64,10 +64,13 @@ namespace Survival.Incendent
                 box.Selected.Value = false;
         }
 
+        /// <summary>
+        /// Rebuilds the list while it is open; Show rebuilds a closed one when it opens.
+        /// </summary>
         public void UpdateQuestScroll()
         {
             var slot = SaveController.CurrentSlot;
-            if (slot < 0 || slot > 2) return;
+            if (slot < 0 || slot > 2 || !gameObject.activeInHierarchy) return;
 
             var user = ParseObjects.instance.CurrentUserIncendents;
             var comparer = new IncendentNameComparer();

@@ -335,6 +335,7 @@ namespace Survival.Interface.Game.Sales
 
         void OnApplicationQuit()
         {
+            SaveAllSales();
             _disposables.Clear();
         }
 

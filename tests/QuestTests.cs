@@ -1,0 +1,170 @@
+using System;
+using System.Linq;
+using System.Text;
+using Survival.Incendent;
+using Survival.Interface.Game.Offer;
+using Survival.Timer;
+using UniRx;
+using UnityEngine;
+using Xunit;
+using Action = Survival.Incendent.Action;
+using Time = Survival.Incendent.Time;
+
+public class QuestTests
+{
+    private IncendentChecker checker;
+    private TimerChecker timers;
+    private static System.Collections.Generic.List<Incendent> Started => ParseObjects.instance.CurrentUserIncendents.Started[0];
+    private static System.Collections.Generic.List<Incendent> Completed => ParseObjects.instance.CurrentUserIncendents.Completed[0];
+
+    /// <summary>The quest checker as the scene injects it (its list and details panels closed), run past its first starts.</summary>
+    private void Start()
+    {
+        var all = TestScene.Build(typeof(SceneIsland), typeof(SceneController), typeof(SceneTutorial), typeof(SceneOption),
+            typeof(ClickSound), typeof(AtomicActionChecker), typeof(TimerChecker), typeof(RewardPanel), typeof(GoToShop));
+        OfferTests.Fresh<ParseObjects>();
+        OfferTests.Fresh<MyNetworkTime>();
+        all.Get<RewardPanel>().panel.SetActive(false);
+        all.Get<GoToShop>().gameObject.SetActive(false);
+        timers = all.Get<TimerChecker>();
+        var closed = new GameObject("closed");
+        closed.SetActive(false);
+        var panel = (PanelQuest)TestScene.Child(closed.transform, "PanelQuest", typeof(PanelQuest));
+        panel.QuestIndex = new IntReactiveProperty(-1);
+        var menu = (MenuQuestContainer)TestScene.Child(closed.transform, "Menu", typeof(MenuQuestContainer));
+        menu.Panel = panel;
+        TestScene.Fill(menu, menu.transform, all, 1);
+        panel.MenuQuestContainer = menu;
+        var info = (QuestInfoPanel)TestScene.Child(closed.transform, "Info", typeof(QuestInfoPanel));
+        var go = new GameObject("Quests");
+        go.SetActive(false);
+        checker = go.AddComponent<IncendentChecker>();
+        checker.Panel = panel;
+        checker.Init(all.Get<AtomicActionChecker>(), all.Get<RewardPanel>(), info, timers, all.Get<GoToShop>(), panel);
+        panel.Init(checker, timers);
+        info.Init(checker, panel, timers);
+        go.SetActive(true);
+        Engine.Run(3);
+    }
+
+    private static void Log(AtomicAction a)
+    {
+        a.Time = MyNetworkTime.Instance.GetTimeUTC();
+        a.Position = new Coordinate();
+        AtomicActionChecker.AddAction(a);
+    }
+
+    private static AtomicGet Got(string item, float n) => new AtomicGet { What = new ActionEntityWhatItem { Name = item, Amount = n } };
+
+    [Fact]
+    public void AQuestStartsFromALoggedActionAndCompletesWhenItsConditionIsMet()
+    {
+        Start();
+        Assert.Equal(new[] { "quest_001" }, Started.Select(x => x.Name));
+        Log(Got("Apple", 2));
+        Engine.Run(2);
+        Assert.Empty(Completed);
+        Log(Got("Apple", 1));
+        Engine.Run(2);
+        Assert.Equal("quest_001", Completed.Single().Name);
+        Assert.DoesNotContain(Started, x => x.Name == "quest_001");
+
+        // The claim is logged as an Implement of quest_001, which starts quest_002.
+        float gold = Balance.golds;
+        checker.ClaimReward(Completed.Single());
+        Assert.Equal(gold + 50, Balance.golds);
+        Assert.True(MyPlayer.instance.items.GetItemCountByTemplateId("StoneAxe") >= 1);
+        Engine.Run(2);
+        Assert.Contains(Started, x => x.Name == "quest_002");
+    }
+
+    [Fact]
+    public void AChoiceConditionNeedsOnlyItsChosenCountOfActionsAndAnAmountSumsTheLog()
+    {
+        Start();
+        var wood = ParseObjects.instance.incendent.Incindents.SelectMany(x => x.Incindents).First(x => x.Name == "quest_wood");
+        var log = AtomicActionChecker.Instance.Log.AtomicActionsSlot[0];
+        // choice="1" of {time 120 s, get 10 Wood}: the wood alone starts it, gathered in parts.
+        Log(Got("Wood", 4));
+        Assert.False(checker.CheckIncendentStart(log, ref wood));
+        Log(Got("Wood", 6));
+        Assert.True(checker.CheckIncendentStart(log, ref wood));
+        Assert.True(checker.CheckWhatAmount(log.OfType<AtomicGet>(), 10));
+        // Whole units only: 10 counts for 10.5, not for 11.
+        Assert.True(checker.CheckWhatAmount(log.OfType<AtomicGet>(), 10.5f));
+        Assert.False(checker.CheckWhatAmount(log.OfType<AtomicGet>(), 11));
+    }
+
+    [Fact]
+    public void ATimedQuestFailsWhenItsTimeRunsOutAndItsTimerTextCountsDown()
+    {
+        Start();
+        var quest = Started.Single();
+        quest.Properties.Timer = new IncendentTimerProperties { Timer = 3725, TimerGuid = timers.AddTimer() };
+        Assert.Equal("01:02", checker.ParseTimer(quest));
+        quest.Properties.Timer.Timer = 125;
+        Assert.Equal("02:05", checker.ParseTimer(quest));
+        quest.Properties.Timer.Timer = 90000;
+        Assert.Equal("001:01", checker.ParseTimer(quest));
+        quest.Properties.Timer.Timer = 1;
+        Engine.Run(2.5f);
+        Assert.DoesNotContain(Started, x => x.Name == quest.Name);
+        Assert.Contains(ParseObjects.instance.CurrentUserIncendents.Failed[0], x => x.Name == quest.Name);
+    }
+
+    [Fact]
+    public void ClaimingARepeatableQuestGrantsAndStartsItAgainUntilItsRepeatsAreSpent()
+    {
+        Start();
+        var wood = ParseObjects.instance.incendent.Incindents.SelectMany(x => x.Incindents).First(x => x.Name == "quest_wood");
+        wood.Properties.Repeats.Repeats = 2;
+        Completed.Add(wood);
+        float gold = Balance.golds;
+        checker.ClaimReward(wood);
+        Assert.Equal(gold + 100, Balance.golds);
+        Assert.Equal(1, wood.Properties.Repeats.Repeats);
+        Assert.Contains(Started, x => x.Name == "quest_wood");
+        Assert.DoesNotContain(Completed, x => x.Name == "quest_wood");
+
+        Started.Remove(wood);
+        Completed.Add(wood);
+        checker.ClaimReward(wood);
+        Assert.Equal(0, wood.Properties.Repeats.Repeats);
+        Assert.DoesNotContain(Started, x => x.Name == "quest_wood");
+    }
+
+    [Fact]
+    public void ASkipChargesPerMissingUnitAndAShortBalanceOpensTheShopInstead()
+    {
+        Start();
+        var quest = Started.Single();
+        var kill = new Destruction { Amount = 3, Cost = 100, CurrencySkip = Currency.GOLD, Switch = SkipSwitch.per_unit, Whats = new ActionEntityWhat[] { new ActionEntityWhatDino { Name = "Raptor", Amount = 1 } } };
+        quest.Completes[0].Actions.Add(kill);
+        Log(new AtomicDestruction { What = new ActionEntityWhatDino { Name = "Raptor", Amount = 1 } });
+
+        Balance.golds = 150;
+        checker.SkipAction(ref kill, quest);
+        Assert.False(kill.Check);
+        Assert.Equal(150f, Balance.golds);
+        Assert.True(GoToShop().gameObject.activeSelf);
+
+        Balance.golds = 250;
+        checker.SkipAction(ref kill, quest);
+        Assert.True(kill.Check);
+        Assert.Equal(50f, Balance.golds);
+    }
+
+    private static GoToShop GoToShop() => (GoToShop)Engine.AllComponents(typeof(GoToShop), true).First();
+
+    [Fact]
+    public void TheDescriptionPlaceholdersTakeTheActionsNames()
+    {
+        Start();
+        var act = new Get { Whats = new ActionEntityWhat[] { new ActionEntityWhatIncendent { Name = "quest_001" } }, Froms = new ActionEntityWhereFrom[] { new ActionEntityWhereFromIncendent { Name = "quest_002" } } };
+        StringBuilder what = new StringBuilder(), from = new StringBuilder(), with = new StringBuilder();
+        checker.CheckSinglePlacer(act, what, from, with);
+        Assert.Equal(Localization.GetText("quest_001"), what.ToString());
+        Assert.Equal(Localization.GetText("quest_002"), from.ToString());
+        Assert.Equal("", with.ToString());
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using BelnoFen.Game.Utility.WorldCell;
+using Survival.Building;
+using UnityEngine;
+using Xunit;
+
+public class SaveTests : IDisposable
+{
+    /// <summary>The player is a singleton: hand the next test a fresh one.</summary>
+    public void Dispose()
+    {
+        MyPlayer.instance.Clear();
+        MyPlayer.instance.NewGame();
+        MyPlayer.instance.difficult = new GameDifficult();
+    }
+
+    /// <summary>The scene parts the save jobs reach, each null serialized field filled with a child object.</summary>
+    private static SaveManager Scene()
+    {
+        TestEnv.Fresh();
+        SaveController.CurrentSlot = 0;
+        var types = new[] { typeof(SceneIsland), typeof(UserControlPerson), typeof(ThirdPersonCharacter), typeof(SceneController), typeof(SceneOption),
+            typeof(SpawnBuildingController), typeof(SpawnResourceController), typeof(SpawnAnimalController), typeof(WorldToCellLoad), typeof(SceneTutorial),
+            typeof(TOD_Weather), typeof(Survival.Incendent.AtomicActionChecker), typeof(SceneQuest), typeof(DropItems), typeof(AutoSave), typeof(SaveManager) };
+        var saves = new GameObject("SaveManager");
+        var all = types.Select(t => (t == typeof(SaveManager) || t == typeof(AutoSave) ? saves : new GameObject(t.Name)).AddComponent(t)).ToList();
+        foreach (var c in all) Fill(c, c.transform, all, 0);
+        var cells = (WorldToCellLoad)all.First(c => c is WorldToCellLoad);
+        cells.TargetPoint = UserControlPerson.instance.transform;
+        Engine.Call(cells, "WorldCellLoad");
+        var drops = (DropItems)all.First(c => c is DropItems);
+        drops.Player = cells.TargetPoint;
+        drops.Box = Engine.MakePrefab(new GameObject("DropBox"));
+        drops.Box.AddComponent<DropboxController>();
+        Engine.Step();
+        return (SaveManager)all.Last(c => c is SaveManager);
+    }
+
+    private static void Fill(object o, Transform owner, List<Component> all, int depth)
+    {
+        foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.GetValue(o) is object v && !(v is UnityEngine.Object u && !u)) continue;
+            var t = f.FieldType;
+            if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 3)
+            {
+                var c = all.FirstOrDefault(t.IsInstanceOfType) ?? Child(owner, f.Name, t);
+                f.SetValue(o, c);
+                if (!all.Contains(c)) Fill(c, c.transform, all, depth + 1);
+            }
+            else if (t == typeof(GameObject)) f.SetValue(o, Child(owner, f.Name, typeof(Transform)).gameObject);
+        }
+    }
+
+    private static Component Child(Transform owner, string name, Type t)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(owner, false);
+        return t == typeof(Transform) ? go.transform : go.AddComponent(t);
+    }
+
+    /// <summary>The save is written on a background thread: wait until its file is in place.</summary>
+    private static void WaitFor(string path)
+    {
+        Assert.True(SpinWait.SpinUntil(() => File.Exists(path) && !File.Exists(Application.persistentDataPath + "/tempSaveSlot.bin"), 5000));
+    }
+
+    private static MyPlayer Filled()
+    {
+        var p = MyPlayer.instance;
+        p.Clear();
+        p.NewGame();
+        p.AddItems(PlayerItemsColection.ItemFoSave("Wood", 5));
+        p.petCollection.pets["Raptor"] = new TamePetsInfo();
+        p.difficult.difficult = Difficult.HARD;
+        p.statistic.Deads = 3;
+        UserControlPerson.instance.position = new Vector3(10, 2, 30);
+        return p;
+    }
+
+    [Fact]
+    public void SaveAndLoadGiveTheSamePlayerBack()
+    {
+        var manager = Scene();
+        var p = Filled();
+        SceneIsland.instance.spawnBuildingController.buildings[1] = new BuildingTemplate { buildingUniqueId = 1, buildingId = 7 };
+        manager.SaveGame();
+        WaitFor(SaveController.GetPathData(0));
+
+        p.Clear();
+        p.NewGame();
+        UserControlPerson.instance.position = Vector3.zero;
+        Assert.True(manager.LoadGame(0));
+
+        Assert.Equal(5, p.items.GetItemCountByTemplateId("Wood"));
+        Assert.Equal(new Vector3(10, 2, 30), UserControlPerson.instance.position);
+        Assert.True(p.petCollection.pets.ContainsKey("Raptor"));
+        Assert.Equal(Difficult.HARD, p.difficult.difficult);
+        Assert.Equal(3, p.statistic.Deads);
+        Assert.True(SaveController.LoadFromDisk(0, out var data));
+        Assert.Equal(7, data.buildings[1].buildingId);
+    }
+
+    [Fact]
+    public void TheOldFileIsUsedWhenTheMainOneIsGoneAndABrokenOneIsReported()
+    {
+        var manager = Scene();
+        var p = Filled();
+        manager.SaveGame();
+        WaitFor(SaveController.GetPathData(0));
+        p.AddItems(PlayerItemsColection.ItemFoSave("Wood", 1));
+        manager.SaveGame();
+        WaitFor(SaveController.GetPathOldData(0));
+
+        File.Delete(SaveController.GetPathData(0));
+        Assert.True(manager.LoadGame(0));
+        Assert.Equal(5, p.items.GetItemCountByTemplateId("Wood"));
+
+        File.WriteAllText(SaveController.GetPathOldData(0), "broken");
+        Assert.False(manager.LoadGameInMenu(0));
+    }
+
+    [Fact]
+    public void NewGameResetsThePlayerAndSaves()
+    {
+        var manager = Scene();
+        var p = Filled();
+        manager.NewGame();
+        WaitFor(SaveController.GetPathData(0));
+        Assert.Empty(p.items.Items);
+        Assert.Empty(p.petCollection.pets);
+        Assert.Equal(GetSpawnPoint.GetPoint(), UserControlPerson.instance.position);
+        Assert.True(SaveController.LoadFromDisk(0, out var data));
+        Assert.Empty(data.PlayerItems);
+    }
+
+    [Fact]
+    public void DeathOnHardDropsAndDeletesWhatIsNotEquipped()
+    {
+        var manager = Scene();
+        var p = Filled();
+        p.AddItems(PlayerItemsColection.ItemFoSave("Leaf", 2));
+        p.items.UpdateItemEquipped(p.items.Items[0], true);
+        p.bedPosition = new Vector3(3, 0, 4);
+        p.AddHP(-10000, true);
+        Assert.True(p.isDead);
+
+        manager.BtnMoveToBedClick();
+        Assert.False(p.isDead);
+        Assert.Equal("Wood", p.items.Items.Single().itemInfo.itemName);
+        Assert.Equal(2, p.dropBox.boxs.Values.Single().items.Single().itemCount);
+        Assert.Equal(new Vector3(10, 2, 30), p.diePosition);
+        Assert.Equal(p.bedPosition, UserControlPerson.instance.position);
+
+        p.difficult.difficult = Difficult.EASY;
+        p.AddItems(PlayerItemsColection.ItemFoSave("Leaf", 2));
+        manager.BtnMoveToBedClick();
+        Assert.Equal(2, p.items.Items.Count);
+    }
+}
