@@ -150,7 +150,7 @@ public static class Commands
             self = null;
         }
         var candidates = type.GetMethods(All).Where(m => m.Name == method && !m.IsGenericMethodDefinition)
-            .Where(m => m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue || p.IsOptional))
+            .Where(m => m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue || p.IsOptional || p.IsOut))
             .OrderBy(m => m.GetParameters().Length).ToList();
         if (candidates.Count == 0) throw new ArgumentException("no method " + type.Name + "." + method + " taking " + args.Length + " arguments");
         Exception last = null;
@@ -160,12 +160,18 @@ public static class Commands
             try
             {
                 var ps = m.GetParameters();
-                values = ps.Select((p, k) => k < args.Length ? Convert(args[k], p.ParameterType) : p.DefaultValue).ToArray();
+                values = ps.Select((p, k) => p.IsOut ? null : k < args.Length ? Convert(args[k], p.ParameterType) : p.DefaultValue).ToArray();
             }
             catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException) { last = e; continue; }
             var target2 = m.IsStatic ? null : self ?? Live(type);
             if (!m.IsStatic && target2 == null) throw new ArgumentException("no live " + type.Name);
-            try { return m.Invoke(target2, values); }
+            try
+            {
+                var result = m.Invoke(target2, values);
+                // out parameters are shown after the result
+                var outs = m.GetParameters().Where(p => p.IsOut).Select(p => p.Name + " = " + Show(values[p.Position], 1)).ToList();
+                return outs.Count == 0 ? result : Show(result) + "\n" + string.Join("\n", outs);
+            }
             catch (TargetInvocationException e) { throw e.InnerException ?? e; }
         }
         throw last ?? new ArgumentException("bad arguments");
@@ -182,6 +188,9 @@ public static class Commands
     public static void Click(string path)
     {
         var button = Resolve(path, out _, out _) ?? throw new ArgumentException(path + " is null");
+        // as in Unity, a pointer reaches only an active, interactable button
+        if (button is Component c && (!c.gameObject.activeInHierarchy || button.GetType().GetProperty("interactable")?.GetValue(button) is false))
+            throw new ArgumentException(path + " is not clickable now");
         var onClick = button.GetType().GetProperty("onClick")?.GetValue(button) ?? button.GetType().GetField("onClick")?.GetValue(button);
         onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null);
     }

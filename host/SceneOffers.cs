@@ -15,7 +15,7 @@ public static partial class SceneBuilder
     static partial void WireOffers()
     {
         var panel = Root<SceneOffer>().OfferPanel;
-        Unify(panel);
+        KeepOne(panel);
         // Show opens the panel's parent, Hide closes it and the root canvas: a canvas of its own, closed at start.
         var canvas = new GameObject("OfferCanvas");
         canvas.AddComponent<Canvas>();
@@ -45,8 +45,8 @@ public static partial class SceneBuilder
             }
             f.SetValue(panel, arr);
         }
-        panel.OfferGoodBoxes = Boxes(panel.transform, "Good");
-        panel.OfferCardBoxes = Boxes(panel.InterfaceVariants[10].transform, "Card");
+        panel.OfferGoodBoxes = GoodBoxes(panel.transform, "Good");
+        panel.OfferCardBoxes = GoodBoxes(panel.InterfaceVariants[10].transform, "Card");
 
         // The offer list: drag triggers on the scroll, and a row prefab carrying an OfferBox.
         var scroll = panel.OffersScroll;
@@ -58,7 +58,7 @@ public static partial class SceneBuilder
         box.SelectedFrame = Child(row.transform, "Frame");
         box.NewBadge = Child(row.transform, "New");
         box.SelectButton = Child(row.transform, "Button").AddComponent<Button>();
-        scroll.adapterParams.prefab = (RectTransform)RectTransformOf(row);
+        scroll.adapterParams.prefab = row.AddComponent<RectTransform>();
         scroll.adapterParams.scrollRect = scroll.gameObject.AddComponent<ScrollRect>();
         scroll.adapterParams.scrollRect.horizontal = false;
 
@@ -71,9 +71,7 @@ public static partial class SceneBuilder
         option.panelOption.gameObject.SetActive(false);
     }
 
-    private static Transform RectTransformOf(GameObject go) => go.AddComponent<Image>().rectTransform;
-
-    private static OfferGoodBox[] Boxes(Transform owner, string name)
+    private static OfferGoodBox[] GoodBoxes(Transform owner, string name)
     {
         return Enumerable.Range(0, 6).Select(k =>
         {
@@ -84,7 +82,7 @@ public static partial class SceneBuilder
     }
 
     /// <summary>Every scene field of type T points at the one kept object; the copies the generic wiring made go.</summary>
-    private static void Unify<T>(T keep) where T : Component
+    private static void KeepOne<T>(T keep) where T : Component
     {
         foreach (var c in roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Distinct().ToList())
         {

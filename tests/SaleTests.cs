@@ -16,6 +16,7 @@ public class SaleTests
         option.panelShop.TypeGroups = new[] { new GameObject("ITEM"), new GameObject("GOLD"), new GameObject("EGG") };
         option.panelOption.gameObject.SetActive(false);
         var sales = all.Get<SalesChecker>();
+        Time.timeScale = 1;
         sales.Init();
         return sales;
     }
