@@ -40,11 +40,6 @@ public static class Balance
     public static bool noAds
     {
         get { return Data.NoAds; }
-        set
-        {
-            Data.NoAds = value;
-            BalanceDataCollection.SaveCurrentBalance(Data);
-        }
     }
 
     public static bool showAds

@@ -52,15 +52,6 @@ public class BuildScript : MonoBehaviour
         FollowAim();
     }
 
-    /// <summary>
-    /// Turns a freely placed ghost by 90 degrees; walls, doors and windows turn with their support.
-    /// </summary>
-    public void Rotate()
-    {
-        if (block != null)
-            block.transform.rotation = block.transform.rotation * Quaternion.Euler(0, 90, 0);
-    }
-
     public void BuildObject()
     {
         PlayerItemsTemplate item = MyPlayer.instance.items.GetItemWithName(itemName);

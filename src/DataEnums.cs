@@ -59,8 +59,7 @@ public enum EquipedSlot
     LeftArm,
     BothArm,
     Head,
-    Body,
-    Legs
+    Body
 }
 
 public enum ItemInventoryType

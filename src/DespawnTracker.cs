@@ -3,22 +3,18 @@ using System.Collections.Generic;
 
 /// <summary>
 /// World objects (animals, resources) taken out of the world, by uniqueId, with the play time they
-/// went; each comes back once respawnDelay(id) seconds of play time have passed.
+/// went; each comes back once delay seconds of play time have passed.
 /// </summary>
 public class DespawnTracker
 {
-    /// <summary>
-    /// Play seconds before an object comes back; 0 or less keeps it away.
-    /// </summary>
-    public Func<int, long> respawnDelay;
-
+    private readonly long delay;
     private readonly Action<int> onSpawn;
     private readonly Action<int> onDespawn;
     private List<ResourceDespawed> despawned = new List<ResourceDespawed>();
 
     public DespawnTracker(long delay, Action<int> onSpawn, Action<int> onDespawn)
     {
-        respawnDelay = id => delay;
+        this.delay = delay;
         this.onSpawn = onSpawn;
         this.onDespawn = onDespawn;
     }
@@ -37,11 +33,7 @@ public class DespawnTracker
 
     public void CheckSpawn(long time)
     {
-        List<ResourceDespawed> back = despawned.FindAll(r =>
-        {
-            long delay = respawnDelay(r.id);
-            return delay > 0 && time - r.time >= delay;
-        });
+        List<ResourceDespawed> back = despawned.FindAll(r => time - r.time >= delay);
 
         foreach (ResourceDespawed r in back)
         {

@@ -10,8 +10,4 @@ public enum Difficult
 public class GameDifficult
 {
     public Difficult difficult = Difficult.EASY;
-
-    public GameDifficult()
-    {
-    }
 }

@@ -97,12 +97,6 @@ public class MyIAP : IStoreListener
         this.controller = controller;
     }
 
-    public void OnInitializeFailed(InitializationFailureReason error)
-    {
-        isInitializing = false;
-        Debug.Log("IAP init failed: " + error);
-    }
-
     /// <summary>
     /// A paid offer gives its goods and counts as bought.
     /// </summary>

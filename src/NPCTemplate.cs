@@ -8,7 +8,6 @@ public enum NPCColorEnum
 {
     NORMAL,
     RED,
-    BLUE,
     GOLD
 }
 

@@ -36,11 +36,4 @@ public class NewsPanel : MonoBehaviour
         current.CurrentNews = news.ToArray();
         CurrentUserNews.SaveCurrentUserNews(current);
     }
-
-    public void Hide()
-    {
-        MyPlayer.instance.inMenu = false;
-        gameObject.SetActive(false);
-        CanvasSwitcher.SwitchOffCanvas(transform.root.GetComponent<Canvas>());
-    }
 }

@@ -4,13 +4,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Debug panel: endless player stats, and the quest list by pages with a "completed" toggle per
-/// quest.
+/// Debug panel: endless player stats, and the first page of the quest list with a "completed"
+/// toggle per quest.
 /// </summary>
 public class PanelAdmin : MonoBehaviour
 {
-    private const int PAGE_SIZE = 29;
-
     /// <summary>
     /// While set, stats are not spent (e.g. the pet's HP does not change).
     /// </summary>
@@ -19,9 +17,6 @@ public class PanelAdmin : MonoBehaviour
     public Toggle InfinityStatToggle;
     public AdminQuestContainer QuestContainer;
     public PanelAdminQuestPrefab QuestPrefab;
-    public Text PageText;
-
-    private int _page;
 
     void Awake()
     {
@@ -32,32 +27,8 @@ public class PanelAdmin : MonoBehaviour
     {
         gameObject.SetActive(true);
         InfinityStatToggle.isOn = InfinityStat;
-        ShowQuestPage(0);
-    }
-
-    public void Hide()
-    {
-        gameObject.SetActive(false);
-    }
-
-    public void NextPage()
-    {
-        ShowQuestPage(_page + 1);
-    }
-
-    public void PrevPage()
-    {
-        ShowQuestPage(_page - 1);
-    }
-
-    void ShowQuestPage(int page)
-    {
-        var quests = ParseObjects.instance.incendent.Incindents.SelectMany(x => x.Incindents).ToList();
-        var pages = Mathf.Max(1, (quests.Count + PAGE_SIZE - 1) / PAGE_SIZE);
-        _page = Mathf.Clamp(page, 0, pages - 1);
         foreach (Transform row in QuestContainer.transform)
             Destroy(row.gameObject);
-        QuestContainer.UpdateQuest(QuestPrefab, quests, _page);
-        PageText.text = (_page + 1) + "/" + pages;
+        QuestContainer.UpdateQuest(QuestPrefab, ParseObjects.instance.incendent.Incindents.SelectMany(x => x.Incindents).ToList(), 0);
     }
 }

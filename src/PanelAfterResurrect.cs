@@ -9,9 +9,4 @@ public class PanelAfterResurrect : MonoBehaviour
     {
         gameObject.SetActive(true);
     }
-
-    public void Hide()
-    {
-        gameObject.SetActive(false);
-    }
 }

@@ -15,11 +15,9 @@ public class PanelOption : MonoBehaviour
     /// Indexed by OptionTabs.
     /// </summary>
     public GameObject[] Groups;
-    public OptionTabs CurrentTab;
 
     public void ShowGroup(OptionTabs tab)
     {
-        CurrentTab = tab;
         gameObject.SetActive(true);
         for (var i = 0; i < Groups.Length; i++)
             Groups[i].SetActive(i == (int)tab);

@@ -23,9 +23,4 @@ public class PanelShare : MonoBehaviour
         Shot = shot;
         Debug.Log("Screenshot ready to share: " + shot.width + "x" + shot.height);
     }
-
-    public void Hide()
-    {
-        gameObject.SetActive(false);
-    }
 }

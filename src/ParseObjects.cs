@@ -137,7 +137,7 @@ public class ParseObjects
     /// <summary>
     /// Reads main, then the Old copy; with neither readable the player starts with empty state.
     /// </summary>
-    private static T LoadState<T>(string root, string path) where T : class, new()
+    public static T LoadState<T>(string root, string path) where T : class, new()
     {
         var serializer = new XmlSerializer(typeof(T), new XmlRootAttribute(root));
         string actualPath;

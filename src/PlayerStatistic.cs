@@ -18,10 +18,6 @@ public class PlayerStatistic
     public Dictionary<string, int> CreateDict = new Dictionary<string, int>();
     public Dictionary<int, int> ResourcesDict = new Dictionary<int, int>();
 
-    public PlayerStatistic()
-    {
-    }
-
     public void AddTime(long seconds)
     {
         time += seconds;

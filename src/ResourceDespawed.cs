@@ -8,10 +8,6 @@ public class ResourceDespawed
     public int id;
     public long time;
 
-    public ResourceDespawed()
-    {
-    }
-
     public ResourceDespawed(int id, long time)
     {
         this.id = id;

@@ -1,4 +1,3 @@
-using BelnoFen.Game.Utility.WorldCell;
 using UnityEngine;
 
 /// <summary>
@@ -12,7 +11,6 @@ public class SceneIsland : MonoBehaviour
     public Transform player;
     public AverageFPS averageFPS;
     public Camera CameraScreenShot;
-    public WorldToCellLoad cellLoader;
     public Survival.Building.SpawnBuildingController spawnBuildingController;
     public TameManager tameManager;
 

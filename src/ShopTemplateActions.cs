@@ -57,7 +57,7 @@ public class ShopTemplateActionsPet : ShopTemplateAction
     public ShopTemplateActionsPet()
     { }
 
-    public ShopTemplateActionsPet(string name, NPCColorEnum color, bool bonus = false) : base(name, bonus)
+    public ShopTemplateActionsPet(string name, NPCColorEnum color) : base(name)
     {
         this.color = color;
     }

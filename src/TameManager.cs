@@ -7,9 +7,9 @@ using UnityEngine;
 public class TameManager : MonoBehaviour
 {
     private const string PREFAB_PATH = "prefab/Dinos/";
+    private const float FOLLOW_SPEED = 6f;
 
     public GameObject Pet;
-    public float followSpeed = 6f;
 
     private void OnEnable()
     {
@@ -69,7 +69,7 @@ public class TameManager : MonoBehaviour
             if (to.magnitude > keep)
             {
                 Vector3 target = player.position - to.normalized * keep;
-                Pet.transform.position = Vector3.MoveTowards(Pet.transform.position, target, followSpeed * Time.deltaTime);
+                Pet.transform.position = Vector3.MoveTowards(Pet.transform.position, target, FOLLOW_SPEED * Time.deltaTime);
                 Vector3 flat = new Vector3(to.x, 0, to.z);
                 if (flat.sqrMagnitude > 0.0001f)
                     Pet.transform.rotation = Quaternion.LookRotation(flat);

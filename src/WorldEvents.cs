@@ -44,8 +44,6 @@ public static class WorldEvents
 
     public static void DropItem(DropBox box) { Raise(new EventDropItem { box = box }); }
 
-    public static void LootClose() { Raise(new EventLootClose()); }
-
     public static void PlayerChestOpen(int uniqueId) { Raise(new EventPlayerChestOpen { uniqueId = uniqueId }); }
 
     public static void TameNewPet() { Raise(new EventTameNewPet()); }

@@ -26,9 +26,6 @@ namespace AppodealAds.Unity.Api
         private static int playingSince = -1;
         private static bool playing => playingSince >= 0 && Time.frameCount >= playingSince; // false again after an engine reset
 
-        /// <summary>The placements shown, in order.</summary>
-        public static readonly System.Collections.Generic.List<string> Shown = new System.Collections.Generic.List<string>();
-
         public static void setRewardedVideoCallbacks(IRewardedVideoAdListener rewardedVideoListener) => listener = rewardedVideoListener;
 
         public static bool isLoaded(int adTypes) => (adTypes & REWARDED_VIDEO) != 0 && !playing;
@@ -37,7 +34,6 @@ namespace AppodealAds.Unity.Api
         {
             if (!isLoaded(adTypes)) return false;
             playingSince = Time.frameCount;
-            Shown.Add(placement);
             float end = Time.unscaledTime + VideoSeconds;
             void Play()
             {

@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum PathType { Linear, CatmullRom }
+    public enum PathType { CatmullRom }
     public enum PathMode { Full3D }
 
     public static class TweenSettingsExtensions
@@ -13,7 +13,7 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; t.curve = null; return t; }
         public static T SetEase<T>(this T t, AnimationCurve curve) where T : Tween { t.curve = curve; return t; }
         /// <summary>loops -1 = forever.</summary>
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
         /// <summary>true: runs on unscaled time.</summary>
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
@@ -46,41 +46,40 @@ namespace DG.Tweening
             => DOTween.To(t, () => t.localRotation, v => t.localRotation = v, Quaternion.Euler(endEuler), duration, Quaternion.Lerp);
 
         /// <summary>Moves by the given amount, adding only its own change so other tweens on the transform blend in.</summary>
-        public static Tweener DOBlendableLocalMoveBy(this Transform t, Vector3 by, float duration, bool snapping = false)
+        public static Tweener DOBlendableLocalMoveBy(this Transform t, Vector3 by, float duration)
         {
             Vector3 applied = Vector3.zero;
             return DOTween.To(t, () => Vector3.zero, v => { t.localPosition += v - applied; applied = v; }, by, duration, V3);
         }
 
-        public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false)
+        public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration)
             => DOTween.To(t, () => t.anchoredPosition, v => t.anchoredPosition = v, end, duration, (a, b, k) => a + (b - a) * k);
 
         public static Tweener DOFloat(this Material m, float end, string property, float duration)
             => DOTween.To(m, () => m.GetFloat(property), v => m.SetFloat(property, v), end, duration, F);
 
         /// <summary>Moves along the waypoints, starting from the current position.</summary>
-        public static Tweener DOPath(this Transform t, Vector3[] path, float duration, PathType pathType = PathType.Linear, PathMode pathMode = PathMode.Full3D, int resolution = 10)
-            => DOTween.Register(new PathTweener(t, path, duration, pathType, Math.Max(1, resolution)));
+        public static Tweener DOPath(this Transform t, Vector3[] path, float duration, PathType pathType, PathMode pathMode, int resolution)
+            => DOTween.Register(new PathTweener(t, path, duration, Math.Max(1, resolution)));
 
-        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
-        public static int DOKill(this Material target, bool complete = false) => DOTween.Kill(target, complete);
+        public static void DOKill(this Component target) => DOTween.Kill(target);
+        public static void DOKill(this Material target) => DOTween.Kill(target);
     }
 
-    /// <summary>A path tween: at constant speed along the polyline (CatmullRom sampled at the resolution).</summary>
+    /// <summary>A path tween: at constant speed along the CatmullRom curve sampled at the resolution.</summary>
     internal sealed class PathTweener : Tweener
     {
         private readonly Transform transform;
         private readonly Vector3[] waypoints;
-        private readonly PathType type;
         private readonly int resolution;
         private readonly List<Vector3> points = new List<Vector3>();
         private readonly List<float> lengths = new List<float>();
         private Vector3 offset;
         internal float lookAhead = -1;
 
-        public PathTweener(Transform t, Vector3[] waypoints, float duration, PathType type, int resolution)
+        public PathTweener(Transform t, Vector3[] waypoints, float duration, int resolution)
         {
-            target = transform = t; this.waypoints = waypoints; this.duration = duration; this.type = type; this.resolution = resolution;
+            target = transform = t; this.waypoints = waypoints; this.duration = duration; this.resolution = resolution;
         }
 
         internal override void Startup()
@@ -90,14 +89,11 @@ namespace DG.Tweening
             points.Clear(); lengths.Clear();
             for (int i = 0; i < w.Count - 1; i++)
             {
-                int steps = type == PathType.CatmullRom ? resolution : 1;
                 Vector3 p0 = w[Math.Max(0, i - 1)], p1 = w[i], p2 = w[i + 1], p3 = w[Math.Min(w.Count - 1, i + 2)];
-                for (int s = 0; s < steps; s++)
+                for (int s = 0; s < resolution; s++)
                 {
-                    float u = s / (float)steps;
-                    points.Add(type == PathType.CatmullRom
-                        ? 0.5f * (2 * p1 + (p2 - p0) * u + (2 * p0 - 5 * p1 + 4 * p2 - p3) * (u * u) + (3 * p1 - p0 - 3 * p2 + p3) * (u * u * u))
-                        : p1);
+                    float u = s / (float)resolution;
+                    points.Add(0.5f * (2 * p1 + (p2 - p0) * u + (2 * p0 - 5 * p1 + 4 * p2 - p3) * (u * u) + (3 * p1 - p0 - 3 * p2 + p3) * (u * u * u)));
                 }
             }
             points.Add(w[w.Count - 1]);

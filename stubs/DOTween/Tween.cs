@@ -12,7 +12,7 @@ namespace DG.Tweening
 
     public enum LoopType { Restart, Yoyo, Incremental }
 
-    public enum Ease { Unset, Linear, InOutSine, OutQuad, OutExpo, InOutExpo, OutCirc, InOutBounce }
+    public enum Ease { Linear, InOutSine, OutQuad, OutExpo, InOutExpo, OutCirc, InOutBounce }
 
     public abstract class Tween
     {
@@ -93,16 +93,7 @@ namespace DG.Tweening
             return true;
         }
 
-        internal void DoKill(bool complete)
-        {
-            if (killed) return;
-            if (complete)
-            {
-                Goto(duration);
-                onComplete?.Invoke();
-            }
-            killed = true;
-        }
+        internal void DoKill() => killed = true;
     }
 
     public abstract class Tweener : Tween
@@ -179,14 +170,11 @@ namespace DG.Tweening
 
         public static Sequence Sequence() => Register(new Sequence());
 
-        /// <summary>Kills the tweens of the target; answers how many.</summary>
-        public static int Kill(object target, bool complete = false)
+        /// <summary>Kills the tweens of the target.</summary>
+        public static void Kill(object target)
         {
-            int n = 0;
-            foreach (var t in active.ToArray())
-                if (Equals(t.target, target) && !t.killed) { t.DoKill(complete); n++; }
+            foreach (var t in active) if (Equals(t.target, target)) t.DoKill();
             active.RemoveAll(t => t.killed);
-            return n;
         }
 
         internal static T Register<T>(T tween) where T : Tween
@@ -213,7 +201,7 @@ namespace DG.Tweening
                 {
                     try { gone = !t.Advance(t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime); }
                     catch (Exception e) { Debug.LogException(e); gone = true; }
-                    if (gone) t.DoKill(false);
+                    if (gone) t.DoKill();
                 }
                 if (gone) active.Remove(t);
             }

@@ -31,13 +31,10 @@ namespace frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter
         protected TParams _Params;
         private readonly List<TItemViewsHolder> holders = new List<TItemViewsHolder>();
 
-        public int ItemCount => holders.Count;
         /// <summary>The item index last scrolled to (-1 before any scroll).</summary>
         public int ScrolledToIndex { get; private set; } = -1;
 
         public virtual void Init(TParams parameters) { _Params = parameters; }
-
-        public TItemViewsHolder GetItemViewsHolder(int index) => index >= 0 && index < holders.Count ? holders[index] : null;
 
         /// <summary>One holder per item: existing ones are refilled, new ones created, extra ones destroyed.</summary>
         public virtual void ChangeItemCountTo(int itemsCount)
@@ -71,7 +68,7 @@ namespace frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter
             }
         }
 
-        public void ScrollTo(int itemIndex, float normalizedOffsetFromViewportStart = 0f, float normalizedPositionOfItemPivotToUse = 0f)
+        public void ScrollTo(int itemIndex)
             => ScrolledToIndex = Mathf.Clamp(itemIndex, 0, Math.Max(0, holders.Count - 1));
 
         public void SmoothScrollTo(int itemIndex, float duration = .75f) => ScrollTo(itemIndex);

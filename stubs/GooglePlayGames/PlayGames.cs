@@ -20,19 +20,15 @@ namespace GooglePlayGames.BasicApi.SavedGame
         string CoverImageURL { get; }
     }
 
+    /// <summary>What a commit would change; nothing reads it, as no commit is made signed out.</summary>
     public struct SavedGameMetadataUpdate
     {
-        public string UpdatedDescription { get; private set; }
-        public byte[] UpdatedPngCoverImage { get; private set; }
-        public TimeSpan? UpdatedPlayedTime { get; private set; }
-
         public struct Builder
         {
-            private SavedGameMetadataUpdate update;
-            public Builder WithUpdatedDescription(string description) { update.UpdatedDescription = description; return this; }
-            public Builder WithUpdatedPngCoverImage(byte[] png) { update.UpdatedPngCoverImage = png; return this; }
-            public Builder WithUpdatedPlayedTime(TimeSpan playedTime) { update.UpdatedPlayedTime = playedTime; return this; }
-            public SavedGameMetadataUpdate Build() => update;
+            public Builder WithUpdatedDescription(string description) => this;
+            public Builder WithUpdatedPngCoverImage(byte[] png) => this;
+            public Builder WithUpdatedPlayedTime(TimeSpan playedTime) => this;
+            public SavedGameMetadataUpdate Build() => new SavedGameMetadataUpdate();
         }
     }
 
@@ -52,7 +48,6 @@ namespace GooglePlayGames
 
     public class PlayGamesPlatform
     {
-        public static PlayGamesPlatform Instance { get; } = new PlayGamesPlatform();
         public ISavedGameClient SavedGame { get; } = new SignedOutSavedGames();
 
         private sealed class SignedOutSavedGames : ISavedGameClient

@@ -7,15 +7,13 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, UserCancelled, PaymentDeclined, Unknown }
+    public enum ProductType { Consumable, Subscription }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
     }
@@ -23,7 +21,6 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
     }
 
@@ -32,13 +29,12 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; }
-        public ProductType type { get; }
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id) { this.id = id; }
     }
 
     public class ProductMetadata
     {
-        public string localizedPriceString { get; internal set; } = "";
+        public string localizedPriceString { get; } = "";
     }
 
     public class Product
@@ -75,7 +71,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            if (products.All(p => p.id != id)) products.Add(new ProductDefinition(id, type));
+            if (products.All(p => p.id != id)) products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -90,14 +86,10 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    /// <summary>The store's test side: what was asked for, and a test's own way to pay a purchase.</summary>
+    /// <summary>The store's test side: a test's own way to pay a purchase.</summary>
     public static class TestStore
     {
         private static readonly HashSet<string> paid = new HashSet<string>();
-        private static readonly List<string> requests = new List<string>();
-
-        /// <summary>The product ids the game asked to buy, in order.</summary>
-        public static IReadOnlyList<string> Requests => requests;
 
         /// <summary>Marks the next purchase of this product paid (once).</summary>
         public static void MarkPaid(string productId) => paid.Add(productId);
@@ -113,11 +105,10 @@ namespace UnityEngine.Purchasing
                 products = new ProductCollection(list);
             }
 
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId, ProductType.Consumable)));
+            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId) ?? new Product(new ProductDefinition(productId)));
 
             public void InitiatePurchase(Product product)
             {
-                requests.Add(product.definition.id);
                 void Answer()
                 {
                     Engine.FrameTick -= Answer;

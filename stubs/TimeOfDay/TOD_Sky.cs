@@ -4,9 +4,9 @@
 using System;
 using UnityEngine;
 
-public enum TOD_CloudType { None, Few, Scattered, Broken, Overcast }
+public enum TOD_CloudType { Few = 1, Overcast = 4 }
 
-public enum TOD_WeatherType { Clear, Storm, Dust, Fog }
+public enum TOD_WeatherType { Clear, Storm }
 
 [Serializable]
 public class TOD_CycleParameters

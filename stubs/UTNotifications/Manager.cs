@@ -5,10 +5,7 @@ using System.Collections.Generic;
 
 namespace UTNotifications
 {
-    public class Button
-    {
-        public string title;
-    }
+    public class Button { }
 
     public class ScheduledNotification
     {

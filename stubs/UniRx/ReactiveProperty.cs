@@ -44,20 +44,17 @@ namespace UniRx
             copy.subject = null;
             return copy;
         }
-
     }
 
     [Serializable] public class IntReactiveProperty : ReactiveProperty<int> { public IntReactiveProperty() { } public IntReactiveProperty(int v) : base(v) { } }
-    [Serializable] public class FloatReactiveProperty : ReactiveProperty<float> { public FloatReactiveProperty() { } public FloatReactiveProperty(float v) : base(v) { } }
+    [Serializable] public class FloatReactiveProperty : ReactiveProperty<float> { }
     [Serializable] public class BoolReactiveProperty : ReactiveProperty<bool> { public BoolReactiveProperty() { } public BoolReactiveProperty(bool v) : base(v) { } }
-    [Serializable] public class StringReactiveProperty : ReactiveProperty<string> { public StringReactiveProperty() { } public StringReactiveProperty(string v) : base(v) { } }
+    [Serializable] public class StringReactiveProperty : ReactiveProperty<string> { }
 
     public struct CollectionAddEvent<T>
     {
-        public int Index { get; }
         public T Value { get; }
-        public CollectionAddEvent(int index, T value) { Index = index; Value = value; }
-        public override string ToString() => "Index:" + Index + " Value:" + Value;
+        public CollectionAddEvent(T value) { Value = value; }
     }
 
     [Serializable]
@@ -71,7 +68,7 @@ namespace UniRx
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            add?.OnNext(new CollectionAddEvent<T>(index, item));
+            add?.OnNext(new CollectionAddEvent<T>(item));
         }
 
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => add ?? (add = new Subject<CollectionAddEvent<T>>());

@@ -1,40 +1,41 @@
-// Stand-in for UniRx.Triggers: components that turn the UI event interfaces the engine raises on
-// them (pointer click, begin drag, drag, end drag) into observables; they complete on destroy.
+// Stand-in for UniRx.Triggers: components that turn the UI events raised on them (pointer click,
+// begin drag, drag, end drag) into observables; they complete on destroy.
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace UniRx.Triggers
 {
-    public class ObservablePointerClickTrigger : MonoBehaviour, IPointerClickHandler
+    /// <summary>The one stream of pointer events each trigger below keeps.</summary>
+    public abstract class ObservablePointerTriggerBase : MonoBehaviour
     {
-        private Subject<PointerEventData> onPointerClick;
-        public void OnPointerClick(PointerEventData eventData) => onPointerClick?.OnNext(eventData);
-        public IObservable<PointerEventData> OnPointerClickAsObservable() => onPointerClick ?? (onPointerClick = new Subject<PointerEventData>());
-        private void OnDestroy() => onPointerClick?.OnCompleted();
+        private Subject<PointerEventData> subject;
+        protected void Raise(PointerEventData eventData) => subject?.OnNext(eventData);
+        protected IObservable<PointerEventData> Stream() => subject ?? (subject = new Subject<PointerEventData>());
+        private void OnDestroy() => subject?.OnCompleted();
     }
 
-    public class ObservableBeginDragTrigger : MonoBehaviour, IBeginDragHandler
+    public class ObservablePointerClickTrigger : ObservablePointerTriggerBase, IPointerClickHandler
     {
-        private Subject<PointerEventData> onBeginDrag;
-        public void OnBeginDrag(PointerEventData eventData) => onBeginDrag?.OnNext(eventData);
-        public IObservable<PointerEventData> OnBeginDragAsObservable() => onBeginDrag ?? (onBeginDrag = new Subject<PointerEventData>());
-        private void OnDestroy() => onBeginDrag?.OnCompleted();
+        public void OnPointerClick(PointerEventData eventData) => Raise(eventData);
+        public IObservable<PointerEventData> OnPointerClickAsObservable() => Stream();
     }
 
-    public class ObservableDragTrigger : MonoBehaviour, IDragHandler
+    public class ObservableBeginDragTrigger : ObservablePointerTriggerBase, IBeginDragHandler
     {
-        private Subject<PointerEventData> onDrag;
-        public void OnDrag(PointerEventData eventData) => onDrag?.OnNext(eventData);
-        public IObservable<PointerEventData> OnDragAsObservable() => onDrag ?? (onDrag = new Subject<PointerEventData>());
-        private void OnDestroy() => onDrag?.OnCompleted();
+        public void OnBeginDrag(PointerEventData eventData) => Raise(eventData);
+        public IObservable<PointerEventData> OnBeginDragAsObservable() => Stream();
     }
 
-    public class ObservableEndDragTrigger : MonoBehaviour, IEndDragHandler
+    public class ObservableDragTrigger : ObservablePointerTriggerBase, IDragHandler
     {
-        private Subject<PointerEventData> onEndDrag;
-        public void OnEndDrag(PointerEventData eventData) => onEndDrag?.OnNext(eventData);
-        public IObservable<PointerEventData> OnEndDragAsObservable() => onEndDrag ?? (onEndDrag = new Subject<PointerEventData>());
-        private void OnDestroy() => onEndDrag?.OnCompleted();
+        public void OnDrag(PointerEventData eventData) => Raise(eventData);
+        public IObservable<PointerEventData> OnDragAsObservable() => Stream();
+    }
+
+    public class ObservableEndDragTrigger : ObservablePointerTriggerBase, IEndDragHandler
+    {
+        public void OnEndDrag(PointerEventData eventData) => Raise(eventData);
+        public IObservable<PointerEventData> OnEndDragAsObservable() => Stream();
     }
 }

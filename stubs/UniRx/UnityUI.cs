@@ -23,7 +23,6 @@ namespace UniRx
             return Disposable.Create(() => toggle.onValueChanged.RemoveListener(h));
         });
 
-        public static IDisposable SubscribeToText(this IObservable<string> source, Text text) => source.Subscribe(x => text.text = x);
         public static IDisposable SubscribeToText<T>(this IObservable<T> source, Text text, Func<T, string> selector) => source.Subscribe(x => text.text = selector(x));
     }
 }

@@ -4,9 +4,7 @@ namespace UnityEngine.AI
 {
     public struct NavMeshHit
     {
-        public Vector3 position, normal;
-        public float distance;
-        public bool hit;
+        public Vector3 position;
     }
 
     public static class NavMesh
@@ -14,7 +12,7 @@ namespace UnityEngine.AI
         public const int AllAreas = -1;
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, distance = 0, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's animation: Animator keeps its parameters, speed and the state last played
+// Stand-in for Unity's animation: Animator keeps its parameters, speed and the time into the state last played
 // (so they read back; nothing is animated, root motion is zero), and AnimationCurve evaluates its
 // keys with Hermite interpolation as Unity does.
 using System;
@@ -8,17 +8,13 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        internal string name;
         public float normalizedTime { get; internal set; }
-        public float length => 1;
-        public bool IsName(string stateName) => name == stateName;
     }
 
     public sealed class Animator : Behaviour
     {
         // A list of value pairs (not a dictionary) so an Instantiate clone gets its own copy.
         private List<(string name, float value)> parameters = new List<(string, float)>();
-        private string state = "";
         private float stateStart;
         public float speed { get; set; } = 1;
         public bool applyRootMotion { get; set; }
@@ -42,17 +38,11 @@ namespace UnityEngine
             => Set(name, dampTime <= 0 ? value : Mathf.Lerp(Get(name), value, deltaTime / dampTime));
         public bool GetBool(string name) => Get(name) != 0;
         public void SetBool(string name, bool value) => Set(name, value ? 1 : 0);
-        public void SetInteger(string name, int value) => Set(name, value);
-        public void SetTrigger(string name) => Set(name, 1);
 
         /// <summary>Enters the state; its normalized time then runs at speed (a state lasts 1 s here).</summary>
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0)
-        {
-            state = stateName;
-            stateStart = Time.time - normalizedTime;
-        }
+        public void Play(string stateName) => stateStart = Time.time;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-            => new AnimatorStateInfo { name = state, normalizedTime = (Time.time - stateStart) * speed };
+            => new AnimatorStateInfo { normalizedTime = (Time.time - stateStart) * speed };
     }
 
     [Serializable]
@@ -71,7 +61,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        public int length => keys.Length;
 
         /// <summary>Holds the end values outside the keys; Hermite between neighbouring keys.</summary>
         public float Evaluate(float time)

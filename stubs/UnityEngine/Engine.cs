@@ -23,12 +23,8 @@ namespace UnityEngine
         private static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
         private static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
 
-        /// <summary>Called at each fixed step after FixedUpdate (physics triggers hook in here).</summary>
-        public static event Action FixedStep;
         /// <summary>Called once a frame before Update (stand-ins that tick on the frame loop hook in here).</summary>
         public static event Action FrameTick;
-        /// <summary>Called once a frame after LateUpdate.</summary>
-        public static event Action EndOfFrame;
 
         /// <summary>Runs one frame of the player loop.</summary>
         public static void Step()
@@ -37,7 +33,6 @@ namespace UnityEngine
             Time.Advance(Step30);
             RunStarts();
             foreach (var b in Behaviours()) Call(b, "FixedUpdate");
-            FixedStep?.Invoke();
             Physics.StepTriggers();
             ResumeRoutines(r => r.wait is WaitForFixedUpdate);
             RunStarts();
@@ -47,7 +42,6 @@ namespace UnityEngine
             ResumeRoutines(r => !(r.wait is WaitForFixedUpdate || r.wait is WaitForEndOfFrame)); // any other yielded value waits a frame, as null does
             foreach (var b in Behaviours()) Call(b, "LateUpdate");
             ResumeRoutines(r => r.wait is WaitForEndOfFrame);
-            EndOfFrame?.Invoke();
             FlushDestroy(false);
         }
 
@@ -70,7 +64,7 @@ namespace UnityEngine
         {
             Clear(false);
             routines.Clear(); invokes.Clear(); pendingStart.Clear(); awoken.Clear(); started.Clear();
-            FixedStep = null; FrameTick = null; EndOfFrame = null;
+            FrameTick = null;
             Time.Reset();
         }
 
@@ -222,7 +216,6 @@ namespace UnityEngine
             if (result is IEnumerator en && c is MonoBehaviour mb) StartCoroutine(mb, en);
         }
 
-        internal static void CallByName(Component c, string name, object arg) => Call(c, name, arg);
 
         // ---------- coroutines ----------
         private class Routine
@@ -480,18 +473,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     /// <summary>A serialized field value that an Instantiate clone gets its own copy of (e.g. a ReactiveProperty).</summary>

@@ -6,7 +6,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>An Instantiate clone gets a fresh event of the same type (runtime listeners are not copied).</summary>
     public abstract class UnityEventBase : ICloneOnInstantiate

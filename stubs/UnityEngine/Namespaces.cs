@@ -1,17 +1,5 @@
-// Stand-in for small Unity namespaces the game's files import: UnityEngine.U2D (sprite atlas),
-// UnityEngine.Scripting (the Preserve attribute) and UnityEngine.Networking.Match (match info).
-namespace UnityEngine.U2D
-{
-    public class SpriteAtlas : Object { }
-}
-
-namespace UnityEngine.Scripting
-{
-    [System.AttributeUsage(System.AttributeTargets.All)]
-    public sealed class PreserveAttribute : System.Attribute { }
-}
-
-namespace UnityEngine.Networking.Match
-{
-    public class MatchInfo { }
-}
+// Stand-in for small Unity namespaces the game's files import but take nothing from:
+// UnityEngine.U2D, UnityEngine.Scripting and UnityEngine.Networking.Match (one marker type each).
+namespace UnityEngine.U2D { internal static class NamespaceMarker { } }
+namespace UnityEngine.Scripting { internal static class NamespaceMarker { } }
+namespace UnityEngine.Networking.Match { internal static class NamespaceMarker { } }

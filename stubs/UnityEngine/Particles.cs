@@ -1,11 +1,10 @@
-// Stand-in for Unity's ParticleSystem: the Play/Stop state and the emission settings are kept
+// Stand-in for Unity's ParticleSystem: the Play/Stop state and the emission rate are kept
 // so they read back; no particles exist. A system plays only while its object is active.
 namespace UnityEngine
 {
     public sealed class ParticleSystem : Component
     {
         private bool playing;
-        private bool emissionEnabled = true;
         private MinMaxCurve emissionRate = new MinMaxCurve(10);
 
         public bool isPlaying => playing && gameObject.activeInHierarchy;
@@ -21,12 +20,11 @@ namespace UnityEngine
 
         public EmissionModule emission => new EmissionModule(this);
 
-        /// <summary>A view onto the system's emission settings (setting a property changes the system).</summary>
+        /// <summary>A view onto the system's emission rate (setting it changes the system).</summary>
         public struct EmissionModule
         {
             private readonly ParticleSystem system;
             internal EmissionModule(ParticleSystem system) { this.system = system; }
-            public bool enabled { get => system.emissionEnabled; set => system.emissionEnabled = value; }
             public MinMaxCurve rate { get => system.emissionRate; set => system.emissionRate = value; }
         }
 

@@ -9,9 +9,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+    public enum FogMode { ExponentialSquared = 3 }
+    public enum TextureFormat { RGB24 = 3 }
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
 
     public static class RenderSettings
     {
@@ -48,15 +48,6 @@ namespace UnityEngine
             float x = v.x / (z * TanHalf * aspect), y = v.y / (z * TanHalf);
             return new Vector3((x + 1) * 0.5f * pixelWidth, (y + 1) * 0.5f * pixelHeight, v.z);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 s)
-        {
-            float x = s.x / pixelWidth * 2 - 1, y = s.y / pixelHeight * 2 - 1;
-            var v = new Vector3(x * s.z * TanHalf * aspect, y * s.z * TanHalf, s.z);
-            return transform.position + transform.rotation * v;
-        }
-
-        public Ray ScreenPointToRay(Vector3 s) => new Ray(transform.position, ScreenToWorldPoint(new Vector3(s.x, s.y, 1)) - transform.position);
     }
 
     public sealed class Light : Behaviour
@@ -68,7 +59,6 @@ namespace UnityEngine
     {
         private Material[] shared = new Material[0];
         private bool instanced;
-        public bool enabled { get; set; } = true;
         public Material[] sharedMaterials { get => shared; set { shared = value ?? new Material[0]; instanced = false; } }
         public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set => sharedMaterials = new[] { value }; }
 
@@ -139,7 +129,7 @@ namespace UnityEngine
         {
             for (int y = 0; y < (int)source.height; y++) for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.black);
         }
-        public void Apply(bool updateMipmaps = true) { }
+        public void Apply() { }
 
         public byte[] EncodeToPNG()
         {

@@ -17,13 +17,7 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float fixedTime => time;
-        public static float timeSinceLevelLoad => time - levelLoadTime;
-        internal static float levelLoadTime;
         public static float fixedDeltaTime { get; set; } = Engine.Step30;
-        public static float fixedUnscaledDeltaTime => Engine.Step30;
-        public static float smoothDeltaTime => deltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333f;
         public static int frameCount { get; private set; }
         public static float timeScale
         {
@@ -43,7 +37,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = unscaledTime = realtimeSinceStartup = deltaTime = unscaledDeltaTime = levelLoadTime = 0;
+            time = unscaledTime = realtimeSinceStartup = deltaTime = unscaledDeltaTime = 0;
             frameCount = 0; _timeScale = 1;
         }
     }
@@ -54,7 +48,6 @@ namespace UnityEngine
     {
         /// <summary>Every logged line also goes here (the host and tests listen).</summary>
         public static event Action<string, LogType> logged;
-        public static bool isDebugBuild => true;
         private static void Write(object message, LogType type)
         {
             var text = message?.ToString() ?? "Null";
@@ -62,14 +55,8 @@ namespace UnityEngine
             logged?.Invoke(text, type);
         }
         public static void Log(object message) => Write(message, LogType.Log);
-        public static void Log(object message, Object context) => Write(message, LogType.Log);
-        public static void LogFormat(string format, params object[] args) => Write(string.Format(format, args), LogType.Log);
         public static void LogWarning(object message) => Write(message, LogType.Warning);
-        public static void LogWarning(object message, Object context) => Write(message, LogType.Warning);
-        public static void LogWarningFormat(string format, params object[] args) => Write(string.Format(format, args), LogType.Warning);
         public static void LogError(object message) => Write(message, LogType.Error);
-        public static void LogError(object message, Object context) => Write(message, LogType.Error);
-        public static void LogErrorFormat(string format, params object[] args) => Write(string.Format(format, args), LogType.Error);
         public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace, LogType.Exception);
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float duration = 0) { }
         public static void DrawRay(Vector3 a, Vector3 dir, Color c = default, float duration = 0) { }
@@ -129,8 +116,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "")
             => Values.TryGetValue(key, out var v) && v[0] == 's' ? v.Substring(1) : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -138,9 +123,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
-    public enum SystemLanguage { English, Russian, German, French, Spanish, Italian, Portuguese, Chinese, Japanese, Korean, Turkish, Polish, Ukrainian, Unknown }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { WindowsEditor, LinuxPlayer }
 
     public static partial class Application
     {
@@ -155,15 +138,9 @@ namespace UnityEngine
         public static string dataPath => AppContext.BaseDirectory;
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool isFocused { get; set; } = true;
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.program.game";
         public static string productName { get; set; } = "Program";
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
         /// <summary>Every URL opened is recorded here; nothing is launched.</summary>
         public static readonly List<string> openedUrls = new List<string>();
         public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
@@ -172,14 +149,14 @@ namespace UnityEngine
         public static void Quit() { quitRequested = true; quitting?.Invoke(); }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static partial class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi { get; set; } = 320;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+        public static int sleepTimeout { get; set; }
     }
 
     public partial class TextAsset : Object
@@ -188,7 +165,6 @@ namespace UnityEngine
         public TextAsset() : this("") { }
         public TextAsset(string text) { _text = text; }
         public string text => _text;
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(_text);
     }
 
     /// <summary>Blank art: textures, sprites, meshes, materials, clips carry only their name.</summary>
@@ -209,7 +185,6 @@ namespace UnityEngine
         public Material(Material source) { name = source?.name; color = source?.color ?? Color.white; CopyProps(source); }
         public Color color { get; set; } = Color.white;
     }
-    public partial class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
     public partial class AudioClip : Object { public float length { get; set; } }
 
     public static partial class Resources
@@ -223,7 +198,6 @@ namespace UnityEngine
         public static void Register(string path, Object asset) => prefabs[path] = asset;
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             if (prefabs.TryGetValue(path, out var asset) && type.IsInstanceOfType(asset)) return asset;
@@ -242,29 +216,17 @@ namespace UnityEngine
             art.name = Path.GetFileName(path);
             return art;
         }
-        public static T[] LoadAll<T>(string path) where T : Object
-            => prefabs.Where(kv => kv.Key.StartsWith(path) && kv.Value is T).Select(kv => (T)kv.Value).ToArray();
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-        public static void UnloadAsset(Object asset) { }
     }
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
-        public float progress => 1;
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type a, Type b) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Social API (UnityEngine.Social, UnityEngine.SocialPlatforms): the active
-// platform starts as a local one whose user never signs in, so reports fail. A sign-in package
-// (GooglePlayGames) may install itself as Social.Active.
+// platform is a local one whose user never signs in, so reports fail.
 using System;
 
 namespace UnityEngine.SocialPlatforms
@@ -22,7 +21,7 @@ namespace UnityEngine
 {
     public static class Social
     {
-        public static SocialPlatforms.ISocialPlatform Active { get; set; } = new SocialPlatforms.Local();
+        public static SocialPlatforms.ISocialPlatform Active { get; } = new SocialPlatforms.Local();
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
         public static void ShowAchievementsUI() => Active.ShowAchievementsUI();
     }

@@ -1,5 +1,5 @@
-// Stand-in for Unity's UI (UnityEngine.UI, plus RectTransform, Canvas and CanvasGroup): the
-// components keep what is set on them so it reads back; Button clicks run onClick's listeners,
+// Stand-in for Unity's UI (UnityEngine.UI, plus RectTransform and Canvas): the components keep
+// what is set on them so it reads back; a Button click runs onClick's listeners,
 // Toggle and Slider raise onValueChanged when their value changes. Nothing is drawn.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -85,12 +85,6 @@ namespace UnityEngine
     }
 
     public sealed class Canvas : Behaviour { }
-
-    public sealed class CanvasGroup : Behaviour
-    {
-        public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-    }
 }
 
 namespace UnityEngine.UI
@@ -98,9 +92,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public virtual Material material { get; set; }
-        public RectTransform rectTransform => transform as RectTransform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -127,36 +118,16 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public SpriteState spriteState { get; set; }
-
-        /// <summary>Interactable, and no CanvasGroup above it forbids interaction.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!interactable) return false;
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g != null && g.enabled && !g.interactable) return false;
-            }
-            return true;
-        }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        /// <summary>A tap: runs onClick's listeners if the button is active and interactable.</summary>
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) onClick.Invoke();
-        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         public class ToggleEvent : UnityEvent<bool> { }
         private bool m_IsOn = true;
@@ -166,11 +137,6 @@ namespace UnityEngine.UI
         {
             get => m_IsOn;
             set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) isOn = !isOn;
         }
     }
 

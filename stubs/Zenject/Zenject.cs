@@ -11,10 +11,7 @@ using UnityEngine;
 namespace Zenject
 {
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Method)]
-    public class InjectAttribute : Attribute
-    {
-        public bool Optional { get; set; }
-    }
+    public class InjectAttribute : Attribute { }
 
     public class DiContainer
     {
@@ -29,9 +26,7 @@ namespace Zenject
             instances[typeof(T)] = instance;
         }
 
-        public T Resolve<T>() => (T)Resolve(typeof(T), false);
-
-        public object Resolve(Type type, bool optional)
+        private object Resolve(Type type, bool optional)
         {
             if (instances.TryGetValue(type, out var value)) return value;
             if (!optional) Debug.LogError("Zenject: unable to resolve " + type.Name + " (no binding)");
@@ -47,13 +42,13 @@ namespace Zenject
             foreach (var t in types)
             {
                 foreach (var f in t.GetFields(flags))
-                    if (f.GetCustomAttribute<InjectAttribute>() is InjectAttribute a) f.SetValue(target, Resolve(f.FieldType, a.Optional));
+                    if (f.IsDefined(typeof(InjectAttribute))) f.SetValue(target, Resolve(f.FieldType, false));
             }
             foreach (var t in types)
                 foreach (var m in t.GetMethods(flags))
-                    if (m.GetCustomAttribute<InjectAttribute>() is InjectAttribute a)
+                    if (m.IsDefined(typeof(InjectAttribute)))
                     {
-                        var args = m.GetParameters().Select(p => Resolve(p.ParameterType, a.Optional || p.IsOptional)).ToArray();
+                        var args = m.GetParameters().Select(p => Resolve(p.ParameterType, p.IsOptional)).ToArray();
                         try { m.Invoke(target, args); }
                         catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
                     }
@@ -79,18 +74,12 @@ namespace Zenject
 
     public class SceneContext : MonoBehaviour
     {
-        public static DiContainer Container { get; private set; }
-
-        /// <summary>Runs the given installers (none given: every MonoInstaller in the scene), then
-        /// injects every component of the scene. Returns the scene's container.</summary>
-        public static DiContainer Run(params MonoInstallerBase[] installers)
+        /// <summary>Runs every MonoInstaller in the scene, then injects every component of the scene.</summary>
+        public static void Run()
         {
-            Container = new DiContainer();
-            if (installers == null || installers.Length == 0)
-                installers = Engine.AllComponents(typeof(MonoInstallerBase), true).Cast<MonoInstallerBase>().ToArray();
-            foreach (var installer in installers) installer.Install(Container);
-            foreach (var c in Engine.AllComponents(typeof(MonoBehaviour), true).ToArray()) Container.Inject(c);
-            return Container;
+            var container = new DiContainer();
+            foreach (MonoInstallerBase installer in Engine.AllComponents(typeof(MonoInstallerBase), true).ToArray()) installer.Install(container);
+            foreach (var c in Engine.AllComponents(typeof(MonoBehaviour), true).ToArray()) container.Inject(c);
         }
     }
 }

@@ -128,8 +128,7 @@ namespace Survival.Incendent
     {
         public static bool Cast<T>(Action src, out T res) where T : Action
         {
-            res = src as T;
-            return res != null;
+            return CastHelper.Cast(src, out res);
         }
     }
 }

@@ -117,8 +117,7 @@ namespace Survival.Incendent
     {
         public static bool Cast<T>(ActionEntity src, out T res) where T : ActionEntity
         {
-            res = src as T;
-            return res != null;
+            return CastHelper.Cast(src, out res);
         }
     }
 }

@@ -89,8 +89,7 @@ namespace Survival.Incendent
     {
         public static bool Cast<T>(AtomicAction src, out T res) where T : AtomicAction
         {
-            res = src as T;
-            return res != null;
+            return CastHelper.Cast(src, out res);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
 
@@ -76,21 +75,9 @@ namespace Survival.Incendent
             if (Instance == this) Instance = null;
         }
 
-        static XmlSerializer Serializer()
-        {
-            return new XmlSerializer(typeof(AtomicActionLog), new XmlRootAttribute(ROOT));
-        }
-
         static AtomicActionLog Load()
         {
-            AtomicActionLog log = null;
-            if (LoadSaveHelper.CheckCurrentAndOld(PATH, out var path, Serializer()))
-            {
-                using (var reader = XmlReader.Create(path))
-                    log = Serializer().Deserialize(reader) as AtomicActionLog;
-            }
-
-            if (log == null) log = new AtomicActionLog();
+            var log = ParseObjects.LoadState<AtomicActionLog>(ROOT, PATH);
             while (log.AtomicActionsSlot.Count < SLOTS)
                 log.AtomicActionsSlot.Add(new List<AtomicAction>());
             return log;
@@ -104,7 +91,7 @@ namespace Survival.Incendent
             if (_log == null) return;
             Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "data"));
             using (var writer = new StreamWriter($"{Application.persistentDataPath}/{PATH}.xml", false))
-                Serializer().Serialize(writer, _log);
+                new XmlSerializer(typeof(AtomicActionLog), new XmlRootAttribute(ROOT)).Serialize(writer, _log);
         }
     }
 

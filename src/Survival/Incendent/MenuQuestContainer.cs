@@ -11,11 +11,12 @@ namespace Survival.Incendent
     /// </summary>
     public class MenuQuestContainer : MonoBehaviour
     {
+        private const float SHAKE_TIME = 1f;
+        private const float SHAKE_ANGLE = 15f;
+
         public PanelQuest Panel;
         public GameObject Badge;
         public Text BadgeText;
-        public float ShakeTime = 1f;
-        public float ShakeAngle = 15f;
 
         public void ToggleScroller()
         {
@@ -51,9 +52,9 @@ namespace Survival.Incendent
 
         IEnumerator Shake()
         {
-            for (float t = 0; t < ShakeTime; t += UnityEngine.Time.unscaledDeltaTime)
+            for (float t = 0; t < SHAKE_TIME; t += UnityEngine.Time.unscaledDeltaTime)
             {
-                var angle = Mathf.Sin(t * 40f) * ShakeAngle * (1f - t / ShakeTime);
+                var angle = Mathf.Sin(t * 40f) * SHAKE_ANGLE * (1f - t / SHAKE_TIME);
                 transform.localRotation = Quaternion.Euler(0f, 0f, angle);
                 yield return null;
             }

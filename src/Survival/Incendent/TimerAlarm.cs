@@ -18,9 +18,6 @@ namespace Survival.Incendent
 
         public ReactiveProperty<AlarmState> State;
         public Graphic Target;
-        public Color NormalColor = Color.white;
-        public Color AlarmColor = Color.yellow;
-        public Color CriticalColor = Color.red;
 
         void Awake()
         {
@@ -28,7 +25,7 @@ namespace Survival.Incendent
             State.Subscribe(x =>
             {
                 if (Target == null) return;
-                Target.color = x == AlarmState.Normal ? NormalColor : x == AlarmState.Alarm ? AlarmColor : CriticalColor;
+                Target.color = x == AlarmState.Normal ? Color.white : x == AlarmState.Alarm ? Color.yellow : Color.red;
             });
         }
     }

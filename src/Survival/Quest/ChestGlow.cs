@@ -8,8 +8,9 @@ namespace Survival.Quest
     /// </summary>
     public class ChestGlow : MonoBehaviour
     {
+        private const float SPEED = 30f;
+
         public GameObject Glow;
-        public float Speed = 30f;
 
         public void CompleteGlow()
         {
@@ -25,7 +26,7 @@ namespace Survival.Quest
         void Update()
         {
             if (Glow.activeSelf)
-                Glow.transform.Rotate(0f, 0f, -Speed * Time.unscaledDeltaTime);
+                Glow.transform.Rotate(0f, 0f, -SPEED * Time.unscaledDeltaTime);
         }
     }
 }

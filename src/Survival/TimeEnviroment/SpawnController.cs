@@ -14,12 +14,12 @@ namespace Survival.TimeEnviroment
 
         private readonly Dictionary<int, UniqueObject> objects = new Dictionary<int, UniqueObject>();
 
-        protected virtual void OnEnable()
+        void OnEnable()
         {
             AddListener();
         }
 
-        protected virtual void OnDisable()
+        void OnDisable()
         {
             RemoveListener();
             CancelInvoke("CheckSpawn");

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
 
@@ -105,21 +104,9 @@ namespace Survival.Timer
             Save();
         }
 
-        static XmlSerializer Serializer()
-        {
-            return new XmlSerializer(typeof(TimerCollection), new XmlRootAttribute(ROOT));
-        }
-
         static TimerCollection Load()
         {
-            TimerCollection timers = null;
-            if (LoadSaveHelper.CheckCurrentAndOld(PATH, out var path, Serializer()))
-            {
-                using (var reader = XmlReader.Create(path))
-                    timers = Serializer().Deserialize(reader) as TimerCollection;
-            }
-
-            timers = timers ?? new TimerCollection();
+            var timers = ParseObjects.LoadState<TimerCollection>(ROOT, PATH);
             if (timers.GamestartTimers == null || timers.GamestartTimers.Length < SLOTS)
                 Array.Resize(ref timers.GamestartTimers, SLOTS);
             return timers;
@@ -130,7 +117,7 @@ namespace Survival.Timer
             if (_timers == null) return;
             Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "data"));
             using (var writer = new StreamWriter($"{Application.persistentDataPath}/{PATH}.xml", false))
-                Serializer().Serialize(writer, _timers);
+                new XmlSerializer(typeof(TimerCollection), new XmlRootAttribute(ROOT)).Serialize(writer, _timers);
         }
     }
 

@@ -5,14 +5,12 @@ namespace UnityStandardAssets.CrossPlatformInput
 {
     /// <summary>
     /// The game's copy of the Standard Assets on-screen stick: dragging moves the stick up to
-    /// MovementRange from where the touch began and feeds the two virtual axes (-1..1);
+    /// MOVEMENT_RANGE from where the touch began and feeds the two virtual axes (-1..1);
     /// PointerUp (also callable without an event) recentres it.
     /// </summary>
     public class Joystick : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler
     {
-        public int MovementRange = 100;
-        public string horizontalAxisName = "Horizontal";
-        public string verticalAxisName = "Vertical";
+        private const int MOVEMENT_RANGE = 100;
 
         private Vector3 m_StartPos;
         private CrossPlatformInputManager.VirtualAxis m_HorizontalVirtualAxis;
@@ -20,9 +18,9 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         private void OnEnable()
         {
-            m_HorizontalVirtualAxis = new CrossPlatformInputManager.VirtualAxis(horizontalAxisName);
+            m_HorizontalVirtualAxis = new CrossPlatformInputManager.VirtualAxis("Horizontal");
             CrossPlatformInputManager.RegisterVirtualAxis(m_HorizontalVirtualAxis);
-            m_VerticalVirtualAxis = new CrossPlatformInputManager.VirtualAxis(verticalAxisName);
+            m_VerticalVirtualAxis = new CrossPlatformInputManager.VirtualAxis("Vertical");
             CrossPlatformInputManager.RegisterVirtualAxis(m_VerticalVirtualAxis);
         }
 
@@ -39,7 +37,7 @@ namespace UnityStandardAssets.CrossPlatformInput
 
         private void UpdateVirtualAxes(Vector3 value)
         {
-            Vector3 delta = (value - m_StartPos) / MovementRange;
+            Vector3 delta = (value - m_StartPos) / MOVEMENT_RANGE;
             m_HorizontalVirtualAxis.Update(delta.x);
             m_VerticalVirtualAxis.Update(delta.y);
         }
@@ -55,7 +53,7 @@ namespace UnityStandardAssets.CrossPlatformInput
         public void OnDrag(PointerEventData data)
         {
             Vector3 offset = new Vector3(data.position.x, data.position.y, 0) - m_StartPos;
-            offset = Vector3.ClampMagnitude(offset, MovementRange);
+            offset = Vector3.ClampMagnitude(offset, MOVEMENT_RANGE);
             transform.position = m_StartPos + offset;
             UpdateVirtualAxes(transform.position);
         }

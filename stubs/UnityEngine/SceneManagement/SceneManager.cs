@@ -7,12 +7,10 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
         public bool isLoaded => name != null;
-        public bool IsValid() => name != null;
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
@@ -34,10 +32,8 @@ namespace UnityEngine.SceneManagement
                 sceneUnloaded?.Invoke(old);
             }
             active = new Scene { name = name };
-            Time.levelLoadTime = Time.time;
             builder?.Invoke(name);
             sceneLoaded?.Invoke(active, mode);
         }
-        public static AsyncOperation LoadSceneAsync(string name) { LoadScene(name); return new AsyncOperation(); }
     }
 }

@@ -21,10 +21,7 @@ namespace Survival.Interface.Game.Offer
         public int? Sort;
 
         [XmlAttribute("sort")]
-        public int SortValue { get { return Sort.GetValueOrDefault(); } set { Sort = value; } }
-
-        [XmlIgnore]
-        public bool SortValueSpecified { get { return Sort.HasValue; } set { if (!value) Sort = null; } }
+        public string SortXml { get { return XmlNullable.Text(Sort); } set { Sort = XmlNullable.Int(value); } }
 
         [XmlAttribute("currency")]
         public Currency Currency;
@@ -154,10 +151,7 @@ namespace Survival.Interface.Game.Offer
         public float? Duration;
 
         [XmlAttribute("duration")]
-        public float DurationValue { get { return Duration.GetValueOrDefault(); } set { Duration = value; } }
-
-        [XmlIgnore]
-        public bool DurationValueSpecified { get { return Duration.HasValue; } set { if (!value) Duration = null; } }
+        public string DurationXml { get { return XmlNullable.Text(Duration); } set { Duration = XmlNullable.Float(value); } }
 
         [XmlAttribute("actual_start_time")]
         public DateTime ActualStartTime;
@@ -186,16 +180,13 @@ namespace Survival.Interface.Game.Offer
     /// interval 0 is given at purchase) once, Quantity intervals long, or over the offer's window
     /// when Quantity is not set.
     /// </summary>
-    public class OfferCard
+    public class OfferCard : RewardCollection
     {
         [XmlIgnore]
         public int? Quantity;
 
         [XmlAttribute("quantity")]
-        public int QuantityValue { get { return Quantity.GetValueOrDefault(); } set { Quantity = value; } }
-
-        [XmlIgnore]
-        public bool QuantityValueSpecified { get { return Quantity.HasValue; } set { if (!value) Quantity = null; } }
+        public string QuantityXml { get { return XmlNullable.Text(Quantity); } set { Quantity = XmlNullable.Int(value); } }
 
         [XmlAttribute("interval_duration")]
         public float IntervalDuration;
@@ -206,15 +197,6 @@ namespace Survival.Interface.Game.Offer
         [XmlArray("claimed")]
         [XmlArrayItem("interval")]
         public List<int> ClaimedIntervals = new List<int>();
-
-        [XmlElement("add_item")]
-        public ShopTemplateActionsItems[] Items;
-
-        [XmlElement("add_money")]
-        public ShopTemplateActionsMoney[] Money;
-
-        [XmlElement("add_pet")]
-        public ShopTemplateActionsPet[] Pet;
 
         public void UpdateSettings(OfferCard newer)
         {

@@ -32,10 +32,5 @@ namespace Survival.Interface.Game.Offer
                 DescriptionText.text = string.Empty;
             }
         }
-
-        public void Hide()
-        {
-            gameObject.SetActive(false);
-        }
     }
 }

@@ -66,11 +66,6 @@ namespace Survival.Interface.Game.Offer
             panel.SetActive(true);
         }
 
-        public void Hide()
-        {
-            panel.SetActive(false);
-        }
-
         private static void LogGet(ActionEntityWhat what, ActionEntityWhereFrom from)
         {
             if (SceneIsland.instance == null)

@@ -3,8 +3,7 @@ using UnityEngine;
 namespace Survival.Interface.Game.Offer
 {
     /// <summary>
-    /// The offer part of the game scene: the offer button opens the offer panel, and the reward
-    /// tiles open the item info popup.
+    /// The offer part of the game scene: the offer panel, and the item info popup of the reward tiles.
     /// </summary>
     public class SceneOffer : MonoBehaviour
     {
@@ -16,14 +15,6 @@ namespace Survival.Interface.Game.Offer
         void Awake()
         {
             Instance = this;
-        }
-
-        /// <summary>
-        /// The offer button (OfferChecker.OfferButtonObject); it is shown only while there are offers.
-        /// </summary>
-        public void BtnOfferClick()
-        {
-            OfferPanel.Show();
         }
     }
 }
