@@ -40,15 +40,16 @@ public static partial class SceneBuilder
         }
         panel.toggleGroup = toggles.ToArray();
 
-        var slot = Engine.MakePrefab(new GameObject("SlotTemplate")).AddComponent<PanelBuildingSlotTemplate>();
-        var rect = slot.gameObject.AddComponent<RectTransform>();
-        rect.sizeDelta = new Vector2(40, 40);
-        slot.panelBuilding = panel;
-        slot.imgIcon = Child(slot.transform, "Icon").AddComponent<Image>();
-        slot.txtCount = Child(slot.transform, "Count").AddComponent<Text>();
-        slot.btn = slot.gameObject.AddComponent<Button>();
-        slot.toggle = slot.gameObject.AddComponent<Toggle>();
-        panel.panelTemplateRectTransform = rect;
+        var slot = RowPrefab<PanelBuildingSlotTemplate>("SlotTemplate", s =>
+        {
+            s.panelBuilding = panel;
+            s.imgIcon = Child(s.transform, "Icon").AddComponent<Image>();
+            s.txtCount = Child(s.transform, "Count").AddComponent<Text>();
+            s.btn = s.gameObject.AddComponent<Button>();
+            s.toggle = s.gameObject.AddComponent<Toggle>();
+        });
+        panel.panelTemplateRectTransform = (RectTransform)slot.transform;
+        panel.panelTemplateRectTransform.sizeDelta = new Vector2(40, 40);
 
         var joystick = Root<JoystickController>();
         var build = new List<GameObject>(joystick.BtnBuild) { panel.gameObject };
@@ -61,7 +62,7 @@ public static partial class SceneBuilder
         var list = new List<T>();
         foreach (var name in names)
         {
-            var go = Engine.MakePrefab(new GameObject(name));
+            var go = Prefab(SpawnBuildingController.PREFAB_PATH + name);
             var box = go.AddComponent<BoxCollider>();
             box.size = size;
             box.center = new Vector3(0, centerY, 0);
@@ -70,7 +71,6 @@ public static partial class SceneBuilder
             tint.SetActive(false);
             var block = go.AddComponent<T>();
             block.buildType = type;
-            Resources.Register(SpawnBuildingController.PREFAB_PATH + name, go);
             list.Add(block);
         }
         return list;

@@ -6,7 +6,6 @@ using Survival.Incendent;
 using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 public static partial class SceneBuilder
 {
@@ -19,26 +18,24 @@ public static partial class SceneBuilder
         info.gameObject.SetActive(false);
         panel.gameObject.SetActive(false);
 
-        Use(Root<IncendentChecker>(), "Panel", panel);
-        Use(Root<QuestInstaller>(), "_panelQuest", panel);
-        Use(Root<QuestInstaller>(), "_questInfoPanel", info);
-        Use(panel, "MenuQuestContainer", menu);
+        KeepOne(panel);
+        KeepOne(info);
+        KeepOne(menu);
 
         // The quest list and its tile.
         var scroll = panel.Scroll;
-        Use(scroll, "QuestPanel", panel);
         Triggers(scroll.gameObject);
-        var box = Template<QuestBox>("QuestBox");
-        box.Scroll = scroll;
-        box.RewardImages = Slots(box.transform, 8, null);
-        box.gameObject.AddComponent<ObservablePointerClickTrigger>();
-        Wire(box, box.transform, 1);
+        var box = RowPrefab<QuestBox>("QuestBox", b =>
+        {
+            b.Scroll = scroll;
+            b.RewardImages = Slots(b.transform, 8, null);
+            b.gameObject.AddComponent<ObservablePointerClickTrigger>();
+        });
         scroll.adapterParams.prefab = (RectTransform)box.transform;
         scroll.adapterParams.scrollRect = List(scroll.transform);
 
         foreach (var popup in new MonoBehaviour[] { panel.RepeatPanel, panel.AddTimePanel })
         {
-            Use(popup, "Panel", panel);
             Wire(popup, popup.transform, 1);
             popup.gameObject.SetActive(false);
         }
@@ -49,9 +46,7 @@ public static partial class SceneBuilder
         info.ConditonScroll = conditions;
         Triggers(conditions.gameObject);
         Wire(conditions, conditions.transform, 1);
-        var row = Template<ConditionBox>("ConditionBox");
-        row.Scroll = conditions;
-        Wire(row, row.transform, 1);
+        var row = RowPrefab<ConditionBox>("ConditionBox", r => r.Scroll = conditions);
         conditions.adapterParams.prefab = (RectTransform)row.transform;
         conditions.adapterParams.scrollRect = List(conditions.transform);
         info.ClaimButton = Child(Child(info.transform, "Claim").transform, "ClaimButton").AddComponent<Button>();
@@ -69,14 +64,6 @@ public static partial class SceneBuilder
         Root<SceneOther>().panelShare.gameObject.SetActive(false);
     }
 
-    /// <summary>Sets a field, dropping the object the generic wiring had made for it.</summary>
-    private static void Use(object owner, string field, Component value)
-    {
-        var f = owner.GetType().GetField(field, Inst);
-        if (f.GetValue(owner) is Component old && old && old != value && !roots.Contains(old)) Object.DestroyImmediate(old.gameObject);
-        f.SetValue(owner, value);
-    }
-
     private static void Triggers(GameObject list)
     {
         list.AddComponent<ObservableBeginDragTrigger>();
@@ -91,13 +78,6 @@ public static partial class SceneBuilder
         rect.horizontal = false;
         rect.content = Child(rect.transform, "Content").AddComponent<RectTransform>();
         return rect;
-    }
-
-    private static T Template<T>(string name) where T : Component
-    {
-        var go = Engine.MakePrefab(new GameObject(name));
-        go.AddComponent<RectTransform>();
-        return go.AddComponent<T>();
     }
 
     /// <summary>Reward slots: a frame Image each, holding the icon (and the count text if asked).</summary>

@@ -30,7 +30,7 @@ public static partial class SceneBuilder
         var eggInfo = Popup<PanelRouletteEggInfo>(panel.transform, "eggInfo");
         eggInfo.panelTemplateRectTransform = RowPrefab<PanelRouletteEggInfoTemplate>("eggInfoTemplate").GetComponent<RectTransform>();
         var take = Popup<PanelRouletteTake>(panel.transform, "panelTake");
-        take.panelTemplateRectTransform = RowPrefab<PanelRouletteTakeTemplate>("takeTemplate").GetComponent<RectTransform>();
+        take.panelTemplateRectTransform = RowPrefab<PanelRouletteTakeTemplate>("takeTemplate", t => t.anim = t.gameObject.AddComponent<Animator>()).GetComponent<RectTransform>();
         var dayInfo = Popup<PanelRouletteDayAwardInfo>(panel.transform, "dayAwardInfo");
         dayInfo.panelTemplateRectTransform = RowPrefab<PanelRouletteDayAwardInfoTemplate>("dayAwardInfoTemplate").GetComponent<RectTransform>();
         var dayAward = RowPrefab<PanelRouletteDayAward>("dayAwardTemplate", a => a.info = dayInfo);
@@ -75,13 +75,12 @@ public static partial class SceneBuilder
         return go.AddComponent<T>();
     }
 
-    /// <summary>A row prefab for a popup's list: the row component on its own object, its own Animator if it has one.</summary>
+    /// <summary>A row prefab for a list: the row component on its own object, set, then its other fields wired.</summary>
     private static T RowPrefab<T>(string name, System.Action<T> set = null) where T : Component
     {
         var go = Engine.MakePrefab(new GameObject(name));
         go.AddComponent<RectTransform>();
         var row = go.AddComponent<T>();
-        if (row is PanelRouletteTakeTemplate t) t.anim = go.AddComponent<Animator>();
         set?.Invoke(row);
         Wire(row, go.transform, 1);
         return row;

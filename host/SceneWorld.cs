@@ -14,7 +14,6 @@ public static partial class SceneBuilder
     {
         var world = Root<WorldToCellLoad>();
         var player = Root<UserControlPerson>().transform;
-        player.gameObject.tag = "Player";
 
         var terrain = Child(world.transform, "Terrain");
         terrain.tag = "Map";

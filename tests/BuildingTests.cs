@@ -26,7 +26,6 @@ public class BuildingTests
         Piece<BuildBlockType1>("WoodWall", 1, new Vector3(0.2f, 3, 4), 1.5f);
         Piece<BuildBlockType1>("WoodWallDoor", 1, new Vector3(0.2f, 3, 4), 1.5f);
         Piece<BuildBlockType2>("WoodDoor", 2, new Vector3(0.2f, 2.5f, 1.2f), 1.25f).disableObject = new GameObject[0];
-        MyPlayer.instance.items.Clear();
         foreach (var name in new[] { "WoodFloor", "WoodWall", "WoodWallDoor", "WoodDoor" })
             MyPlayer.instance.items.AddItem(0, ParseObjects.instance.items.GetIdByName(name), 3);
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Survival.Incendent;
 using Survival.Interface.Game.Offer;
 using UnityEngine;
@@ -12,8 +11,8 @@ public class OfferTests
     private static OfferChecker Start()
     {
         var all = TestScene.Build(typeof(SceneIsland), typeof(SceneController), typeof(SceneQuest), typeof(AtomicActionChecker), typeof(RewardPanel), typeof(GoToShop), typeof(ClickSound));
-        var app = MApplication.instance;
-        Fresh<ParseObjects>();
+        _ = MApplication.instance;
+        TestEnv.Reset(typeof(ParseObjects));
         all.Get<GoToShop>().gameObject.SetActive(false);
         var closed = new GameObject("OfferCanvas");
         closed.SetActive(false);
@@ -31,9 +30,6 @@ public class OfferTests
         Engine.Step();
         return checker;
     }
-
-    /// <summary>A new data singleton over this test's fresh data folder (its state and the shipped offers).</summary>
-    internal static void Fresh<T>() => typeof(T).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     /// <summary>A tap on the offer's row in the list.</summary>
     private static Offer Select(OfferChecker c, string name)

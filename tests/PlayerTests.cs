@@ -18,7 +18,6 @@ public class PlayerTests
         var p = MyPlayer.instance;
         p.Clear();
         p.NewGame();
-        p.pet = new PlayerPet();
         p.tutorial.tutorialQuest = true;
         p.tutorial.EnergyQuestTutorialStep = Survival.Interface.Game.Tutorial.EnergyQuestTutorialStep.End;
         // No body to move here: the stats and pets only read the character's water flags.
@@ -72,8 +71,7 @@ public class PlayerTests
     [Fact]
     public void BalanceIsSavedRaisesItsEventAndMigratesFromPlayerPrefs()
     {
-        TestScene.Build();
-        var dir = Application.persistentDataPath + "/data";
+        var dir = TestEnv.Fresh() + "/data";
         PlayerPrefs.SetFloat("BalanceGold", 40);
         Assert.Equal(40, BalanceDataCollection.LoadFromPersistentData(dir).Golds);
 

@@ -22,8 +22,7 @@ public class QuestTests
     {
         var all = TestScene.Build(typeof(SceneIsland), typeof(SceneController), typeof(SceneTutorial), typeof(SceneOption),
             typeof(ClickSound), typeof(AtomicActionChecker), typeof(TimerChecker), typeof(RewardPanel), typeof(GoToShop));
-        OfferTests.Fresh<ParseObjects>();
-        OfferTests.Fresh<MyNetworkTime>();
+        TestEnv.Reset(typeof(ParseObjects));
         all.Get<RewardPanel>().panel.SetActive(false);
         all.Get<GoToShop>().gameObject.SetActive(false);
         timers = all.Get<TimerChecker>();
@@ -152,6 +151,46 @@ public class QuestTests
         checker.SkipAction(ref kill, quest);
         Assert.True(kill.Check);
         Assert.Equal(50f, Balance.golds);
+    }
+
+    [Fact]
+    public void ABoughtRepeatChargesItsRisingPriceAndStartsTheSpentQuestAgain()
+    {
+        Start();
+        var wood = ParseObjects.instance.incendent.Incindents.SelectMany(x => x.Incindents).First(x => x.Name == "quest_wood");
+        wood.Properties.Repeats.Repeats = 0;
+        wood.Quest.Claimed = true;
+        Completed.Add(wood);
+        Log(Got("Wood", 10));
+        Balance.golds = 100;
+        checker.AddRepeat(wood);
+        Assert.Equal(90f, Balance.golds);
+        Assert.Equal(20f, wood.Properties.Repeats.Cost);
+        Assert.Equal(4, wood.Properties.Repeats.Count);
+        Assert.Contains(Started, x => x.Name == "quest_wood");
+        Assert.DoesNotContain(Completed, x => x.Name == "quest_wood");
+    }
+
+    [Fact]
+    public void BoughtTimeKeepsATimedOutQuestAndGivesItsFullCountAgainInCrystalEggs()
+    {
+        Start();
+        var quest = Started.Single();
+        quest.Properties.Timer = new IncendentTimerProperties { Timer = 1, Cost = 5, Ratio = 2, Count = 900, Currency = Currency.CRYSTAL_EGG, TimerGuid = timers.AddTimer() };
+        Engine.Run(2.5f);
+        Assert.Equal(QuestIndicatorState.Question, QuestPresenter.CheckIndicator(quest, timers));
+
+        Balance.crystalEgg = 3;
+        checker.AddTime(quest);
+        Assert.Equal(3f, Balance.crystalEgg);
+        Assert.True(GoToShop().gameObject.activeSelf);
+
+        Balance.crystalEgg = 12;
+        checker.AddTime(quest);
+        Assert.Equal(7f, Balance.crystalEgg);
+        Assert.Equal(10f, quest.Properties.Timer.Cost);
+        Assert.Equal("15:00", checker.ParseTimer(quest));
+        Assert.Contains(Started, x => x.Name == quest.Name);
     }
 
     private static GoToShop GoToShop() => (GoToShop)Engine.AllComponents(typeof(GoToShop), true).First();

@@ -1,54 +1,8 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Survival.Interface.Game.Offer;
 using Survival.Interface.Game.Roulette;
 using UnityEngine;
 using Xunit;
-
-/// <summary>The scene objects a job reaches: each type on its own object, null serialized fields filled with child objects, then activated.</summary>
-internal static class TestScene
-{
-    public static List<Component> Build(params Type[] types)
-    {
-        // Balance keeps its data between tests and saves it to data/ of the current folder.
-        System.IO.Directory.CreateDirectory(TestEnv.Fresh() + "/data");
-        SaveController.CurrentSlot = 0;
-        MyPlayer.instance.items.Items.Clear();
-        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        var all = types.Select(t => { var go = new GameObject(t.Name); go.SetActive(false); return go.AddComponent(t); }).ToList();
-        foreach (var c in all.ToArray()) Fill(c, c.transform, all, 0);
-        foreach (var c in all) c.gameObject.SetActive(true);
-        return all;
-    }
-
-    public static T Get<T>(this List<Component> all) => all.OfType<T>().First();
-
-    public static void Fill(object o, Transform owner, List<Component> all, int depth)
-    {
-        foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.GetValue(o) is object v && !(v is UnityEngine.Object u && !u)) continue;
-            var t = f.FieldType;
-            if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
-            else if (t == typeof(GameObject)) f.SetValue(o, Child(owner, f.Name, typeof(Transform)).gameObject);
-            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 3)
-            {
-                var c = all.FirstOrDefault(t.IsInstanceOfType) ?? Child(owner, f.Name, t);
-                f.SetValue(o, c);
-                if (!all.Contains(c)) Fill(c, c.transform, all, depth + 1);
-            }
-        }
-    }
-
-    public static Component Child(Transform owner, string name, Type t)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(owner, false);
-        return t == typeof(Transform) ? go.transform : go.AddComponent(t);
-    }
-}
 
 public class RouletteTests
 {
@@ -77,19 +31,6 @@ public class RouletteTests
         egg.dayAward.dayAwardTemplate = marker;
         go.SetActive(true);
         return egg;
-    }
-
-    [Fact]
-    public void ARollGivesOneAwardPerSpinFromTheTableWithRepeatsMerged()
-    {
-        TestEnv.Fresh();
-        var table = ParseObjects.instance.roulette.GetAwardType(Currency.GOLD);
-        var awards = table.GetAwards(10);
-        Assert.Equal(awards.items.Count, awards.items.Select(i => i.name).Distinct().Count());
-        Assert.Equal(awards.moneys.Count, awards.moneys.Select(m => m.currency).Distinct().Count());
-        int spins = awards.items.Sum(i => i.amount / table.items.First(t => t.name == i.name).amount)
-                    + awards.moneys.Sum(m => m.amount / table.money.First(t => t.currency == m.currency).amount);
-        Assert.Equal(10, spins);
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Survival.Interface.Game.Sales;
 using UnityEngine;
@@ -10,13 +9,12 @@ public class SaleTests
     private static SalesChecker Start()
     {
         var all = TestScene.Build(typeof(SceneIsland), typeof(SceneController), typeof(SceneQuest), typeof(SceneOption), typeof(SalesChecker));
-        OfferTests.Fresh<ParseObjects>();
+        TestEnv.Reset(typeof(ParseObjects));
         var option = all.Get<SceneOption>();
         option.panelOption.Groups = new[] { new GameObject("ShopTab") };
         option.panelShop.TypeGroups = new[] { new GameObject("ITEM"), new GameObject("GOLD"), new GameObject("EGG") };
         option.panelOption.gameObject.SetActive(false);
         var sales = all.Get<SalesChecker>();
-        Time.timeScale = 1;
         sales.Init();
         return sales;
     }
@@ -40,7 +38,7 @@ public class SaleTests
         Assert.True(s.SalesButton.gameObject.activeSelf);
 
         s.SaveAllSales();
-        OfferTests.Fresh<ParseObjects>();
+        TestEnv.Reset(typeof(ParseObjects));
         Assert.Equal(sale.Name, ParseObjects.instance.CurrentUserSale.ActiveSale.Name);
         Assert.Equal(sale.StartTime, ParseObjects.instance.CurrentUserSale.ActiveSale.StartTime);
 
@@ -67,19 +65,19 @@ public class SaleTests
         Assert.Contains("x150 10 CRYSTAL_EGG SALE", SceneOption.instance.panelShop.ListText.text);
     }
 
-    [Theory]
-    [InlineData("sale_weapons", "shop_arrows", true, 24, 0)]
-    [InlineData("sale_weapons", "shop_wood", false, 20, 0)]
-    [InlineData("sale_gold", "shop_gold_100", true, 10, 50)]
-    [InlineData("sale_stone_axe", "shop_stone_axe", true, 30, 0)]
-    [InlineData("sale_arrows", "shop_arrows", true, 30, 10)]
-    [InlineData("sale_arrows", "shop_sword", false, 20, 0)]
-    public void EachSaleKindChangesOnlyItsOwnItems(string saleName, string item, bool onSale, int cost, int bonus)
+    [Fact]
+    public void EachSaleKindChangesOnlyItsOwnItems()
     {
         var s = Start();
-        s.CurrentSale.ActiveSale = Sale(saleName);
-        Assert.Equal(onSale, s.GetCurrentCostAmount(ParseObjects.instance.shop.GetTemplate(item), out var newCost, out var add));
-        Assert.Equal(cost, newCost);
-        Assert.Equal(bonus, add);
+        foreach (var (sale, item, onSale, cost, bonus) in new[]
+        {
+            ("sale_weapons", "shop_arrows", true, 24, 0), ("sale_weapons", "shop_wood", false, 20, 0), ("sale_gold", "shop_gold_100", true, 10, 50),
+            ("sale_stone_axe", "shop_stone_axe", true, 30, 0), ("sale_arrows", "shop_arrows", true, 30, 10), ("sale_arrows", "shop_sword", false, 20, 0),
+        })
+        {
+            s.CurrentSale.ActiveSale = Sale(sale);
+            Assert.Equal(onSale, s.GetCurrentCostAmount(ParseObjects.instance.shop.GetTemplate(item), out var newCost, out var add));
+            Assert.Equal((cost, bonus), (newCost, add));
+        }
     }
 }

@@ -1,68 +1,34 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using BelnoFen.Game.Utility.WorldCell;
 using Survival.Building;
 using UnityEngine;
 using Xunit;
 
-public class SaveTests : IDisposable
+public class SaveTests
 {
-    /// <summary>The player is a singleton: hand the next test a fresh one.</summary>
-    public void Dispose()
-    {
-        MyPlayer.instance.Clear();
-        MyPlayer.instance.NewGame();
-        MyPlayer.instance.difficult = new GameDifficult();
-    }
-
-    /// <summary>The scene parts the save jobs reach, each null serialized field filled with a child object.</summary>
+    /// <summary>The scene parts the save jobs reach; the save manager shares its object with the autosave.</summary>
     private static SaveManager Scene()
     {
-        TestEnv.Fresh();
-        SaveController.CurrentSlot = 0;
-        var types = new[] { typeof(SceneIsland), typeof(UserControlPerson), typeof(ThirdPersonCharacter), typeof(SceneController), typeof(SceneOption),
+        var all = TestScene.Build(typeof(SceneIsland), typeof(UserControlPerson), typeof(ThirdPersonCharacter), typeof(SceneController), typeof(SceneOption),
             typeof(SpawnBuildingController), typeof(SpawnResourceController), typeof(SpawnAnimalController), typeof(WorldToCellLoad), typeof(SceneTutorial),
-            typeof(TOD_Weather), typeof(Survival.Incendent.AtomicActionChecker), typeof(SceneQuest), typeof(DropItems), typeof(AutoSave), typeof(SaveManager) };
+            typeof(TOD_Weather), typeof(Survival.Incendent.AtomicActionChecker), typeof(SceneQuest), typeof(DropItems));
         var saves = new GameObject("SaveManager");
-        var all = types.Select(t => (t == typeof(SaveManager) || t == typeof(AutoSave) ? saves : new GameObject(t.Name)).AddComponent(t)).ToList();
-        foreach (var c in all) Fill(c, c.transform, all, 0);
-        var cells = (WorldToCellLoad)all.First(c => c is WorldToCellLoad);
+        saves.SetActive(false);
+        var manager = saves.AddComponent<SaveManager>();
+        TestScene.Fill(manager, saves.transform, all, 0);
+        saves.AddComponent<AutoSave>().saveManager = manager;
+        saves.SetActive(true);
+        var cells = all.Get<WorldToCellLoad>();
         cells.TargetPoint = UserControlPerson.instance.transform;
         Engine.Call(cells, "WorldCellLoad");
-        var drops = (DropItems)all.First(c => c is DropItems);
+        var drops = all.Get<DropItems>();
         drops.Player = cells.TargetPoint;
         drops.Box = Engine.MakePrefab(new GameObject("DropBox"));
         drops.Box.AddComponent<DropboxController>();
         Engine.Step();
-        return (SaveManager)all.Last(c => c is SaveManager);
-    }
-
-    private static void Fill(object o, Transform owner, List<Component> all, int depth)
-    {
-        foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.GetValue(o) is object v && !(v is UnityEngine.Object u && !u)) continue;
-            var t = f.FieldType;
-            if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
-            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 3)
-            {
-                var c = all.FirstOrDefault(t.IsInstanceOfType) ?? Child(owner, f.Name, t);
-                f.SetValue(o, c);
-                if (!all.Contains(c)) Fill(c, c.transform, all, depth + 1);
-            }
-            else if (t == typeof(GameObject)) f.SetValue(o, Child(owner, f.Name, typeof(Transform)).gameObject);
-        }
-    }
-
-    private static Component Child(Transform owner, string name, Type t)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(owner, false);
-        return t == typeof(Transform) ? go.transform : go.AddComponent(t);
+        return manager;
     }
 
     /// <summary>The save is written on a background thread: wait until its file is in place.</summary>

@@ -1,19 +1,75 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>A fresh engine and an empty data folder for each test.</summary>
+/// <summary>A fresh engine, game state and data folder for each test.</summary>
 public static class TestEnv
 {
+    private const BindingFlags Statics = BindingFlags.Static | BindingFlags.NonPublic;
+
     public static string Fresh()
     {
         Engine.Reset();
         var dir = Path.Combine(Path.GetTempPath(), "program-tests", Path.GetRandomFileName());
-        Directory.CreateDirectory(dir);
+        Directory.CreateDirectory(dir + "/data");
         Application.persistentDataPath = dir;
         PlayerPrefs.Reload();
+        SaveController.CurrentSlot = 0;
+        // The lazy singletons (the bus with its listeners, the player, the clock, the news texts) and the
+        // balance are made again on their next use; prefabs a test registered go.
+        foreach (var t in new[] { typeof(Events), typeof(MyPlayer), typeof(MyNetworkTime), typeof(NewsLocalization) }) Reset(t);
+        typeof(Balance).GetField("_data", Statics).SetValue(null, null);
+        ((IDictionary)typeof(Resources).GetField("prefabs", Statics).GetValue(null)).Clear();
         return dir;
+    }
+
+    /// <summary>A lazy singleton made again on its next use (ParseObjects: the shipped tables and this folder's state).</summary>
+    public static void Reset(Type singleton) => singleton.GetField("_instance", Statics).SetValue(null, null);
+}
+
+/// <summary>The scene objects a job reaches: each type on its own object, null serialized fields filled with child objects, then activated.</summary>
+internal static class TestScene
+{
+    public static List<Component> Build(params Type[] types)
+    {
+        TestEnv.Fresh();
+        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+        var all = types.Select(t => { var go = new GameObject(t.Name); go.SetActive(false); return go.AddComponent(t); }).ToList();
+        foreach (var c in all.ToArray()) Fill(c, c.transform, all, 0);
+        foreach (var c in all) c.gameObject.SetActive(true);
+        return all;
+    }
+
+    public static T Get<T>(this List<Component> all) => all.OfType<T>().First();
+
+    public static void Fill(object o, Transform owner, List<Component> all, int depth)
+    {
+        foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.GetValue(o) is object v && !(v is UnityEngine.Object u && !u)) continue;
+            var t = f.FieldType;
+            if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+            else if (t == typeof(GameObject)) f.SetValue(o, Child(owner, f.Name, typeof(Transform)).gameObject);
+            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 3)
+            {
+                var c = all.FirstOrDefault(t.IsInstanceOfType) ?? Child(owner, f.Name, t);
+                f.SetValue(o, c);
+                if (!all.Contains(c)) Fill(c, c.transform, all, depth + 1);
+            }
+        }
+    }
+
+    public static Component Child(Transform owner, string name, Type t)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(owner, false);
+        return t == typeof(Transform) ? go.transform : go.AddComponent(t);
     }
 }

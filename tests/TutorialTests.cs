@@ -10,7 +10,6 @@ public class TutorialTests
     private static TutorialController Controller()
     {
         TestScene.Build(typeof(SceneTutorial), typeof(RewardPanel));
-        MyPlayer.instance.tutorial = new TutorialManager();
         var c = SceneTutorial.instance.tutorialController;
         c.messagePanel.gameObject.SetActive(false);
         return c;

@@ -165,8 +165,6 @@ public class WorldTests
     {
         TestEnv.Fresh();
         var tracker = MyPlayer.instance.animals;
-        tracker.Load(null);
-        MyPlayer.instance.statistic.time = 0;
         var spawner = new GameObject("Spawn").AddComponent<SpawnAnimalController>();
         spawner.Load();
         var stego = new GameObject("Stego").AddComponent<AnimalObject>();
