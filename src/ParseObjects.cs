@@ -148,6 +148,16 @@ public class ParseObjects
     }
 
     /// <summary>
+    /// Written at once (not on a worker thread), so a save made on quit is not lost.
+    /// </summary>
+    public static void SaveState<T>(string root, string path, T value) where T : class
+    {
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "data"));
+        using (var writer = new StreamWriter($"{Application.persistentDataPath}/{path}.xml", false))
+            new XmlSerializer(typeof(T), new XmlRootAttribute(root)).Serialize(writer, value);
+    }
+
+    /// <summary>
     /// A copy for the background save, so the game can go on changing the live object.
     /// </summary>
     private static T Snapshot<T>(T value, string root) where T : class

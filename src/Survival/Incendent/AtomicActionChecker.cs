@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Serialization;
 using UnityEngine;
 
@@ -83,15 +82,9 @@ namespace Survival.Incendent
             return log;
         }
 
-        /// <summary>
-        /// Written at once (not on a worker thread), so a save made on quit is not lost.
-        /// </summary>
         static void Save()
         {
-            if (_log == null) return;
-            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "data"));
-            using (var writer = new StreamWriter($"{Application.persistentDataPath}/{PATH}.xml", false))
-                new XmlSerializer(typeof(AtomicActionLog), new XmlRootAttribute(ROOT)).Serialize(writer, _log);
+            if (_log != null) ParseObjects.SaveState(ROOT, PATH, _log);
         }
     }
 

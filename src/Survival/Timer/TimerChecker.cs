@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Serialization;
 using UnityEngine;
 
@@ -114,10 +113,7 @@ namespace Survival.Timer
 
         void Save()
         {
-            if (_timers == null) return;
-            Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "data"));
-            using (var writer = new StreamWriter($"{Application.persistentDataPath}/{PATH}.xml", false))
-                new XmlSerializer(typeof(TimerCollection), new XmlRootAttribute(ROOT)).Serialize(writer, _timers);
+            if (_timers != null) ParseObjects.SaveState(ROOT, PATH, _timers);
         }
     }
 
