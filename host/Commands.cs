@@ -88,6 +88,7 @@ public static class Commands
         if (t == typeof(string)) return text;
         if (t.IsEnum) return Enum.Parse(t, text, true);
         if (t == typeof(bool)) return bool.Parse(text);
+        if (t == typeof(TimeSpan)) return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
         if (Nullable.GetUnderlyingType(t) is Type u) return Convert(text, u);
         if (t == typeof(Vector3)) { var v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray(); return new Vector3(v[0], v[1], v[2]); }
         if (t == typeof(Quaternion)) { var v = text.Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray(); return v.Length == 4 ? new Quaternion(v[0], v[1], v[2], v[3]) : Quaternion.Euler(v[0], v[1], v[2]); }
@@ -117,7 +118,8 @@ public static class Commands
             if (t.IsAssignableFrom(concrete) && concrete.GetConstructor(Type.EmptyTypes) != null && (text.Contains('=') || text.Length == 0))
             {
                 var o = Activator.CreateInstance(concrete);
-                foreach (var pair in text.Split(',', StringSplitOptions.RemoveEmptyEntries))
+                // pairs split at the commas that start a "field=", so a vector's commas stay in its value
+                foreach (var pair in System.Text.RegularExpressions.Regex.Split(text, ",(?=[^,=]+=)").Where(x => x.Length > 0))
                 {
                     var kv = pair.Split('=', 2);
                     var member = concrete.GetMember(kv[0], BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(x => x is FieldInfo || x is PropertyInfo)
@@ -187,7 +189,15 @@ public static class Commands
 
     public static void Click(string path)
     {
-        var button = Resolve(path, out _, out _) ?? throw new ArgumentException(path + " is null");
+        object button;
+        try { button = Resolve(path, out _, out _) ?? throw new ArgumentException(path + " is null"); }
+        // a button that no field holds: the scene's child button of that name under the component
+        catch (ArgumentException) when (path.LastIndexOf('.') > 0)
+        {
+            var owner = (Component)Resolve(path.Substring(0, path.LastIndexOf('.')), out _, out _);
+            var name = path.Substring(path.LastIndexOf('.') + 1);
+            button = owner.GetComponentsInChildren<UnityEngine.UI.Button>(true).FirstOrDefault(b => b.name == name) ?? throw new ArgumentException("no button " + path);
+        }
         // as in Unity, a pointer reaches only an active, interactable button
         if (button is Component c && (!c.gameObject.activeInHierarchy || button.GetType().GetProperty("interactable")?.GetValue(button) is false))
             throw new ArgumentException(path + " is not clickable now");

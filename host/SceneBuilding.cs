@@ -1,6 +1,7 @@
 // The building part of the island scene: the piece prefabs at SpawnBuildingController's paths (a box
 // collider, the "ColorMesh" tint overlay as first child, wall beams, door/window parts, fire), and
-// the build panel shown in build mode with its category toggles and its slot template.
+// the chest's PlayerChest, and the build panel shown in build mode with its category toggles and its
+// slot template, whose button picks the slot's piece.
 using System.Collections.Generic;
 using Survival.Building;
 using Survival.Interface.Game.Building;
@@ -23,7 +24,9 @@ public static partial class SceneBuilder
             door.disableObject = new[] { Child(door.transform, "Frame") };
         Piece<BuildBlockType3>(3, new Vector3(4, 1.5f, 4), 0.75f, "WoodStairs");
         Piece<BuildBlockType4>(4, new Vector3(4, 1, 4), 0.5f, "WoodRoof");
-        Piece<BuildBlockType6>(6, new Vector3(1.2f, 1, 0.8f), 0.5f, "InteriorChest", "Bed");
+        var chest = Piece<BuildBlockType6>(6, new Vector3(1.2f, 1, 0.8f), 0.5f, "InteriorChest", "Bed")[0].gameObject;
+        chest.AddComponent<PlayerChest>();
+        chest.AddComponent<Animator>();
         Piece<BuildBlockType7>(7, new Vector3(0.3f, 0.6f, 0.3f), 0.3f, "WallInteriorTorch");
         Piece<BuildBlockType8>(8, new Vector3(0.5f, 0.5f, 0.5f), 0.25f, "SmallInteriorPot");
         foreach (var fire in Piece<BuildBlockType8>(8, new Vector3(1.5f, 0.6f, 1.5f), 0.3f, "Firecamp"))
@@ -46,6 +49,7 @@ public static partial class SceneBuilder
             s.imgIcon = Child(s.transform, "Icon").AddComponent<Image>();
             s.txtCount = Child(s.transform, "Count").AddComponent<Text>();
             s.btn = s.gameObject.AddComponent<Button>();
+            s.btn.onClick.AddListener(s.BtnClick);
             s.toggle = s.gameObject.AddComponent<Toggle>();
         });
         panel.panelTemplateRectTransform = (RectTransform)slot.transform;
@@ -63,6 +67,7 @@ public static partial class SceneBuilder
         foreach (var name in names)
         {
             var go = Prefab(SpawnBuildingController.PREFAB_PATH + name);
+            go.tag = "House";
             var box = go.AddComponent<BoxCollider>();
             box.size = size;
             box.center = new Vector3(0, centerY, 0);

@@ -1,5 +1,5 @@
 // The offer and shop part of the island scene: the offer panel in its own closed canvas with its
-// 13 layouts, goods tiles and offer list; the option panel with its shop tab; the sale button.
+// 13 layouts, goods tiles, offer list and buttons; the option panel with its shop tab; the sale button.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -45,6 +45,11 @@ public static partial class SceneBuilder
             }
             f.SetValue(panel, arr);
         }
+        panel.BtnNext.onClick.AddListener(panel.BtnNextClick);
+        panel.BtnPrev.onClick.AddListener(panel.BtnPrevClick);
+        foreach (var b in panel.BuyButtons.Concat(panel.WatchButton)) b.onClick.AddListener(panel.BtnBuy);
+        var sales = Root<SalesChecker>();
+        sales.SalesButton.onClick.AddListener(sales.SalesGroopChoose);
         panel.OfferGoodBoxes = GoodBoxes(panel.transform, "Good");
         panel.OfferCardBoxes = GoodBoxes(panel.InterfaceVariants[10].transform, "Card");
 

@@ -1,7 +1,9 @@
 // The player's part of the island scene: the character's camera pivots and colliders, the
-// loot-box spawner, the HUD panels' start states and the camera rig.
+// auto target's trigger, the loot-box spawner, the HUD's buttons, objective marker, floating
+// joystick and Play Games buttons, the panels' start states and the camera rig.
 using Survival.Interface.Game.Offer;
 using UnityEngine;
+using UnityStandardAssets.CrossPlatformInput;
 
 public static partial class SceneBuilder
 {
@@ -19,6 +21,11 @@ public static partial class SceneBuilder
         character.CameraPaviotThird.localPosition = new Vector3(0, 15, -6);
         player.m_CameraController.m_cam = Root<Camera>().transform;
         character.BoxCollider.gameObject.SetActive(false);
+        var autoTarget = Child(player.transform, "AutoTarget");
+        var reach = autoTarget.AddComponent<BoxCollider>();
+        reach.size = new Vector3(80, 20, 80);
+        reach.isTrigger = true;
+        autoTarget.AddComponent<PlayerAutoTarget>();
 
         // Loot boxes: DropItems makes one from this prefab on each EventDropItem.
         var box = Engine.MakePrefab(new GameObject("DropBox"));
@@ -29,7 +36,36 @@ public static partial class SceneBuilder
         drop.Player = player.transform;
         drop.Box = box;
 
+        // The HUD's buttons; attack, run and jump hide in build mode.
+        var joystick = Root<JoystickController>();
+        var hud = joystick.transform;
+        joystick.BtnMove = new[] { Button(hud, "BtnAttack", joystick.AttackButtonClick), Button(hud, "BtnRun", joystick.SpeedButtonSwith), Button(hud, "BtnJump", joystick.JumpButtonClick) };
+        Button(hud, "BtnAction", joystick.SwithActionBtn);
+        Button(hud, "BtnCamera", joystick.SwitchAnimator);
+        Button(hud, "BtnRoulette", joystick.OpenRouletteEgg);
+        Button(hud, "BtnNews", joystick.ShowNewsPanel);
+        Button(hud, "BtnAdmin", joystick.ShowPanelAdmin);
+
+        var marker = Child(hud, "TargetUI");
+        marker.AddComponent<RectTransform>();
+        var target = marker.AddComponent<TargetUI>();
+        Wire(target, marker.transform, 1);
+        target.mainCanvas.sizeDelta = new Vector2(1920, 1080);
+        target.AxeTargetPrefab.AddComponent<SpriteRenderer>();
+
+        var touch = Child(hud, "PanelJoystick").AddComponent<PanelJoystick>();
+        touch.basejoystick = Child(touch.transform, "Base").transform;
+        touch.joystick = Child(touch.basejoystick, "Stick").AddComponent<Joystick>();
+        touch.basejoystick.gameObject.SetActive(false);
+
+        var gpgs = Child(hud, "GPGS").AddComponent<GPGSLogin>();
+        Button(gpgs.transform, "BtnLeaderboard", gpgs.BtnShowLeaderboardUI).AddComponent<GPGSBtn>();
+        Button(gpgs.transform, "BtnAchievements", gpgs.BtnShowAchivmentUI).AddComponent<GPGSBtn>();
+
         var scene = Root<SceneController>();
+        var save = Root<SaveManager>();
+        Button(scene.panelDie.transform, "BtnResurrect", save.BtnResurrectClick);
+        Button(scene.panelDie.transform, "BtnMoveToBed", save.BtnMoveToBedClick);
         scene.panelDie.gameObject.SetActive(false);
         scene.panelAfterResurrect.gameObject.SetActive(false);
         scene.UnderwaterPanel.gameObject.SetActive(false);

@@ -1,6 +1,7 @@
 // The roulette part's scene: the egg roulette under its own canvas (one egg slot per currency of the
 // roulette table, the shared egg-info, take and daily-award popups with their row prefabs), the news
-// canvas, the tutorial popups (closed until the controller opens them) and the music tracks.
+// canvas, the tutorial popups (closed until the controller opens them), the music tracks with their
+// blank clips, and the panels' close, take, info and shop buttons.
 using System.Collections.Generic;
 using Survival.Interface.Game.Roulette;
 using UnityEngine;
@@ -12,11 +13,13 @@ public static partial class SceneBuilder
     {
         // MyMusic requires an AudioSource on its object; the scene's tracks register under their names.
         var managers = Root<MyMusic>().gameObject;
-        managers.AddComponent<AudioSource>();
+        managers.AddComponent<AudioSource>().clip = Resources.Load<AudioClip>("music/Music");
         foreach (var track in new[] { "MusicDay", "MusicNight" })
         {
             var go = Child(managers.transform, track);
-            go.AddComponent<AudioSource>().loop = true;
+            var source = go.AddComponent<AudioSource>();
+            source.loop = true;
+            source.clip = Resources.Load<AudioClip>("music/" + track);
             go.AddComponent<MyMusic>();
         }
 
@@ -26,6 +29,7 @@ public static partial class SceneBuilder
         panel.gameObject.SetActive(false);
         panel.bntLeft.onClick.AddListener(panel.BtnClickLeft);
         panel.bntRight.onClick.AddListener(panel.BtnClickRight);
+        Button(panel.transform, "btnClose", panel.Hide);
 
         var eggInfo = Popup<PanelRouletteEggInfo>(panel.transform, "eggInfo");
         eggInfo.panelTemplateRectTransform = RowPrefab<PanelRouletteEggInfoTemplate>("eggInfoTemplate").GetComponent<RectTransform>();
@@ -36,6 +40,10 @@ public static partial class SceneBuilder
         var dayAward = RowPrefab<PanelRouletteDayAward>("dayAwardTemplate", a => a.info = dayInfo);
         foreach (var c in new Component[] { eggInfo, take, dayInfo }) Wire(c, c.transform, 1);
         dayInfo.btnTake.onClick.AddListener(dayInfo.BtnTakeClick);
+        Button(eggInfo.transform, "btnHide", eggInfo.Hide);
+        Button(take.transform, "btnHide", take.Hide);
+        Button(dayInfo.transform, "btnHide", dayInfo.Hide);
+        Button(dayAward.transform, "btnInfo", dayAward.ShowAwardInfo);
 
         var slots = new List<GameObject>();
         var btns = new List<GameObject>();
@@ -54,6 +62,8 @@ public static partial class SceneBuilder
             Wire(egg, go.transform, 1);
             btns.Add(Button(go.transform, "btnCrash1", egg.BtnCrash1Egg));
             btns.Add(Button(go.transform, "btnCrash10", egg.BtnCrash10Egg));
+            Button(go.transform, "btnInfo", egg.ShowEggInfo);
+            Button(go.transform, "btnShop", () => panel.BtnOpenShop(egg.currency));
             slots.Add(go);
         }
         panel.slots = slots.ToArray();

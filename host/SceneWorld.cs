@@ -64,7 +64,7 @@ public static partial class SceneBuilder
         animals.AddComponent<WorldGroupeAnimalObject>();
         Place<AnimalObject>(animals, "Stego", 700, 700, 1).uniqueId = 1000001;
         Place<AnimalObject>(animals, "Galimim", 5300, 5300, 2).uniqueId = 2000001;
-        foreach (var a in animals.GetComponentsInChildren<AnimalObject>(true)) a.gameObject.AddComponent<AnimalComponentManager>();
+        foreach (var a in animals.GetComponentsInChildren<AnimalObject>(true)) Dress(a);
 
         Prefab("prefab/Static/Stones/stone1");
         var tree = Prefab("prefab/Resources/tree1").AddComponent<ResourceObject>();
@@ -74,8 +74,9 @@ public static partial class SceneBuilder
         foreach (var (name, id) in new[] { ("Stego", 1), ("Galimim", 2) })
         {
             var p = Prefab("prefab/Dinos/" + name);
-            p.AddComponent<AnimalObject>().typeId = id;
-            p.AddComponent<AnimalComponentManager>();
+            var animal = p.AddComponent<AnimalObject>();
+            animal.typeId = id;
+            Dress(animal);
         }
 
         world.TargetPoint = player;
@@ -128,9 +129,19 @@ public static partial class SceneBuilder
         return u;
     }
 
-    /// <summary>A renderer with the static material, and the dissolve material beside it.</summary>
+    /// <summary>An animal's manager, the tag and the box that the auto target looks for.</summary>
+    private static void Dress(AnimalObject a)
+    {
+        a.gameObject.AddComponent<AnimalComponentManager>();
+        a.gameObject.tag = "Animals";
+        a.gameObject.AddComponent<BoxCollider>().size = new Vector3(4, 4, 4);
+    }
+
+    /// <summary>A renderer with the static material, the dissolve material beside it, the tag and a box.</summary>
     private static void Dress(ResourceObject r)
     {
+        r.gameObject.tag = "Resources";
+        r.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 10, 2);
         r.staticMat = new[] { TreeMat };
         r.dissolvingMat = new[] { TreeDissolve };
         r.gameObject.AddComponent<MeshRenderer>().sharedMaterials = new[] { TreeMat };

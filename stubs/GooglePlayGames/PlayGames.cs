@@ -46,9 +46,12 @@ namespace GooglePlayGames
     using GooglePlayGames.BasicApi;
     using GooglePlayGames.BasicApi.SavedGame;
 
-    public class PlayGamesPlatform
+    /// <summary>The platform that Social.Active holds.</summary>
+    public class PlayGamesPlatform : UnityEngine.SocialPlatforms.ISocialPlatform
     {
         public ISavedGameClient SavedGame { get; } = new SignedOutSavedGames();
+        public void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
+        public void ShowAchievementsUI() => UnityEngine.Debug.Log("Achievements UI: not signed in");
 
         private sealed class SignedOutSavedGames : ISavedGameClient
         {

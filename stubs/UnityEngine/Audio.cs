@@ -1,6 +1,6 @@
 // Stand-in for Unity's AudioSource: clip, volume and the play state are kept so they read back;
 // nothing is heard. A non-looping clip with a known length stops playing when that time has passed
-// (audio time runs unscaled).
+// (audio time runs unscaled). A source with a clip starts playing when it is enabled, as playOnAwake asks.
 namespace UnityEngine
 {
     public sealed class AudioSource : Behaviour
@@ -11,6 +11,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public bool loop { get; set; }
         public float spatialBlend { get; set; }
+        public bool playOnAwake { get; set; } = true;
 
         /// <summary>Seconds into the clip.</summary>
         public float time => !playing ? 0 : System.Math.Max(0, (paused ? pausedAt : Time.unscaledTime) - startedAt);
@@ -32,6 +33,7 @@ namespace UnityEngine
         public void Pause() { if (playing && !paused) { paused = true; pausedAt = Time.unscaledTime; } }
         public void UnPause() { if (paused) { paused = false; startedAt += Time.unscaledTime - pausedAt; } }
 
+        private void OnEnable() { if (playOnAwake && clip != null) Play(); }
         private void OnDisable() { playing = false; paused = false; }
     }
 }

@@ -376,7 +376,7 @@ namespace UnityEngine
             finally { building = false; }
             clone.name = srcGo.name + "(Clone)";
             clone.isPrefab = false;
-            foreach (var kv in map) if (kv.Value is Component comp) Remap(comp, map);
+            foreach (var kv in map) if (kv.Value is Component comp) Remap(comp, map, srcGo.isPrefab);
             var t = clone.transform;
             t.localPosition = srcGo.transform.localPosition; t.localRotation = srcGo.transform.localRotation; t.localScale = srcGo.transform.localScale;
             bool activeWas = clone.activeSelfFlag;
@@ -416,7 +416,7 @@ namespace UnityEngine
             return go;
         }
 
-        private static void Remap(Component c, Dictionary<Object, Object> map)
+        private static void Remap(Component c, Dictionary<Object, Object> map, bool prefab)
         {
             for (var type = c.GetType(); type != null && type != typeof(Component); type = type.BaseType)
             {
@@ -425,6 +425,7 @@ namespace UnityEngine
                     if (f.FieldType.IsValueType || f.FieldType == typeof(string)) continue;
                     var v = f.GetValue(c);
                     if (v is Object o) { if (map.TryGetValue(o, out var n)) f.SetValue(c, n); }
+                    else if (v is Events.UnityEventBase ev && prefab) f.SetValue(c, ev.CloneWired(map));
                     else if (v is ICloneOnInstantiate k) f.SetValue(c, k.CloneForInstantiate());
                     else if (v is Array arr && !(v is byte[]))
                     {

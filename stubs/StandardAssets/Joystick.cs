@@ -1,3 +1,5 @@
+// Stand-in for Unity Standard Assets' on-screen Joystick (CrossPlatformInput): the stick the floating
+// PanelJoystick moves, feeding the Horizontal and Vertical virtual axes.
 using UnityEngine;
 using UnityEngine.EventSystems;
 
