@@ -370,7 +370,6 @@ public class MyGameManager
 
             PlayerPrefs.SetFloat("musicVolume", value);
             save();
-            MyMusic.volume = value;
         }
     }
 

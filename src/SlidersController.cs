@@ -136,7 +136,7 @@ public class SlidersController : MonoBehaviour
 			return;
 
 		// cannot use food if tutorial have not passed
-		if ((int)MyPlayer.instance.tutorial.EnergyQuestTutorialStep < (int)TutorialElement.TutorialStep.BerServiceQuest_2_Finished)
+		if (MyPlayer.instance.tutorial.EnergyQuestTutorialStep < TutorialElement.TutorialStep.BerServiceQuest_2_Finished)
 			return;
 
 		PlayerItemsTemplate item = MyPlayer.instance.items.GetItemWithStat(StatEnum.FOOD);

@@ -7,17 +7,12 @@ public class AppTests
     public void SettingsAreKeptAcrossARestartOfPlayerPrefs()
     {
         TestEnv.Fresh();
+        Assert.True(MyGameManager.firstLaunchBegin);
         MyGameManager.musicVolume = 0.25f;
+        MyGameManager.firstLaunchBegin = false;
         PlayerPrefs.Reload();
         Assert.Equal(0.25f, MyGameManager.musicVolume);
-    }
-
-    [Fact]
-    public void LaunchFlagsAreStoredInverted()
-    {
-        TestEnv.Fresh();
-        Assert.True(MyGameManager.firstLaunchBegin);
-        MyGameManager.firstLaunchBegin = false;
+        // the launch flag is stored inverted
         Assert.Equal(1, PlayerPrefs.GetInt("firstLaunchBegin"));
         Assert.False(MyGameManager.firstLaunchBegin);
     }

@@ -134,7 +134,7 @@ public class TutorialTests
             return track;
         }).ToList();
         tracks[1].localVolume = 0.5f;
-        MyGameManager.musicVolume = 0.4f;
+        MyMusic.volume = 0.4f;
         Assert.Equal(0.4f, tracks[0].audio.volume, 3);
         Assert.Equal(0.2f, tracks[1].audio.volume, 3);
     }
