@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Survival.Interface.Game.Offer;
 using Survival.Interface.Game.Roulette;
@@ -6,12 +7,18 @@ using Xunit;
 
 public class RouletteTests
 {
-    private static PanelRouletteEgg Egg(Currency currency)
+    private static List<Component> all;
+
+    /// <summary>The egg panel of that currency, in a new scene unless <paramref name="same"/>.</summary>
+    private static PanelRouletteEgg Egg(Currency currency, bool same = false)
     {
-        var all = TestScene.Build(typeof(SceneIsland), typeof(SceneController), typeof(SceneQuest), typeof(SceneOption), typeof(RewardPanel),
-            typeof(EssencesBonusManager), typeof(MenuSound), typeof(PanelRoulette));
-        all.Get<PanelRoulette>().gameObject.AddComponent<Canvas>();
-        all.Get<RewardPanel>().panel.SetActive(false);
+        if (!same)
+        {
+            all = TestScene.Build(typeof(SceneIsland), typeof(SceneController), typeof(SceneQuest), typeof(SceneOption), typeof(RewardPanel),
+                typeof(EssencesBonusManager), typeof(MenuSound), typeof(PanelRoulette));
+            all.Get<PanelRoulette>().gameObject.AddComponent<Canvas>();
+            all.Get<RewardPanel>().panel.SetActive(false);
+        }
         var go = new GameObject("egg" + currency);
         go.SetActive(false);
         go.AddComponent<Animator>();
@@ -65,9 +72,10 @@ public class RouletteTests
     }
 
     [Fact]
-    public void AReachedThresholdIsTakenOnceAndTheDailyResetClearsCountAndTakes()
+    public void AReachedThresholdIsTakenOnceAndEachCurrencysDailyResetClearsItsCountAndTakes()
     {
         var egg = Egg(Currency.GOLD);
+        var crystal = Egg(Currency.CRYSTAL_EGG, true);
         var marker = egg.dayAward.GetComponentsInChildren<PanelRouletteDayAward>(true).First(m => m.day.count == 10);
         marker.UpdateCount(9);
         marker.ShowAwardInfo();
@@ -86,10 +94,17 @@ public class RouletteTests
         egg.gameObject.SetActive(false);
         egg.gameObject.SetActive(true);
         Assert.Equal(12, PlayerPrefs.GetInt("RouletteCountGOLD"));
-        PlayerPrefsX.SetLong("NextRouletteTime", BelnoFen.Utility.MyUtils.getTimeSec() - 1);
-        egg.gameObject.SetActive(false);
-        egg.gameObject.SetActive(true);
-        Assert.Equal(0, PlayerPrefs.GetInt("RouletteCountGOLD"));
+        var crystalMarker = crystal.dayAward.GetComponentsInChildren<PanelRouletteDayAward>(true).First(m => m.day.count == 3);
+        crystalMarker.isTaked = true;
+        PlayerPrefs.SetInt("RouletteCountCRYSTAL_EGG", 12);
+        foreach (var e in new[] { egg, crystal })
+        {
+            PlayerPrefsX.SetLong("NextRouletteTime" + e.currency, BelnoFen.Utility.MyUtils.getTimeSec() - 1);
+            e.gameObject.SetActive(false);
+            e.gameObject.SetActive(true);
+            Assert.Equal(0, PlayerPrefs.GetInt("RouletteCount" + e.currency));
+        }
         Assert.False(marker.isTaked);
+        Assert.False(crystalMarker.isTaked);
     }
 }

@@ -49,16 +49,12 @@ namespace Survival.Interface.Game.Roulette
             }
         }
 
-        /// <summary>
-        /// The key does not include the currency, so every currency panel reads and writes one
-        /// shared reset time.
-        /// </summary>
         private long rouletteTime
         {
-            get { return PlayerPrefsX.GetLong("NextRouletteTime", 0); }
+            get { return PlayerPrefsX.GetLong("NextRouletteTime" + currency, 0); }
             set
             {
-                PlayerPrefsX.SetLong("NextRouletteTime", value);
+                PlayerPrefsX.SetLong("NextRouletteTime" + currency, value);
                 PlayerPrefs.Save();
             }
         }
