@@ -112,24 +112,24 @@ public class QuestTests
     }
 
     [Fact]
-    public void ClaimingARepeatableQuestGrantsAndStartsItAgainUntilItsRepeatsAreSpent()
+    public void ARepeatableQuestWaitsForItsClaimAndStartsAgainUnclaimedUntilItsRepeatsAreSpent()
     {
         Start();
-        var wood = ParseObjects.instance.incendent.Incindents.SelectMany(x => x.Incindents).First(x => x.Name == "quest_wood");
-        wood.Properties.Repeats.Repeats = 2;
-        Completed.Add(wood);
-        float gold = Balance.golds;
-        checker.ClaimReward(wood);
-        Assert.Equal(gold + 100, Balance.golds);
-        Assert.Equal(1, wood.Properties.Repeats.Repeats);
-        Assert.Contains(Started, x => x.Name == "quest_wood");
-        Assert.DoesNotContain(Completed, x => x.Name == "quest_wood");
-
-        Started.Remove(wood);
-        Completed.Add(wood);
-        checker.ClaimReward(wood);
-        Assert.Equal(0, wood.Properties.Repeats.Repeats);
-        Assert.DoesNotContain(Started, x => x.Name == "quest_wood");
+        Log(Got("Wood", 10));
+        Engine.Run(2);
+        for (int left = 2; left >= 0; left--)
+        {
+            Log(Got("Wood", 30));
+            Engine.Run(3);
+            var done = Completed.Single(x => x.Name == "quest_wood");
+            Assert.False(done.Quest.Claimed);
+            Assert.DoesNotContain(Started, x => x.Name == "quest_wood");
+            float gold = Balance.golds;
+            checker.ClaimReward(done);
+            Assert.Equal(gold + 100, Balance.golds);
+            Assert.Equal(left, done.Properties.Repeats.Repeats);
+            Assert.Equal(left > 0, Started.Any(x => x.Name == "quest_wood" && !x.Quest.Claimed));
+        }
     }
 
     [Fact]

@@ -888,6 +888,7 @@ namespace Survival.Incendent
             }
             
             SetTimer(incendent);
+            incendent.Quest.Claimed = false;
 
             // Each Time action gets its own new timer on every start; the previous guid is
             // overwritten.
@@ -957,6 +958,11 @@ namespace Survival.Incendent
                     if (ParseObjects.instance.CurrentUserIncendents.Started[SaveController.CurrentSlot].Contains(
                             ParseObjects.instance.incendent.Incindents[i].Incindents[j],
                             new IncendentNameComparer()))
+                        continue;
+
+                    // A completed run is not started again before its reward is claimed.
+                    if (ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Any(x =>
+                            x.Name == ParseObjects.instance.incendent.Incindents[i].Incindents[j].Name && !x.Quest.Claimed))
                         continue;
 
                     if (ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Contains(
