@@ -15,20 +15,23 @@ namespace Survival.Incendent
         [XmlAttribute("check")] public bool Check;
         [XmlAttribute("amount")] public float Amount;
         [XmlIgnore] public float? MaxAmount;
-        [XmlAttribute("max_amount")] public string MaxAmountXml { get => XmlNullable.Text(MaxAmount); set => MaxAmount = XmlNullable.Float(value); }
+        [XmlAttribute("max_amount")] public float MaxAmountXml { get => MaxAmount.GetValueOrDefault(); set => MaxAmount = value; }
+        [XmlIgnore] public bool MaxAmountXmlSpecified => MaxAmount.HasValue;
         [XmlAttribute("current_amount")] public float CurrentAmount;
 
         /// <summary>
         /// Weighted actions of a condition are alternatives: one of them is drawn at quest start.
         /// </summary>
         [XmlIgnore] public float? Weight;
-        [XmlAttribute("weight")] public string WeightXml { get => XmlNullable.Text(Weight); set => Weight = XmlNullable.Float(value); }
+        [XmlAttribute("weight")] public float WeightXml { get => Weight.GetValueOrDefault(); set => Weight = value; }
+        [XmlIgnore] public bool WeightXmlSpecified => Weight.HasValue;
 
         /// <summary>
         /// Currency the action can be skipped for; null means it cannot be skipped.
         /// </summary>
         [XmlIgnore] public Currency? CurrencySkip;
-        [XmlAttribute("currency_skip")] public string CurrencySkipXml { get => CurrencySkip?.ToString(); set => CurrencySkip = XmlNullable.Enum<Currency>(value); }
+        [XmlAttribute("currency_skip")] public Currency CurrencySkipXml { get => CurrencySkip.GetValueOrDefault(); set => CurrencySkip = value; }
+        [XmlIgnore] public bool CurrencySkipXmlSpecified => CurrencySkip.HasValue;
         [XmlAttribute("switch")] public SkipSwitch Switch;
         [XmlAttribute("cost")] public float Cost;
 

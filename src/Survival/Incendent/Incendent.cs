@@ -17,7 +17,8 @@ namespace Survival.Incendent
         /// against the other weighted candidates of its group.
         /// </summary>
         [XmlIgnore] public float? Weight;
-        [XmlAttribute("weight")] public string WeightXml { get => XmlNullable.Text(Weight); set => Weight = XmlNullable.Float(value); }
+        [XmlAttribute("weight")] public float WeightXml { get => Weight.GetValueOrDefault(); set => Weight = value; }
+        [XmlIgnore] public bool WeightXmlSpecified => Weight.HasValue;
 
         [XmlElement("quest")] public Quest Quest;
         [XmlElement("properties")] public IncendentProperties Properties;

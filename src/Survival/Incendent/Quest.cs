@@ -30,12 +30,15 @@ namespace Survival.Incendent
         /// callers can tell "not set" from zero.
         /// </summary>
         [XmlIgnore] public int? Repeats;
-        [XmlAttribute("repeat")] public string RepeatsXml { get => XmlNullable.Text(Repeats); set => Repeats = XmlNullable.Int(value); }
+        [XmlAttribute("repeat")] public int RepeatsXml { get => Repeats.GetValueOrDefault(); set => Repeats = value; }
+        [XmlIgnore] public bool RepeatsXmlSpecified => Repeats.HasValue;
         [XmlIgnore] public float? Cost;
-        [XmlAttribute("cost")] public string CostXml { get => XmlNullable.Text(Cost); set => Cost = XmlNullable.Float(value); }
+        [XmlAttribute("cost")] public float CostXml { get => Cost.GetValueOrDefault(); set => Cost = value; }
+        [XmlIgnore] public bool CostXmlSpecified => Cost.HasValue;
         [XmlAttribute("ratio")] public float Ratio;
         [XmlIgnore] public int? Count;
-        [XmlAttribute("count")] public string CountXml { get => XmlNullable.Text(Count); set => Count = XmlNullable.Int(value); }
+        [XmlAttribute("count")] public int CountXml { get => Count.GetValueOrDefault(); set => Count = value; }
+        [XmlIgnore] public bool CountXmlSpecified => Count.HasValue;
         [XmlAttribute("currency")] public Currency Currency;
     }
 
@@ -44,7 +47,8 @@ namespace Survival.Incendent
     {
         [XmlAttribute("timer")] public float Timer;
         [XmlIgnore] public float? Cost;
-        [XmlAttribute("cost")] public string CostXml { get => XmlNullable.Text(Cost); set => Cost = XmlNullable.Float(value); }
+        [XmlAttribute("cost")] public float CostXml { get => Cost.GetValueOrDefault(); set => Cost = value; }
+        [XmlIgnore] public bool CostXmlSpecified => Cost.HasValue;
         [XmlAttribute("ratio")] public float Ratio;
         [XmlAttribute("count")] public int Count;
         [XmlAttribute("currency")] public Currency Currency;

@@ -21,7 +21,10 @@ namespace Survival.Interface.Game.Offer
         public int? Sort;
 
         [XmlAttribute("sort")]
-        public string SortXml { get { return XmlNullable.Text(Sort); } set { Sort = XmlNullable.Int(value); } }
+        public int SortXml { get { return Sort.GetValueOrDefault(); } set { Sort = value; } }
+
+        [XmlIgnore]
+        public bool SortXmlSpecified { get { return Sort.HasValue; } }
 
         [XmlAttribute("currency")]
         public Currency Currency;
@@ -151,7 +154,10 @@ namespace Survival.Interface.Game.Offer
         public float? Duration;
 
         [XmlAttribute("duration")]
-        public string DurationXml { get { return XmlNullable.Text(Duration); } set { Duration = XmlNullable.Float(value); } }
+        public float DurationXml { get { return Duration.GetValueOrDefault(); } set { Duration = value; } }
+
+        [XmlIgnore]
+        public bool DurationXmlSpecified { get { return Duration.HasValue; } }
 
         [XmlAttribute("actual_start_time")]
         public DateTime ActualStartTime;
@@ -186,7 +192,10 @@ namespace Survival.Interface.Game.Offer
         public int? Quantity;
 
         [XmlAttribute("quantity")]
-        public string QuantityXml { get { return XmlNullable.Text(Quantity); } set { Quantity = XmlNullable.Int(value); } }
+        public int QuantityXml { get { return Quantity.GetValueOrDefault(); } set { Quantity = value; } }
+
+        [XmlIgnore]
+        public bool QuantityXmlSpecified { get { return Quantity.HasValue; } }
 
         [XmlAttribute("interval_duration")]
         public float IntervalDuration;
