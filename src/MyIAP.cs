@@ -1,3 +1,4 @@
+using System.Linq;
 using Survival.Incendent;
 using Survival.Interface.Game.Offer;
 using UnityEngine;
@@ -98,11 +99,13 @@ public class MyIAP : IStoreListener
     }
 
     /// <summary>
-    /// A paid offer gives its goods and counts as bought.
+    /// A paid offer gives its goods and counts as bought: the running (presented) offer, which the
+    /// panel reads.
     /// </summary>
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
-        Offer offer = OfferChecker.Instance.GetOffer(e.purchasedProduct.definition.id);
+        string id = e.purchasedProduct.definition.id;
+        Offer offer = OfferChecker.Instance.PresentedOffers.FirstOrDefault(o => o.Name == id) ?? OfferChecker.Instance.GetOffer(id);
         if (offer != null)
         {
             ShopTemplateActionsItems[] items;

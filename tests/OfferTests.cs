@@ -1,8 +1,11 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Survival.Incendent;
 using Survival.Interface.Game.Offer;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class OfferTests
@@ -131,5 +134,36 @@ public class OfferTests
         card.Card.CardStart = card.Card.CardStart.AddDays(-1.5);
         Assert.Equal(ClaimButtonState.Claim, c.ClaimButtonStateCheck());
         Assert.Equal(2, c.CardIntervalNum.Value);
+    }
+
+    /// <summary>A real-money purchase the test itself pays.</summary>
+    private static void BuyPaid(string name)
+    {
+        TestStore.MarkPaid(name);
+        MyIAP.instance.Buy(name);
+        Engine.Step();
+    }
+
+    [Fact]
+    public void APaidCardIsClaimedAfterARestartAndAfterARebuy()
+    {
+        var c = Start();
+        // a restart: the offers saved (on a background thread) and loaded again
+        c.SaveAllOffers();
+        Assert.True(SpinWait.SpinUntil(() => File.Exists(Application.persistentDataPath + "/data/currentOffers.xml"), 5000));
+        TestEnv.Reset(typeof(ParseObjects));
+        c.Init();
+        var card = Select(c, "offer_card_week");
+        for (int run = 0; run < 2; run++)
+        {
+            float eggs = Balance.crystalEgg;
+            BuyPaid(card.Name);
+            Assert.Equal(eggs + 20, Balance.crystalEgg);
+            Assert.Equal(ClaimButtonState.Claim, c.ClaimButtonStateCheck());
+            c.OfferPanel.BtnClaimCard();
+            Assert.Equal("Apple x10", RewardPanel.Instance.textRewards.text.Trim());
+            card.Card.CardStart = card.Card.CardStart.AddDays(-3);
+            Assert.Equal(ClaimButtonState.Buy, c.ClaimButtonStateCheck());
+        }
     }
 }

@@ -913,10 +913,11 @@ namespace Survival.Interface.Game.Offer
 			{
 				this.BuyedOffers.Add(buyedOffer);
 			}
-			// Buying a card offer restarts its card, even if it was bought before.
+			// Buying a card offer restarts its card with no interval claimed, even if it was bought before.
 			if (buyedOffer.Card != null)
 			{
 				buyedOffer.Card.CardStart = MyNetworkTime.Instance.GetTimeUTC();
+				buyedOffer.Card.ClaimedIntervals.Clear();
 			}
 			this.SaveAllOffers();
 		}
