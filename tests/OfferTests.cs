@@ -166,4 +166,20 @@ public class OfferTests
             Assert.Equal(ClaimButtonState.Buy, c.ClaimButtonStateCheck());
         }
     }
+
+    [Fact]
+    public void TheSubscriptionGivesItsEggsDaily()
+    {
+        var c = Start();
+        var sub = Select(c, "subscription_dividends");
+        c.CheckBuyOffer(sub);
+        for (int day = 0; day < 2; day++)
+        {
+            float eggs = Balance.crystalEgg;
+            c.OfferPanel.BtnClaimCard();
+            Assert.Equal(eggs + 5, Balance.crystalEgg);
+            Assert.Equal(ClaimButtonState.Wait, c.ClaimButtonStateCheck());
+            sub.TimeParams.StartTime = sub.TimeParams.StartTime.AddDays(-1);
+        }
+    }
 }
