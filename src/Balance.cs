@@ -40,6 +40,8 @@ public static class Balance
     public static bool noAds
     {
         get { return Data.NoAds; }
+        // set by a paid no-ads purchase only (MyIAP), not by the host or a setting
+        internal set { Data.NoAds = value; BalanceDataCollection.SaveCurrentBalance(Data); }
     }
 
     public static bool showAds

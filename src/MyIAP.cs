@@ -100,7 +100,7 @@ public class MyIAP : IStoreListener
 
     /// <summary>
     /// A paid offer gives its goods and counts as bought: the running (presented) offer, which the
-    /// panel reads.
+    /// panel reads; a no-ads offer switches ads off.
     /// </summary>
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
@@ -114,6 +114,10 @@ public class MyIAP : IStoreListener
             OfferChecker.Instance.GetGoodsCollections(offer, out items, out moneys, out pets);
             RewardPanel.Instance.Show(items, moneys, pets, Currency.REAL, new ActionEntityWhereFromOffer { Name = offer.Name });
             OfferChecker.Instance.CheckBuyOffer(offer);
+            if (offer.IsNoAds)
+            {
+                Balance.noAds = true;
+            }
             Analytics.OfferStatistic(Currency.REAL.ToString(), offer.Name);
             WorldEvents.OfferBuy();
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Survival.Incendent;
 using Survival.Interface.Game.Offer;
+using Survival.Save;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -165,6 +166,16 @@ public class OfferTests
             card.Card.CardStart = card.Card.CardStart.AddDays(-3);
             Assert.Equal(ClaimButtonState.Buy, c.ClaimButtonStateCheck());
         }
+    }
+
+    [Fact]
+    public void APaidNoAdsOfferSwitchesAdsOffForGood()
+    {
+        var c = Start();
+        Select(c, "subscription_dividends");
+        BuyPaid("subscription_dividends");
+        Assert.True(Balance.noAds);
+        Assert.True(SpinWait.SpinUntil(() => BalanceDataCollection.LoadFromPersistentData(Application.persistentDataPath + "/data").NoAds, 5000));
     }
 
     [Fact]
