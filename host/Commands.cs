@@ -25,7 +25,7 @@ public static class Commands
     }
 
     /// <summary>Resolves "Type.member.member": the live component (or singleton instance) then its members.</summary>
-    public static object Resolve(string path, out object owner, out MemberInfo last)
+    public static object Resolve(string path, out object owner, out MemberInfo last, bool open = false)
     {
         var parts = path.Split('.');
         int i = 1;
@@ -38,7 +38,7 @@ public static class Commands
         owner = null; last = null;
         if (i < parts.Length && type.GetMember(parts[i], All).Any(m => IsStatic(m)))
         {
-            last = type.GetMember(parts[i], All).First(IsStatic);
+            last = Open(type.GetMember(parts[i], All).First(IsStatic), open);
             owner = null;
             cur = Get(null, last);
             i++;
@@ -57,13 +57,17 @@ public static class Commands
                 owner = null; last = null;
                 continue;
             }
-            var m = cur.GetType().GetMember(parts[i], All).FirstOrDefault(x => x is FieldInfo || x is PropertyInfo)
-                    ?? throw new ArgumentException("no member " + parts[i] + " on " + cur.GetType().Name);
+            var m = Open(cur.GetType().GetMember(parts[i], All).FirstOrDefault(x => x is FieldInfo || x is PropertyInfo)
+                    ?? throw new ArgumentException("no member " + parts[i] + " on " + cur.GetType().Name), open);
             owner = cur; last = m;
             cur = Get(cur, m);
         }
         return cur;
     }
+
+    /// <summary>For call and set (open): only what a button or Unity's inspector reaches, a public member or a serialized field.</summary>
+    private static MemberInfo Open(MemberInfo m, bool open) => !open || (m is FieldInfo f ? f.IsPublic || f.IsDefined(typeof(SerializeField)) : m is PropertyInfo p && p.GetGetMethod() != null)
+        ? m : throw new ArgumentException("refused: " + m.Name + " is neither public nor a serialized field");
 
     private static bool IsStatic(MemberInfo m) => m is FieldInfo f ? f.IsStatic : m is PropertyInfo p ? (p.GetGetMethod(true)?.IsStatic ?? false) : m is MethodInfo mi && mi.IsStatic;
     private static object Get(object o, MemberInfo m) => m is FieldInfo f ? f.GetValue(o) : ((PropertyInfo)m).GetValue(o);
@@ -95,7 +99,7 @@ public static class Commands
         if (t.IsPrimitive || t == typeof(decimal)) return System.Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
         if (text == "null") return null;
         // a value reached by a path: @Type.member.0...
-        if (text.StartsWith("@")) return Resolve(text.Substring(1), out _, out _);
+        if (text.StartsWith("@")) return Resolve(text.Substring(1), out _, out _, true);
         if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
         {
             var et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
@@ -141,7 +145,7 @@ public static class Commands
         Type type;
         try
         {
-            self = Resolve(target, out _, out _);
+            self = Resolve(target, out _, out _, true);
             type = self.GetType();
         }
         catch (ArgumentException) when (!target.Contains('.'))
@@ -149,10 +153,10 @@ public static class Commands
             type = FindType(target);
             self = null;
         }
-        var candidates = type.GetMethods(All).Where(m => m.Name == method && !m.IsGenericMethodDefinition)
+        var candidates = type.GetMethods(All).Where(m => m.Name == method && !m.IsGenericMethodDefinition && m.IsPublic)
             .Where(m => m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue || p.IsOptional || p.IsOut))
             .OrderBy(m => m.GetParameters().Length).ToList();
-        if (candidates.Count == 0) throw new ArgumentException("no method " + type.Name + "." + method + " taking " + args.Length + " arguments");
+        if (candidates.Count == 0) throw new ArgumentException("no public method " + type.Name + "." + method + " taking " + args.Length + " arguments");
         Exception last = null;
         foreach (var m in candidates)
         {
@@ -179,9 +183,9 @@ public static class Commands
 
     public static void Set(string path, string value)
     {
-        Resolve(path, out var owner, out var member);
+        Resolve(path, out var owner, out var member, true);
         if (member is FieldInfo f) f.SetValue(owner, Convert(value, f.FieldType));
-        else if (member is PropertyInfo p) p.SetValue(owner, Convert(value, p.PropertyType));
+        else if (member is PropertyInfo p && p.GetSetMethod() != null) p.SetValue(owner, Convert(value, p.PropertyType));
         else throw new ArgumentException("cannot set " + path);
     }
 

@@ -1,9 +1,12 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the store knows every product the game adds and
 // answers each purchase request on the next frame: unpaid (OnPurchaseFailed, PaymentDeclined)
 // unless a test marked that product's next purchase paid with TestStore.MarkPaid, in which case
-// the game's ProcessPurchase gets it. Prices are not known here (empty price text).
+// the game's ProcessPurchase gets it. Prices are not known here (empty price text). MarkPaid is
+// internal, seen by the tests' assembly only.
 using System.Collections.Generic;
 using System.Linq;
+
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
 
 namespace UnityEngine.Purchasing
 {
@@ -92,7 +95,7 @@ namespace UnityEngine.Purchasing
         private static readonly HashSet<string> paid = new HashSet<string>();
 
         /// <summary>Marks the next purchase of this product paid (once).</summary>
-        public static void MarkPaid(string productId) => paid.Add(productId);
+        internal static void MarkPaid(string productId) => paid.Add(productId);
 
         internal sealed class Controller : IStoreController, IExtensionProvider
         {
