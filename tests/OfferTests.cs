@@ -1,8 +1,12 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Threading;
 using Survival.Incendent;
 using Survival.Interface.Game.Offer;
+using Survival.Save;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 public class OfferTests
@@ -131,5 +135,62 @@ public class OfferTests
         card.Card.CardStart = card.Card.CardStart.AddDays(-1.5);
         Assert.Equal(ClaimButtonState.Claim, c.ClaimButtonStateCheck());
         Assert.Equal(2, c.CardIntervalNum.Value);
+    }
+
+    /// <summary>A real-money purchase the test itself pays.</summary>
+    private static void BuyPaid(string name)
+    {
+        TestStore.MarkPaid(name);
+        MyIAP.instance.Buy(name);
+        Engine.Step();
+    }
+
+    [Fact]
+    public void APaidCardIsClaimedAfterARestartAndAfterARebuy()
+    {
+        var c = Start();
+        // a restart: the offers saved (on a background thread) and loaded again
+        c.SaveAllOffers();
+        Assert.True(SpinWait.SpinUntil(() => File.Exists(Application.persistentDataPath + "/data/currentOffers.xml"), 5000));
+        TestEnv.Reset(typeof(ParseObjects));
+        c.Init();
+        var card = Select(c, "offer_card_week");
+        for (int run = 0; run < 2; run++)
+        {
+            float eggs = Balance.crystalEgg;
+            BuyPaid(card.Name);
+            Assert.Equal(eggs + 20, Balance.crystalEgg);
+            Assert.Equal(ClaimButtonState.Claim, c.ClaimButtonStateCheck());
+            c.OfferPanel.BtnClaimCard();
+            Assert.Equal("Apple x10", RewardPanel.Instance.textRewards.text.Trim());
+            card.Card.CardStart = card.Card.CardStart.AddDays(-3);
+            Assert.Equal(ClaimButtonState.Buy, c.ClaimButtonStateCheck());
+        }
+    }
+
+    [Fact]
+    public void APaidNoAdsOfferSwitchesAdsOffForGood()
+    {
+        var c = Start();
+        Select(c, "subscription_dividends");
+        BuyPaid("subscription_dividends");
+        Assert.True(Balance.noAds);
+        Assert.True(SpinWait.SpinUntil(() => BalanceDataCollection.LoadFromPersistentData(Application.persistentDataPath + "/data").NoAds, 5000));
+    }
+
+    [Fact]
+    public void TheSubscriptionGivesItsEggsDaily()
+    {
+        var c = Start();
+        var sub = Select(c, "subscription_dividends");
+        c.CheckBuyOffer(sub);
+        for (int day = 0; day < 2; day++)
+        {
+            float eggs = Balance.crystalEgg;
+            c.OfferPanel.BtnClaimCard();
+            Assert.Equal(eggs + 5, Balance.crystalEgg);
+            Assert.Equal(ClaimButtonState.Wait, c.ClaimButtonStateCheck());
+            sub.TimeParams.StartTime = sub.TimeParams.StartTime.AddDays(-1);
+        }
     }
 }
