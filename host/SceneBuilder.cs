@@ -16,7 +16,7 @@ using Object = UnityEngine.Object;
 public static partial class SceneBuilder
 {
     private const BindingFlags Inst = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-    private static readonly List<Component> roots = new List<Component>();
+    internal static readonly List<Component> roots = new List<Component>();
 
     /// <summary>The island scene's objects: name, components, active at start.</summary>
     private static readonly (string name, Type[] types, bool active)[] island =
@@ -81,9 +81,18 @@ public static partial class SceneBuilder
 
     public static void Build(string scene)
     {
+        var objects = Objects(island.Select(o => (o.name, o.types)));
+        WireApp(); WirePlayer(); WireQuests(); WireOffers(); WireRoulette(); WireBuilding(); WireWorld();
+        Zenject.SceneContext.Run();
+        for (int i = 0; i < objects.Count; i++) if (island[i].active) objects[i].SetActive(true);
+    }
+
+    /// <summary>Each object inactive with its components, then their null serialized fields wired: the island's, or a test's few.</summary>
+    internal static List<GameObject> Objects(IEnumerable<(string name, Type[] types)> list)
+    {
         roots.Clear();
         var objects = new List<GameObject>();
-        foreach (var (name, types, active) in island)
+        foreach (var (name, types) in list)
         {
             var go = new GameObject(name);
             go.SetActive(false);
@@ -92,9 +101,7 @@ public static partial class SceneBuilder
             objects.Add(go);
         }
         foreach (var c in roots.ToArray()) Wire(c, c.transform, 0);
-        WireApp(); WirePlayer(); WireQuests(); WireOffers(); WireRoulette(); WireBuilding(); WireWorld();
-        Zenject.SceneContext.Run();
-        for (int i = 0; i < objects.Count; i++) if (island[i].active) objects[i].SetActive(true);
+        return objects;
     }
 
     // Each part's own scene wiring (array sizes, prefabs, registered resources), in host/Scene<Part>.cs.
@@ -110,7 +117,7 @@ public static partial class SceneBuilder
     private static T Root<T>() where T : Component => (T)roots.FirstOrDefault(r => r is T);
 
     /// <summary>Fills the null serialized fields of a component or settings object.</summary>
-    private static void Wire(object o, Transform owner, int depth)
+    internal static void Wire(object o, Transform owner, int depth)
     {
         for (var type = o.GetType(); type != null && type != typeof(object) && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
         {

@@ -21,7 +21,7 @@ public class OfferTests
         var closed = new GameObject("OfferCanvas");
         closed.SetActive(false);
         var panel = TestScene.Child(closed.transform, "OfferPanel", typeof(PanelOfferBuy));
-        TestScene.Fill(panel, panel.transform, all, 1);
+        SceneBuilder.Wire(panel, panel.transform, 1);
         // The list of the closed panel: made (Awake) but not shown.
         var scroll = ((PanelOfferBuy)panel).OffersScroll.gameObject;
         scroll.transform.SetParent(null);
@@ -29,7 +29,7 @@ public class OfferTests
         scroll.SetActive(false);
         var checker = new GameObject("Offers").AddComponent<OfferChecker>();
         checker.OfferPanel = (PanelOfferBuy)panel;
-        TestScene.Fill(checker, checker.transform, all, 1);
+        SceneBuilder.Wire(checker, checker.transform, 1);
         checker.Init();
         Engine.Step();
         return checker;

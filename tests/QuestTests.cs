@@ -32,7 +32,7 @@ public class QuestTests
         panel.QuestIndex = new IntReactiveProperty(-1);
         var menu = (MenuQuestContainer)TestScene.Child(closed.transform, "Menu", typeof(MenuQuestContainer));
         menu.Panel = panel;
-        TestScene.Fill(menu, menu.transform, all, 1);
+        SceneBuilder.Wire(menu, menu.transform, 1);
         panel.MenuQuestContainer = menu;
         var info = (QuestInfoPanel)TestScene.Child(closed.transform, "Info", typeof(QuestInfoPanel));
         var go = new GameObject("Quests");

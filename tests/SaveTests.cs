@@ -17,7 +17,7 @@ public class SaveTests
         var saves = new GameObject("SaveManager");
         saves.SetActive(false);
         var manager = saves.AddComponent<SaveManager>();
-        TestScene.Fill(manager, saves.transform, all, 0);
+        SceneBuilder.Wire(manager, saves.transform, 0);
         saves.AddComponent<AutoSave>().saveManager = manager;
         saves.SetActive(true);
         var cells = all.Get<WorldToCellLoad>();

@@ -34,37 +34,18 @@ public static class TestEnv
     public static void Reset(Type singleton) => singleton.GetField("_instance", Statics).SetValue(null, null);
 }
 
-/// <summary>The scene objects a job reaches: each type on its own object, null serialized fields filled with child objects, then activated.</summary>
+/// <summary>The scene objects a job reaches: each type on its own object, wired by the host's scene builder as the island's are, then activated.</summary>
 internal static class TestScene
 {
     public static List<Component> Build(params Type[] types)
     {
         TestEnv.Fresh();
-        new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        var all = types.Select(t => { var go = new GameObject(t.Name); go.SetActive(false); return go.AddComponent(t); }).ToList();
-        foreach (var c in all.ToArray()) Fill(c, c.transform, all, 0);
-        foreach (var c in all) c.gameObject.SetActive(true);
-        return all;
+        var objects = SceneBuilder.Objects(types.Select(t => (t.Name, new[] { t })).Prepend(("Main Camera", new[] { typeof(Camera) })));
+        foreach (var go in objects) go.SetActive(true);
+        return SceneBuilder.roots;
     }
 
     public static T Get<T>(this List<Component> all) => all.OfType<T>().First();
-
-    public static void Fill(object o, Transform owner, List<Component> all, int depth)
-    {
-        foreach (var f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-        {
-            if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsInitOnly || f.GetValue(o) is object v && !(v is UnityEngine.Object u && !u)) continue;
-            var t = f.FieldType;
-            if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
-            else if (t == typeof(GameObject)) f.SetValue(o, Child(owner, f.Name, typeof(Transform)).gameObject);
-            else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && depth < 3)
-            {
-                var c = all.FirstOrDefault(t.IsInstanceOfType) ?? Child(owner, f.Name, t);
-                f.SetValue(o, c);
-                if (!all.Contains(c)) Fill(c, c.transform, all, depth + 1);
-            }
-        }
-    }
 
     public static Component Child(Transform owner, string name, Type t)
     {
