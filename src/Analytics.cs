@@ -1,13 +1,10 @@
-using System.Collections.Generic;
 using BelnoFen.Utility;
 
 /// <summary>
-/// Game analytics: every event is kept in events as "name key=value ..." and written to the debug
-/// log.
+/// Game analytics: every event is written to the debug log as "name key=value ...".
 /// </summary>
 public static class Analytics
 {
-    public static readonly List<string> events = new List<string>();
     private static long sessionStart;
 
     public static void StartSession()
@@ -88,10 +85,6 @@ public static class Analytics
         for (int i = 0; i + 1 < parameters.Length; i += 2)
         {
             line += " " + parameters[i] + "=" + parameters[i + 1];
-        }
-        lock (events)
-        {
-            events.Add(line);
         }
         MyDebug.Log("Analytics " + line);
     }

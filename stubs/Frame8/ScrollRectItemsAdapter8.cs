@@ -1,7 +1,7 @@
 // Stand-in for frame8's scroll adapter (ScrollRectItemsAdapter8, BaseParams, BaseItemViewsHolder):
 // keeps one views holder per item, each filled through the game's InitOrUpdateItemViewHolder
 // (which creates its root from the item prefab), laid out in the scroll rect's content along the
-// scroll axis with the game's item sizes. ScrollTo / SmoothScrollTo record the item index.
+// scroll axis with the game's item sizes. ScrollTo / SmoothScrollTo move nothing (nothing is drawn).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,9 +30,6 @@ namespace frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter
     {
         protected TParams _Params;
         private readonly List<TItemViewsHolder> holders = new List<TItemViewsHolder>();
-
-        /// <summary>The item index last scrolled to (-1 before any scroll).</summary>
-        public int ScrolledToIndex { get; private set; } = -1;
 
         public virtual void Init(TParams parameters) { _Params = parameters; }
 
@@ -68,8 +65,7 @@ namespace frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter
             }
         }
 
-        public void ScrollTo(int itemIndex)
-            => ScrolledToIndex = Mathf.Clamp(itemIndex, 0, Math.Max(0, holders.Count - 1));
+        public void ScrollTo(int itemIndex) { }
 
         public void SmoothScrollTo(int itemIndex, float duration = .75f) => ScrollTo(itemIndex);
 

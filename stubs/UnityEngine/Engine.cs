@@ -292,7 +292,6 @@ namespace UnityEngine
             foreach (var i in invokes) if (ReferenceEquals(i.owner, m) && (method == null || i.method == method)) i.cancelled = true;
             invokes.RemoveAll(i => i.cancelled);
         }
-        internal static bool IsInvoking(MonoBehaviour m, string method) => invokes.Any(i => !i.cancelled && ReferenceEquals(i.owner, m) && (method == null || i.method == method));
 
         private static void RunInvokes()
         {

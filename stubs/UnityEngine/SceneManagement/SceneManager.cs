@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement
         private static Scene active;
         /// <summary>Set by the host: builds the objects of the named scene.</summary>
         public static Action<string> builder;
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
 
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
@@ -31,7 +30,6 @@ namespace UnityEngine.SceneManagement
             }
             active = new Scene { name = name };
             builder?.Invoke(name);
-            sceneLoaded?.Invoke(active, mode);
         }
     }
 }
