@@ -331,8 +331,6 @@ public class MyPlayer
         dropBox = new PlayerDropBoxManager();
         dropBox.Load();
         chests = new PlayerChestManager();
-        animals.Load(null);
-        resources.Load(null);
         interactChest = new Dictionary<int, ChestInteract>();
         petCollection = new PlayerPetCollection();
         savePosition = bedPosition = diePosition = Vector3.zero;
@@ -342,10 +340,13 @@ public class MyPlayer
     }
 
     /// <summary>
-    /// Start values of a new game: default stats, new statistic and tutorial.
+    /// Start values of a new game: default stats, new statistic and tutorial; the despawn lists are
+    /// emptied here, after SaveManager.NewGame has shown their objects again.
     /// </summary>
     public void NewGame()
     {
+        animals.Load(null);
+        resources.Load(null);
         stats = PlayerStats.GetDefault();
         statistic = new PlayerStatistic();
         tutorial = new TutorialManager();

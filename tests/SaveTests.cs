@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -104,6 +105,21 @@ public class SaveTests
         Assert.Equal(GetSpawnPoint.GetPoint(), UserControlPerson.instance.position);
         Assert.True(SaveController.LoadFromDisk(0, out var data));
         Assert.Empty(data.PlayerItems);
+    }
+
+    [Fact]
+    public void NewGameShowsTheDespawnedObjectsAgain()
+    {
+        var manager = Scene();
+        var stego = new GameObject("Stego").AddComponent<AnimalObject>();
+        stego.uniqueId = 1000001;
+        WorldEvents.UpdateWorldCell(new List<UniqueObject> { stego }, UniqueObjectType.Animal, true);
+        MyPlayer.instance.animals.Despawn(1000001);
+        Assert.False(stego.gameObject.activeSelf);
+
+        manager.NewGame();
+        Assert.True(stego.gameObject.activeSelf);
+        Assert.True(MyPlayer.instance.animals.isNotDespawned(1000001));
     }
 
     [Fact]
