@@ -3,16 +3,16 @@ using System.Collections.Generic;
 
 /// <summary>
 /// World objects (animals, resources) taken out of the world, by uniqueId, with the play time they
-/// went; each comes back once delay seconds of play time have passed.
+/// went; each comes back once its delay (by uniqueId) in seconds of play time has passed.
 /// </summary>
 public class DespawnTracker
 {
-    private readonly long delay;
+    private readonly Func<int, long> delay;
     private readonly Action<int> onSpawn;
     private readonly Action<int> onDespawn;
     private List<ResourceDespawed> despawned = new List<ResourceDespawed>();
 
-    public DespawnTracker(long delay, Action<int> onSpawn, Action<int> onDespawn)
+    public DespawnTracker(Func<int, long> delay, Action<int> onSpawn, Action<int> onDespawn)
     {
         this.delay = delay;
         this.onSpawn = onSpawn;
@@ -33,7 +33,7 @@ public class DespawnTracker
 
     public void CheckSpawn(long time)
     {
-        List<ResourceDespawed> back = despawned.FindAll(r => time - r.time >= delay);
+        List<ResourceDespawed> back = despawned.FindAll(r => time - r.time >= delay(r.id));
 
         foreach (ResourceDespawed r in back)
         {

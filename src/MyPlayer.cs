@@ -12,7 +12,6 @@ public class MyPlayer
 {
     public const int DEFAULT_BAG_SIZE = 24;
     public const long ANIMAL_RESPAWN_TIME = 300;
-    public const long RESOURCE_RESPAWN_TIME = 600;
     private const string TORCH = "Torch";
 
     private static MyPlayer _instance;
@@ -33,8 +32,12 @@ public class MyPlayer
 
     public PlayerDropBoxManager dropBox = new PlayerDropBoxManager();
     public PlayerChestManager chests = new PlayerChestManager();
-    public DespawnTracker animals = new DespawnTracker(ANIMAL_RESPAWN_TIME, WorldEvents.AnimalSpawn, WorldEvents.AnimalDespawn);
-    public DespawnTracker resources = new DespawnTracker(RESOURCE_RESPAWN_TIME, WorldEvents.ResourceSpawn, WorldEvents.ResourceDespawn);
+    /// <summary>
+    /// Animals have no respawn time in the data; a resource comes back after its template's, the
+    /// template's id being its uniqueId's type (SetUniqueIdResources: 1000000 ids per type).
+    /// </summary>
+    public DespawnTracker animals = new DespawnTracker(id => ANIMAL_RESPAWN_TIME, WorldEvents.AnimalSpawn, WorldEvents.AnimalDespawn);
+    public DespawnTracker resources = new DespawnTracker(id => ParseObjects.instance.resources.GetResource(id / 1000000).respawn, WorldEvents.ResourceSpawn, WorldEvents.ResourceDespawn);
     public Dictionary<int, ChestInteract> interactChest = new Dictionary<int, ChestInteract>();
 
     public bool inMenu;

@@ -186,4 +186,24 @@ public class WorldTests
         Assert.True(stego.gameObject.activeSelf);
         Assert.True(tracker.isNotDespawned(1000001));
     }
+
+    [Fact]
+    public void DespawnedResourceComesBackAfterItsTemplatesTime()
+    {
+        TestEnv.Fresh();
+        new GameObject("Spawn").AddComponent<SpawnResourceController>().Load();
+        var stone = new GameObject("BigStone").AddComponent<ResourceObject>();
+        stone.uniqueId = 2000000;
+        stone.staticMat = stone.dissolvingMat = new Material[0];
+        WorldEvents.UpdateWorldCell(new List<UniqueObject> { stone }, UniqueObjectType.Unique, true);
+        MyPlayer.instance.resources.Despawn(2000000);
+
+        // BigStone (type 2) has respawn="900" in resources.xml.
+        MyPlayer.instance.statistic.time = 899;
+        Steps(90);
+        Assert.False(stone.gameObject.activeSelf);
+        MyPlayer.instance.statistic.time = 900;
+        Steps(40);
+        Assert.True(stone.gameObject.activeSelf);
+    }
 }
