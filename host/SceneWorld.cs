@@ -69,6 +69,12 @@ public static partial class SceneBuilder
         Prefab("prefab/Static/Stones/stone1");
         var tree = Prefab("prefab/Resources/tree1").AddComponent<ResourceObject>();
         tree.typeId = 1;
+        foreach (var (name, id) in new[] { ("bigstone1", 2), ("bush1", 3), ("appletree1", 4) })
+        {
+            var r = Prefab("prefab/Resources/" + name).AddComponent<ResourceObject>();
+            r.typeId = id;
+            Dress(r);
+        }
         foreach (var r in uniques.GetComponentsInChildren<ResourceObject>(true).Append(tree)) Dress(r);
         uniques.AddComponent<SwapOnPrefab>().Template = tree.gameObject;
         foreach (var (name, id) in new[] { ("Stego", 1), ("Galimim", 2) })
