@@ -15,10 +15,17 @@ namespace Survival.Interface.Game.Offer
 
         public GameObject panel;
         public Text textRewards;
+        public Button takeButton;
 
         private void Awake()
         {
             Instance = this;
+            takeButton.onClick.AddListener(Take);
+        }
+
+        public void Take()
+        {
+            panel.SetActive(false);
         }
 
         /// <summary>
