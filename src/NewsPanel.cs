@@ -11,6 +11,12 @@ using UnityEngine.UI;
 public class NewsPanel : MonoBehaviour
 {
     public Text newsText;
+    public Button closeButton;
+
+    void Awake()
+    {
+        closeButton.onClick.AddListener(Hide);
+    }
 
     public void Show()
     {
@@ -35,5 +41,12 @@ public class NewsPanel : MonoBehaviour
             item.IsNew = false;
         current.CurrentNews = news.ToArray();
         CurrentUserNews.SaveCurrentUserNews(current);
+    }
+
+    public void Hide()
+    {
+        MyPlayer.instance.inMenu = false;
+        gameObject.SetActive(false);
+        CanvasSwitcher.SwitchOffCanvas(transform.root.GetComponent<Canvas>());
     }
 }
