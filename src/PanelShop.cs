@@ -30,7 +30,7 @@ public class PanelShop : MonoBehaviour
             int addAmount = 0;
             var onSale = sales != null && sales.CurrentSale != null && sales.GetCurrentCostAmount(template, out cost, out addAmount);
             var amount = template.items.Length == 0 && template.money.Length > 0 ? template.money[0].amount : template.GetCount();
-            list.Append(template.GetNameNotLocalization()).Append(" x").Append(amount + addAmount)
+            list.Append(template.GetName()).Append(" x").Append(amount + addAmount)
                 .Append(' ').Append(onSale ? cost : template.cost).Append(' ').Append(template.currency);
             if (onSale)
                 list.Append(" SALE");
