@@ -150,6 +150,7 @@ public class SaveManager : MonoBehaviour
         SceneController.instance.UnderwaterPanel.Hide();
 
         MyPlayer.instance.Load(ref data);
+        SceneTutorial.instance.tutorialController.LoadStep();
 
         // The character is moved only after MyPlayer.Load has filled savePosition and
         // saveRotation.

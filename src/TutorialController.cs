@@ -83,6 +83,35 @@ public class TutorialController : MonoBehaviour
         }
         tutorial.TutorialStep++;
         tutorial.tutorialStep = (int)tutorial.TutorialStep;
+        ShowStep();
+    }
+
+    /// <summary>
+    /// After a load: the current main step is shown again (a save from before its first step starts
+    /// it, as a new game does), and so is the start message of each quest sequence waiting at Start.
+    /// </summary>
+    public void LoadStep()
+    {
+        messages.Clear();
+        messagePanel.gameObject.SetActive(false);
+        nextStepPanel.Hide();
+        if (tutorial.TutorialStep == TutorialSteps.None)
+            NextStep();
+        else if (tutorial.isEnable)
+            ShowStep();
+        var quests = new (TutorialStage, Enum)[]
+        {
+            (TutorialStage.Apple, tutorial.AppleQuestTutorialStep), (TutorialStage.Energy, tutorial.EnergyQuestTutorialStep),
+            (TutorialStage.Rope, tutorial.RopeQuestTutorialStep), (TutorialStage.Bonfire, tutorial.BonfireQuestTutorialStep),
+            (TutorialStage.Hunt, tutorial.HuntQuestTutorialStep), (TutorialStage.Dino, tutorial.DinoQuestTutorialStep)
+        };
+        foreach (var (stage, step) in quests)
+            if (Convert.ToInt32(step) == START)
+                Message(stage, "Start");
+    }
+
+    private void ShowStep()
+    {
         if (tutorial.TutorialStep == TutorialSteps.Controls)
         {
             nextStepPanel.Show(nextStepPosition, TutorialStage.Main);

@@ -123,6 +123,24 @@ public class SaveTests
     }
 
     [Fact]
+    public void ALoadShowsTheCurrentTutorialMessageAgain()
+    {
+        var manager = Scene();
+        var panel = SceneTutorial.instance.tutorialController.messagePanel;
+        manager.NewGame();
+        WaitFor(SaveController.GetPathData(0));
+        Engine.Step();
+        Assert.True(panel.gameObject.activeSelf);
+        // The game quits with the message open.
+        panel.gameObject.SetActive(false);
+
+        Assert.True(manager.LoadGame(0));
+        Engine.Step();
+        Assert.True(panel.gameObject.activeSelf);
+        Assert.Equal(Localization.GetText("#TutorialMain_Start"), panel.Message.text);
+    }
+
+    [Fact]
     public void DeathOnHardDropsAndDeletesWhatIsNotEquipped()
     {
         var manager = Scene();
