@@ -179,6 +179,8 @@ namespace DG.Tweening
 
         internal static T Register<T>(T tween) where T : Tween
         {
+            if (Time.frameCount < lastFrame) active.Clear(); // the engine was reset
+            lastFrame = Time.frameCount;
             Engine.FrameTick -= Tick;
             Engine.FrameTick += Tick;
             active.Add(tween);
@@ -192,8 +194,6 @@ namespace DG.Tweening
 
         private static void Tick()
         {
-            if (Time.frameCount < lastFrame) active.Clear(); // the engine was reset
-            lastFrame = Time.frameCount;
             foreach (var t in active.ToArray())
             {
                 bool gone = t.killed || t.target is UnityEngine.Object o && o == null;
