@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Queues actions from any thread and runs them in Update on the main thread. The runner object
-/// is created on the first call made from the main thread.
+/// is created on the first call made from the main thread. Being always live, it also hands the
+/// focus changes to MyOpenURL.
 /// </summary>
 public class DoOnMainThread : MonoBehaviour
 {
@@ -26,6 +27,11 @@ public class DoOnMainThread : MonoBehaviour
     private void Awake()
     {
         instance = this;
+    }
+
+    private void OnApplicationFocus(bool focusStatus)
+    {
+        MyOpenURL.OnApplicationFocus(focusStatus);
     }
 
     private void Update()

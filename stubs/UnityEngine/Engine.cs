@@ -26,10 +26,14 @@ namespace UnityEngine
         /// <summary>Called once a frame before Update (stand-ins that tick on the frame loop hook in here).</summary>
         public static event Action FrameTick;
 
+        /// <summary>Set by Application.OpenURL: the next frame begins with the focus lost and given back.</summary>
+        internal static bool focusAway;
+
         /// <summary>Runs one frame of the player loop.</summary>
         public static void Step()
         {
             FlushDestroy(false); // what was destroyed between frames (a host command) is gone before the next one
+            if (focusAway) { focusAway = false; Focus(false); Focus(true); }
             Time.Advance(Step30);
             RunStarts();
             foreach (var b in Behaviours()) Call(b, "FixedUpdate");
@@ -216,6 +220,14 @@ namespace UnityEngine
             if (result is IEnumerator en && c is MonoBehaviour mb) StartCoroutine(mb, en);
         }
 
+
+        /// <summary>Unity's focus messages to the live behaviours: on leaving OnApplicationFocus(false) then
+        /// OnApplicationPause(true); on return OnApplicationPause(false) then OnApplicationFocus(true).</summary>
+        private static void Focus(bool focus)
+        {
+            foreach (var name in focus ? new[] { "OnApplicationPause", "OnApplicationFocus" } : new[] { "OnApplicationFocus", "OnApplicationPause" })
+                foreach (var b in Behaviours()) Call(b, name, name == "OnApplicationFocus" ? focus : !focus);
+        }
 
         // ---------- coroutines ----------
         private class Routine

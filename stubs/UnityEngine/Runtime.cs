@@ -141,9 +141,10 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0";
         public static string identifier { get; set; } = "com.program.game";
         public static string productName { get; set; } = "Program";
-        /// <summary>Every URL opened is recorded here; nothing is launched.</summary>
+        /// <summary>Every URL opened is recorded here; nothing is launched, but as on a phone the app loses
+        /// the focus on the next frame (the browser opens) and gets it back (the player returns).</summary>
         public static readonly List<string> openedUrls = new List<string>();
-        public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
+        public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); Engine.focusAway = true; }
         public static event Action quitting;
         public static bool quitRequested { get; private set; }
         public static void Quit() { quitRequested = true; quitting?.Invoke(); }
