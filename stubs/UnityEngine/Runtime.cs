@@ -145,9 +145,7 @@ namespace UnityEngine
         /// the focus on the next frame (the browser opens) and gets it back (the player returns).</summary>
         public static readonly List<string> openedUrls = new List<string>();
         public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); Engine.focusAway = true; }
-        public static event Action quitting;
-        public static bool quitRequested { get; private set; }
-        public static void Quit() { quitRequested = true; quitting?.Invoke(); }
+        public static void Quit() { }
     }
 
 
