@@ -56,7 +56,6 @@ public static partial class SceneBuilder
         var touch = Child(hud, "PanelJoystick").AddComponent<PanelJoystick>();
         touch.basejoystick = Child(touch.transform, "Base").transform;
         touch.joystick = Child(touch.basejoystick, "Stick").AddComponent<Joystick>();
-        touch.basejoystick.gameObject.SetActive(false);
 
         var gpgs = Child(hud, "GPGS").AddComponent<GPGSLogin>();
         Button(gpgs.transform, "BtnLeaderboard", gpgs.BtnShowLeaderboardUI).AddComponent<GPGSBtn>();
