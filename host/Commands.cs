@@ -155,10 +155,10 @@ public static class Commands
             type = FindType(target);
             self = null;
         }
-        var candidates = type.GetMethods(All).Where(m => m.Name == method && !m.IsGenericMethodDefinition && m.IsPublic)
+        var candidates = type.GetMethods(All).Where(m => m.Name == method && !m.IsGenericMethodDefinition && (m.IsPublic || m.IsDefined(typeof(ContextMenu))))
             .Where(m => m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue || p.IsOptional || p.IsOut))
             .OrderBy(m => m.GetParameters().Length).ToList();
-        if (candidates.Count == 0) throw new ArgumentException("no public method " + type.Name + "." + method + " taking " + args.Length + " arguments");
+        if (candidates.Count == 0) throw new ArgumentException("no public or context-menu method " + type.Name + "." + method + " taking " + args.Length + " arguments");
         Exception last = null;
         foreach (var m in candidates)
         {
