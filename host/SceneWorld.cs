@@ -60,14 +60,12 @@ public static partial class SceneBuilder
         Place<ResourceObject>(uniques, "tree1", 600, 600, 1); Place<ResourceObject>(uniques, "tree1", 5400, 5400, 1);
         Place<ResourceObject>(uniques, "tree1", 3000, 3000, 1);
         // one unique-object group per resource type, as the editor scene holds them
-        var groups = new List<GameObject> { uniques };
         foreach (var (name, type, x) in new[] { ("bigstone1", 2, 620), ("bush1", 3, 640), ("appletree1", 4, 660) })
         {
             var group = Child(world.transform, "WorldUnique" + type);
             group.AddComponent<WorldGroupeUniqueObject>();
             group.AddComponent<UniqueIdGroupResources>().Type = type;
-            Place<ResourceObject>(group, name, x, 600, type);
-            groups.Add(group);
+            Dress(Place<ResourceObject>(group, name, x, 600, type));
         }
 
         var animals = Child(world.transform, "WorldAnimal");
@@ -85,7 +83,7 @@ public static partial class SceneBuilder
             r.typeId = id;
             Dress(r);
         }
-        foreach (var r in groups.SelectMany(g => g.GetComponentsInChildren<ResourceObject>(true)).Append(tree)) Dress(r);
+        foreach (var r in uniques.GetComponentsInChildren<ResourceObject>(true).Append(tree)) Dress(r);
         uniques.AddComponent<SwapOnPrefab>().Template = tree.gameObject;
         foreach (var (name, id) in new[] { ("Stego", 1), ("Galimim", 2) })
         {
