@@ -193,4 +193,28 @@ public class OfferTests
             sub.TimeParams.StartTime = sub.TimeParams.StartTime.AddDays(-1);
         }
     }
+
+    [Fact]
+    public void AnOfferMissingSomeOrAllRewardArraysIsBought()
+    {
+        var c = Start();
+        // offer_resources: simple rewards of items only
+        var res = c.CachedAutoOfferLists[0].IndividualAutoOffers.First(o => o.Name == "offer_resources");
+        res.TimeParams.ActualStartTime = MyNetworkTime.Instance.GetTimeUTC();
+        c.ActiveAutoOffers.Clear();
+        c.ActiveAutoOffers.Add(res);
+        c.CheckOffers();
+        Select(c, res.Name);
+        Balance.crystalEgg = 100;
+        c.OfferPanel.BtnBuy();
+        Assert.Equal(90f, Balance.crystalEgg);
+        Assert.Contains(c.BuyedOffers, o => o.Name == res.Name);
+
+        // no rewards at all
+        Select(c, "offer_summer").ValuableRewards = null;
+        Balance.golds = 600;
+        c.OfferPanel.BtnBuy();
+        Assert.Equal(100f, Balance.golds);
+        Assert.Contains(c.BuyedOffers, o => o.Name == "offer_summer");
+    }
 }

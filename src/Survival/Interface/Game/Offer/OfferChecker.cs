@@ -932,7 +932,7 @@ namespace Survival.Interface.Game.Offer
 			{
 				result = false;
 			}
-			else if (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items.Length + OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money.Length + OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet.Length == 0)
+			else if (!this.SimpleRewardCheck(OfferChecker.Instance.SelectedOffer.Value))
 			{
 				result = false;
 			}
@@ -1015,9 +1015,9 @@ namespace Survival.Interface.Game.Offer
 				}
 				else
 				{
-					List<ShopTemplateAction> first2 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items);
-					List<ShopTemplateAction> second3 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money);
-					List<ShopTemplateAction> second4 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet);
+					List<ShopTemplateAction> first2 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items);
+					List<ShopTemplateAction> second3 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money);
+					List<ShopTemplateAction> second4 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet);
 					args = this.RandomReward<ShopTemplateAction>(first2.Union(second3).Union(second4).ToArray<ShopTemplateAction>());
 				}
 				List<ShopTemplateActionsPet> list = new List<ShopTemplateActionsPet>();
