@@ -217,4 +217,14 @@ public class OfferTests
         Assert.Equal(100f, Balance.golds);
         Assert.Contains(c.BuyedOffers, o => o.Name == "offer_summer");
     }
+
+    [Fact]
+    public void RepeatedChecksKeepOnePurchaseSubscription()
+    {
+        var c = Start();
+        var added = c.BuyedOffers.ObserveAdd();
+        var observers = (System.Collections.IList)added.GetType().GetField("observers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(added);
+        Engine.Run(3);
+        Assert.Single(observers);
+    }
 }

@@ -250,6 +250,7 @@ namespace Survival.Interface.Game.Offer
 		public ReactiveCollection<Offer> PresentedOffers;
 		public IntReactiveProperty CardIntervalNum = new IntReactiveProperty();
 		private readonly CompositeDisposable _disposables = new CompositeDisposable();
+		private readonly CompositeDisposable _chainSubscription = new CompositeDisposable();
 		public bool StartEndTimesCheck(Offer offer, DateTime time)
 		{
 			bool result;
@@ -1406,13 +1407,13 @@ namespace Survival.Interface.Game.Offer
             {
                 this.SetAds(current5, now);
             }
-            // A new subscription is added on each call, and CheckOffers runs every second. Each
-            // purchase therefore triggers CheckChain once for every subscription made so far.
-            // `now` is the time of the call that subscribed.
+            // The subscription of the previous call is replaced, so each purchase triggers
+            // CheckChain once, at the time of the purchase.
+            this._chainSubscription.Clear();
             this.BuyedOffers.ObserveAdd().Subscribe(delegate (CollectionAddEvent<Offer> x)
             {
-                this.CheckChain(now, x.Value);
-            });
+                this.CheckChain(MyNetworkTime.Instance.GetTimeUTC(), x.Value);
+            }).AddTo(this._chainSubscription);
             // The auto offers are listed first so that, when Sort values are equal or missing, the
             // ordering keeps them ahead of timed offers.
             List<Offer> list = first2.Union(first).Union(second).ToList<Offer>();
