@@ -227,4 +227,20 @@ public class OfferTests
         Engine.Run(3);
         Assert.Single(observers);
     }
+
+    [Fact]
+    public void AnAutoOfferOutsideItsWindowIsNotDrawnAfterTheCommonDelay()
+    {
+        var c = Start();
+        var offer = c.CachedAutoOfferLists[0].IndividualAutoOffers.First(o => o.Name == "offer_resources");
+        c.ActiveAutoOffers.Clear();
+        var now = MyNetworkTime.Instance.GetTimeUTC();
+        c.FirstTimeLaunch = now.AddDays(-1);
+        Assert.True(c.AutoOfferConditionsCheck(offer, now));
+        offer.TimeParams.EndTime = now.AddHours(-1);
+        Assert.False(c.AutoOfferConditionsCheck(offer, now));
+        offer.TimeParams.EndTime = DateTime.MaxValue;
+        offer.TimeParams.StartTime = now.AddHours(1);
+        Assert.False(c.AutoOfferConditionsCheck(offer, now));
+    }
 }

@@ -630,7 +630,9 @@ namespace Survival.Interface.Game.Offer
 			{
 				result = false;
 			}
-			else if (time >= this.FirstTimeLaunch.AddSeconds((double)ParseObjects.instance.Offers.AfterStart))
+			// Once the common after-start delay is over, the offer's own delay is waived but not its
+			// start and end times.
+			else if (time >= this.FirstTimeLaunch.AddSeconds((double)ParseObjects.instance.Offers.AfterStart) && time >= offer.TimeParams.StartTime && offer.TimeParams.EndTime >= time)
 			{
 				result = true;
 			}
