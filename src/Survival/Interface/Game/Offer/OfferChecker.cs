@@ -1098,14 +1098,14 @@ namespace Survival.Interface.Game.Offer
 		}
 		private void AddNewOffersToCache()
 		{
-			// Offers that are already running are excluded by name, so a saved running offer is
-			// not added to the cache a second time.
-			IEnumerable<TimedOffer> enumerable = ParseObjects.instance.Offers.CommonDateOffers.Except<TimedOffer>(ParseObjects.instance.CurrentUserOffers.CurrentTimedOffers, new OfferChecker.TimedOfferNameComparer());
+			// Offers that are already cached, running or not, are excluded by name, so a saved
+			// offer is not added to the cache a second time.
+			IEnumerable<TimedOffer> enumerable = ParseObjects.instance.Offers.CommonDateOffers.Except<TimedOffer>(ParseObjects.instance.CurrentUserOffers.CachedTimedOffers, new OfferChecker.TimedOfferNameComparer());
 			foreach (TimedOffer current in enumerable)
 			{
 				this.CachedTimedOffers.Add(current);
 			}
-			IEnumerable<Subscription> enumerable2 = ParseObjects.instance.Offers.Subscriptions.Except<Subscription>(ParseObjects.instance.CurrentUserOffers.CurrentSubscriptions, new OfferChecker.SubscriptionNameComparer());
+			IEnumerable<Subscription> enumerable2 = ParseObjects.instance.Offers.Subscriptions.Except<Subscription>(ParseObjects.instance.CurrentUserOffers.CachedSubscriptions, new OfferChecker.SubscriptionNameComparer());
 			foreach (Subscription current2 in enumerable2)
 			{
 				this.CachedSubscriptions.Add(current2);
@@ -1469,6 +1469,7 @@ namespace Survival.Interface.Game.Offer
 				if (x)
 				{
 					Transform component = this.OfferIndicatorObject.GetComponent<Transform>();
+					component.DOKill();
 					component.localScale = Vector3.one;
 					component.DOScale(new Vector3(0.8f, 0.8f, -1f), 0.35f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true).SetEase(Ease.InOutBounce);
 				}

@@ -279,6 +279,7 @@ namespace Survival.Interface.Game.Offer
                 ClaimButtons[interVar].gameObject.SetActive(false);
                 TextsCost[interVar].text = OfferChecker.Instance.SelectedOffer.Value.Cost.ToString();
                 CurrencyImages[interVar].gameObject.SetActive(true);
+                OldCurrencyImage.sprite = CurrencyImages[interVar].sprite;
                 if (OldCostContainers[interVar] != null)
                     OldCostContainers[interVar].SetActive(true);
             }
@@ -488,9 +489,8 @@ namespace Survival.Interface.Game.Offer
                     item++;
                 }
 
-            // Leftover boxes are hidden in OfferGoodBoxes even when the goods were placed in
-            // OfferCardBoxes.
-            for (; item < 6; item++) OfferGoodBoxes[item].gameObject.SetActive(false);
+            // Leftover boxes are hidden in the boxes the goods were placed in.
+            for (; item < 6; item++) (OfferChecker.Instance.SelectedOffer.Value.Card == null ? OfferGoodBoxes : OfferCardBoxes)[item].gameObject.SetActive(false);
         }
 
         private void UpdateCommonOffer(int varNum)
@@ -517,7 +517,8 @@ namespace Survival.Interface.Game.Offer
             {
                 OldCostTexts[varNum].text = OfferChecker.Instance.SelectedOffer.Value.OldCost.ToString();
                 // OldCurrencyImage is a single shared image, so it copies whichever currency
-                // sprite the current variant shows.
+                // sprite the current variant shows; InsideCurrencyProcesser copies it again once
+                // UpdateCurrency has set this offer's sprite.
                 OldCurrencyImage.sprite = CurrencyImages[varNum].sprite;
                 OldCostTexts[varNum].gameObject.SetActive(true);
                 OldCostContainers[varNum].SetActive(true);
@@ -586,8 +587,8 @@ namespace Survival.Interface.Game.Offer
             var varNum = _offerVariantsNameToPos[OfferChecker.Instance.SelectedOffer.Value.InterfaceParams.InterfaceVariant];
 
             // The layout action runs before the state and currency steps. UpdateCommonOffer reads
-            // the currency sprite that UpdateCurrency sets afterwards, so the old-cost icon can
-            // lag one refresh behind.
+            // the currency sprite that UpdateCurrency sets afterwards, so UpdateCurrency sets the
+            // old-cost icon again.
             _offerVariantsDictionary[varNum](); 
             DividendsStateProcess(varNum);
 
@@ -1057,6 +1058,7 @@ namespace Survival.Interface.Game.Offer
         {
             _disposables.Clear();
             _timerDispose.Clear();
+            _rewardedTimer.Clear();
             // The handler removes itself, so it clears only on the first scene unload after Awake.
             SceneManager.sceneUnloaded -= ClearDisposables;
         }
