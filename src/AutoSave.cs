@@ -40,10 +40,23 @@ public class AutoSave : MonoBehaviour
     }
 
     /// <summary>
-    /// The listeners are removed here but never added back on re-enable, because isInit stays true.
+    /// A re-enable after Load adds the listeners back and starts the timer again.
+    /// </summary>
+    private void OnEnable()
+    {
+        if (isInit)
+        {
+            isInit = false;
+            Init();
+        }
+    }
+
+    /// <summary>
+    /// The listeners are removed and the timer stopped here; OnEnable restores both.
     /// </summary>
     private void OnDisable()
     {
+        StopAllCoroutines();
         Events.instance.RemoveListener<EventTameNewPet>(ActionTameNewPet);
         Events.instance.RemoveListener<EventItemUpdateCount>(ActionItemUpdateCount);
         Events.instance.RemoveListener<EventItemUpdateDurability>(ActionItemUpdateDurability);

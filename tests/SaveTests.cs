@@ -108,6 +108,20 @@ public class SaveTests
     }
 
     [Fact]
+    public void ABalanceChangeSavesAfterTheAutosaveIsDisabledAndEnabledAgain()
+    {
+        var manager = Scene();
+        manager.NewGame();
+        WaitFor(SaveController.GetPathData(0));
+        File.Delete(SaveController.GetPathData(0));
+        var auto = manager.GetComponent<AutoSave>();
+        auto.enabled = false;
+        auto.enabled = true;
+        Balance.Add(Currency.GOLD, 10);
+        WaitFor(SaveController.GetPathData(0));
+    }
+
+    [Fact]
     public void NewGameShowsTheDespawnedObjectsAgain()
     {
         var manager = Scene();
