@@ -183,7 +183,7 @@ public class  ItemTemplate
 
                         // GetTemplate returns null for an unknown name, and this line then throws.
                         string itemName = ParseObjects.instance.items.GetTemplate(items[i]).GetNameLocalization();
-                        part += Localization.GetText("#ItemType_" + itemName);
+                        part += itemName;
                     }
                 }
 
@@ -345,13 +345,14 @@ public class ItemStatModify
     public static List<string> PaseToStringList(string str)
     {
         List<string> temp = new List<string>();
-        string[] names = str.Split(',');
+        string[] names = str.Split(',', StringSplitOptions.RemoveEmptyEntries);
         foreach (string name in names)
         {
             try
             {
                 // This is the complement of PaseToWeaponTypeList: any entry that is not a defined
-                // WeaponType is kept as an item name. An empty input gives one empty entry.
+                // WeaponType is kept as an item name. Empty entries are dropped, so an empty input
+                // gives none.
                 WeaponType type = (WeaponType)Enum.Parse(typeof(WeaponType), name);
                 if (!Enum.IsDefined(typeof(WeaponType), type))
                 {

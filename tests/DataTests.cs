@@ -51,6 +51,17 @@ public class DataTests
     }
 
     [Fact]
+    public void AnExtraStatForAllItemsOrANamedItemShowsInTheStats()
+    {
+        TestEnv.Fresh();
+        var extra = new ItemStatModify { name = StatEnum.ATTACK, value = 0.25f };
+        var item = new ItemTemplate { stats_modify = new[] { extra } };
+        Assert.Equal("Attack 25%\n", item.GetExtraLocalization());
+        extra.modify = "StoneAxe";
+        Assert.Equal("Attack 25% (Stone axe)\n", item.GetExtraLocalization());
+    }
+
+    [Fact]
     public void DurabilityScalesByTheArmorOrWeaponK()
     {
         TestEnv.Fresh();
