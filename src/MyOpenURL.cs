@@ -37,13 +37,14 @@ public class MyOpenURL
     // Specify what you want to happen when the Elapsed event is raised. 
     protected void OnTimedEvent(System.Object sender, System.EventArgs e)
     {
-        // isWaiting stays true after the timer fires, and only losing focus clears it.
+        // The false call clears isWaiting, so the next OpenUrl is taken again.
         if (instance.isWaiting)
         {
             // System.Timers.Timer raises Elapsed on a pool thread, so the callback is queued to
             // the main thread.
             DoOnMainThread.AddAction(() =>
             {
+                instance.isWaiting = false;
                 lastAction(false);
             });
         }

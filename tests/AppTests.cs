@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -29,5 +31,18 @@ public class AppTests
         MApplication.pause = false;
         Assert.Equal(1, Time.timeScale);
         Assert.Equal(MyGameManager.cameraDistance, camera.farClipPlane);
+    }
+
+    [Fact]
+    public void AnOpenUrlThatKeepsTheFocusFallsBackAndTheNextOneIsTaken()
+    {
+        TestEnv.Fresh();
+        TestEnv.Reset(typeof(MyOpenURL));
+        new GameObject("main").AddComponent<DoOnMainThread>();
+        var calls = new List<string>();
+        MyOpenURL.OpenUrl(app => calls.Add("first " + app));
+        Assert.True(SpinWait.SpinUntil(() => { Thread.Sleep(20); Engine.Step(); return calls.Count == 2; }, 5000));
+        MyOpenURL.OpenUrl(app => calls.Add("second " + app));
+        Assert.Equal(new[] { "first True", "first False", "second True" }, calls);
     }
 }
