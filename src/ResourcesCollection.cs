@@ -192,11 +192,11 @@ public class ResourcesAddItemList {
     /// </summary>
     public RouletteAwards GetReward(){
         int weight  = GetWeight();
-        // Integer Range excludes the upper bound, so rnd falls in 1..weight-1 and the last unit of
-        // weight is never drawn. With weights 3 and 1 (total 4), rnd is 1, 2 or 3 and all three
-        // land on the first entry. When weight is 0 or 1 Range returns 1, so rnd > 0 and no entry
+        // Integer Range excludes the upper bound, hence weight + 1: rnd falls in 1..weight, one
+        // value per weight unit. With weights 3 and 1 (total 4), 1, 2 and 3 land on the first
+        // entry and 4 on the second. When weight is 0 Range returns 1, so rnd > 0 and no entry
         // with weight 0 can ever be chosen.
-        int rnd = UnityEngine.Random.Range(1, weight);
+        int rnd = UnityEngine.Random.Range(1, weight + 1);
         RouletteAwards awards = new RouletteAwards();
 
         // The braceless if governs the whole foreach that follows.

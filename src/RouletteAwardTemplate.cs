@@ -27,10 +27,10 @@ public class RouletteAwardsTemplate {
         RouletteAwards awards = new RouletteAwards();
         int weight = GetWeight();
         for(int i = 0; i < count; i++){
-            // Upper bound excluded: with money weights 2 and items 3 (total 5), rnd is 1..4, so
-            // the last item's final weight unit is never hit. Money is scanned first and takes the
-            // low range.
-            int rnd = UnityEngine.Random.Range(1, weight);
+            // The int Range excludes its upper bound, hence weight + 1: with money weights 2 and
+            // items 3 (total 5), rnd is 1..5, one value per weight unit. Money is scanned first and
+            // takes the low range.
+            int rnd = UnityEngine.Random.Range(1, weight + 1);
             if (rnd > 0 && money != null)
                 foreach(var m in money){
                     rnd -= m.weight;

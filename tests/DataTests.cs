@@ -99,17 +99,18 @@ public class DataTests
     }
 
     [Fact]
-    public void RouletteRollMergesRepeatsAndNeverReachesTheLastWeightUnit()
+    public void WeightedDrawsMergeRepeatsAndReachTheLastWeightUnit()
     {
         TestEnv.Fresh();
         var wheel = new RouletteAwardsTemplate
         {
-            items = new[] { new RouletteAwardsItems { name = "Wood", amount = 2, weight = 1 }, new RouletteAwardsItems { name = "Stone", amount = 1, weight = 1 } },
+            items = new[] { new RouletteAwardsItems { name = "Wood", amount = 2, weight = 3 }, new RouletteAwardsItems { name = "Stone", amount = 1, weight = 1 } },
             money = new RouletteAwardsMoney[0]
         };
-        var awards = wheel.GetAwards(10);
-        Assert.Equal("Wood", Assert.Single(awards.items).name);
-        Assert.Equal(20, awards.items[0].amount);
+        var awards = wheel.GetAwards(200);
+        Assert.Equal(200, awards.items.Single(i => i.name == "Wood").amount / 2 + awards.items.Single(i => i.name == "Stone").amount);
         Assert.Empty(wheel.GetAwards(0).items);
+        var list = new ResourcesAddItemList { items = new[] { new ResourcesActionAddItem { item_name = "Leaf", weight = 3, amount = 2 }, new ResourcesActionAddItem { item_name = "Apple", weight = 1, amount = 1 } } };
+        Assert.Contains(Enumerable.Range(0, 200).SelectMany(_ => list.GetReward().items), i => i.name == "Apple");
     }
 }
