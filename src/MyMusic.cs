@@ -25,8 +25,8 @@ public class MyMusic : MonoBehaviour
     {
         get
         {
-            // Finding the instance again also replaces both static collections, which drops every
-            // registered track.
+            // Awake sets the instance, so the search, which also replaces both static collections,
+            // runs only when no track is live.
             if (_instance == null || _instance.gameObject == null)
             {
                 musics = new Hashtable();
@@ -86,6 +86,8 @@ public class MyMusic : MonoBehaviour
 
     void Awake()
     {
+        if (_instance == null)
+            _instance = this;
         this.audio.spatialBlend = 0;
         if (musics == null)
         {

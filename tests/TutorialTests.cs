@@ -124,6 +124,7 @@ public class TutorialTests
     public void AMusicVolumeChangeReachesEveryTrackScaledByItsOwnVolume()
     {
         TestEnv.Fresh();
+        TestEnv.Reset(typeof(MyMusic));
         var tracks = new[] { "TestMusicA", "TestMusicB" }.Select(name =>
         {
             var go = new GameObject(name);
@@ -134,6 +135,7 @@ public class TutorialTests
             return track;
         }).ToList();
         tracks[1].localVolume = 0.5f;
+        Assert.NotNull(MyMusic.instance);
         MyMusic.volume = 0.4f;
         Assert.Equal(0.4f, tracks[0].audio.volume, 3);
         Assert.Equal(0.2f, tracks[1].audio.volume, 3);
