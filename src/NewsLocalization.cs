@@ -62,8 +62,8 @@ public class NewsLocalization
 
         for (int i = 1; i < grid.GetUpperBound(1); i++)
         {
-            // Rows whose code starts with '$' are skipped.
-            if( grid[0, i][0] == '$' ) continue;
+            // Rows with no code, or whose code starts with '$', are skipped.
+            if( string.IsNullOrEmpty(grid[0, i]) || grid[0, i][0] == '$' ) continue;
 
             string wordCode = grid[0, i];
             string wordValue = grid[n, i];

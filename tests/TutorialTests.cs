@@ -97,7 +97,7 @@ public class TutorialTests
     public void ANewsTextFallsBackToTheFirstColumnThenToTheKey()
     {
         TestEnv.Fresh();
-        Resources.Register("data/system/News", new TextAsset("code,EN,RU\n#A,Hello,Privet\n#B,Only English,\n#C,,\n"));
+        Resources.Register("data/system/News", new TextAsset("code,EN,RU\n#A,Hello,Privet\n,,\n#B,Only English,\n#C,,\n"));
         Localization.instance.SetLanguage("RU", false);
         Assert.Equal("Privet", NewsLocalization.GetText("#A"));
         Assert.Equal("Only English", NewsLocalization.GetText("#B"));
