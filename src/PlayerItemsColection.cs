@@ -234,8 +234,7 @@ public class PlayerItemsColection
 			save.itemObjectId = item.itemObjectId;
 			save.itemCount = item.itemCount;
 			save.itemDurability = item.itemDurability;
-			// Equipped state is never written on save; every saved entry reads as unequipped.
-			save.isEquipped = false;
+			save.isEquipped = item.isEquipped;
 			list.Add(save);
 		}
 		return list;

@@ -72,8 +72,7 @@ public class PlayerItemsTemplate
         save.itemObjectId = itemObjectId;
         save.itemCount = itemCount;
         save.itemDurability = itemDurability;
-        // Always saved as unequipped, matching the collection save helpers.
-        save.isEquipped = false;
+        save.isEquipped = isEquipped;
 
         return save;
     }
@@ -105,13 +104,12 @@ public class PlayerItemsTemplate
     }
 
     /// <summary>
-    /// Equal equip state compares as 0, so counts only decide when exactly one item is equipped,
-    /// and then the unequipped side compares by count alone.
+    /// Equipped items come first; items of equal equip state compare by count.
     /// </summary>
     public int CompareTo(PlayerItemsTemplate other)
     {
-        if (isEquipped == other.isEquipped) return 0;
+        if (isEquipped == other.isEquipped) return itemCount.CompareTo(other.itemCount);
         if (isEquipped) return -1;
-        return itemCount.CompareTo(other.itemCount);
+        return 1;
     }
 }

@@ -57,6 +57,21 @@ public class PlayerTests
     }
 
     [Fact]
+    public void AnEquippedItemIsSavedAndLoadedEquippedAndSortsFirst()
+    {
+        TestEnv.Fresh();
+        var items = new PlayerItemsColection();
+        items.UpdateItemEquipped(items.AddItem(1, 20, 1), true);
+        items.AddItem(2, 1, 1);
+        var loaded = new PlayerItemsColection();
+        loaded.LoadItem(items.GetListForSave());
+        Assert.Equal(new[] { true, false }, loaded.Items.Select(i => i.isEquipped));
+        Assert.Equal(new[] { true, false }, PlayerItemsColection.ItemFoSave(items.Items).Select(i => i.isEquipped));
+        Assert.Equal(-1, loaded.Items[0].CompareTo(loaded.Items[1]));
+        Assert.Equal(1, loaded.Items[1].CompareTo(loaded.Items[0]));
+    }
+
+    [Fact]
     public void TheTakeAnimationFollowsTheSlotAndTheEquippedState()
     {
         Scene();
