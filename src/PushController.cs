@@ -26,7 +26,7 @@ public class PushController : MonoBehaviour
         dates.Add(new PushDate(0, "9:00", "#DinoPushTextMorning", 7, TimeSpan.FromDays(1)));
         dates.Add(new PushDate(1, "16:00", "#DinoPushTextDinner", 7, TimeSpan.FromDays(1)));
         dates.Add(new PushDate(2, "19:00", "#DinoPushTextEvening", 7, TimeSpan.FromDays(1)));
-        dates.Add(new PushDate(3, "9:00", "#DinoPushTextWeek", 1, TimeSpan.FromDays(8)));
+        dates.Add(new PushDate(3, "9:00", "#DinoPushTextWeek", 1, TimeSpan.FromDays(7)));
 
         TimeSpan time;
         DateTime currentDate = DateTime.Now;

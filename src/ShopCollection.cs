@@ -85,7 +85,7 @@ public class ShopCollection
 	}
 
 	/// <summary>
-	/// minCount is never read; this returns the same result as GetTemplateWithItem.
+	/// The first item offer that gives at least minCount of the item.
 	/// </summary>
 	public ShopTemplate GetTemplateWithItemCount(string item_name, int minCount)
 	{
@@ -96,7 +96,7 @@ public class ShopCollection
 			int itemsCount = shopTemplates[i].items.Length;
 			for (int j = 0; j < itemsCount; j++)
 			{
-				if (shopTemplates[i].items[j].name.CompareTo(item_name) == 0) return shopTemplates[i];
+				if (shopTemplates[i].items[j].name.CompareTo(item_name) == 0 && shopTemplates[i].items[j].amount >= minCount) return shopTemplates[i];
 			}
 		}
 		return null;

@@ -81,7 +81,7 @@ public class TutorialTests
         var now = DateTime.Now;
         var minute = now.AddSeconds(-now.Second).AddMilliseconds(-now.Millisecond);
         DateTime Next(int hour, int days) => (minute.Date.AddHours(hour) > minute ? minute.Date.AddHours(hour) : minute.Date.AddHours(hour).AddDays(days)) + (now - minute);
-        var expected = new[] { (0, Next(9, 1), 86400), (1, Next(16, 1), 86400), (2, Next(19, 1), 86400), (3, Next(9, 8), 8 * 86400) };
+        var expected = new[] { (0, Next(9, 1), 86400), (1, Next(16, 1), 86400), (2, Next(19, 1), 86400), (3, Next(9, 7), 7 * 86400) };
         var got = UTNotifications.Manager.Instance.Scheduled;
         Assert.Equal(4, got.Count);
         foreach (var (id, at, every) in expected)
