@@ -81,7 +81,7 @@ public class TutorialTests
         var now = DateTime.Now;
         var minute = now.AddSeconds(-now.Second).AddMilliseconds(-now.Millisecond);
         DateTime Next(int hour, int days) => (minute.Date.AddHours(hour) > minute ? minute.Date.AddHours(hour) : minute.Date.AddHours(hour).AddDays(days)) + (now - minute);
-        var expected = new[] { (0, Next(9, 1), 86400), (1, Next(16, 1), 86400), (2, Next(19, 1), 86400), (3, Next(9, 8), 8 * 86400) };
+        var expected = new[] { (0, Next(9, 1), 86400), (1, Next(16, 1), 86400), (2, Next(19, 1), 86400), (3, Next(9, 7), 7 * 86400) };
         var got = UTNotifications.Manager.Instance.Scheduled;
         Assert.Equal(4, got.Count);
         foreach (var (id, at, every) in expected)
@@ -97,7 +97,7 @@ public class TutorialTests
     public void ANewsTextFallsBackToTheFirstColumnThenToTheKey()
     {
         TestEnv.Fresh();
-        Resources.Register("data/system/News", new TextAsset("code,EN,RU\n#A,Hello,Privet\n#B,Only English,\n#C,,\n"));
+        Resources.Register("data/system/News", new TextAsset("code,EN,RU\n#A,Hello,Privet\n,,\n#B,Only English,\n#C,,\n"));
         Localization.instance.SetLanguage("RU", false);
         Assert.Equal("Privet", NewsLocalization.GetText("#A"));
         Assert.Equal("Only English", NewsLocalization.GetText("#B"));
@@ -124,6 +124,7 @@ public class TutorialTests
     public void AMusicVolumeChangeReachesEveryTrackScaledByItsOwnVolume()
     {
         TestEnv.Fresh();
+        TestEnv.Reset(typeof(MyMusic));
         var tracks = new[] { "TestMusicA", "TestMusicB" }.Select(name =>
         {
             var go = new GameObject(name);
@@ -134,6 +135,7 @@ public class TutorialTests
             return track;
         }).ToList();
         tracks[1].localVolume = 0.5f;
+        Assert.NotNull(MyMusic.instance);
         MyMusic.volume = 0.4f;
         Assert.Equal(0.4f, tracks[0].audio.volume, 3);
         Assert.Equal(0.2f, tracks[1].audio.volume, 3);
