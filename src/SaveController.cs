@@ -105,10 +105,14 @@ public class SaveController
         byte[] saveData = ObjectToByteArray(data);
         string tempSavePath = string.Format("{0}/{1}.bin", Application.persistentDataPath, "tempSaveSlot");
 
+        // The write runs under the lock too: saves to any slot share the one temp path.
         Thread saveThread = new Thread(() =>
                                 {
-                                    SaveByte(saveData, tempSavePath);
-                                    MoveTempSave(tempSavePath, pathData, pathOldData);
+                                    lock (_lock)
+                                    {
+                                        SaveByte(saveData, tempSavePath);
+                                        MoveTempSave(tempSavePath, pathData, pathOldData);
+                                    }
                                 })
                                 {
                                     IsBackground = true

@@ -75,6 +75,29 @@ public class SaveTests
     }
 
     [Fact]
+    public void SavesToTwoSlotsInQuickSuccessionEachKeepTheirOwnData()
+    {
+        TestEnv.Fresh();
+        new GameObject("main").AddComponent<DoOnMainThread>();
+        Engine.Step();
+        var errors = new List<string>();
+        Events.EventDelegate<EventBigSystemMsg> error = e => errors.Add(e.msg);
+        Events.instance.AddListener(error);
+        for (int i = 0; i < 100; i++)
+            for (int slot = 0; slot < 2; slot++)
+                SaveController.Save(slot, new SaveLoad { Deads = slot + 1 });
+        // Each slot's file and its previous one hold that slot's data, and no save reported a failure.
+        bool Kept(int slot)
+        {
+            try { return SaveController.LoadFromDisk(slot, out var d) && SaveController.LoadFromDiskOld(slot, out var o) && d.Deads == slot + 1 && o.Deads == slot + 1; }
+            catch (IOException) { return false; }
+        }
+        Assert.True(SpinWait.SpinUntil(() => Kept(0) && Kept(1), 5000));
+        Engine.Step();
+        Assert.Empty(errors);
+    }
+
+    [Fact]
     public void TheOldFileIsUsedWhenTheMainOneIsGoneAndABrokenOneIsReported()
     {
         var manager = Scene();
