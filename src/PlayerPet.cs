@@ -44,12 +44,38 @@ public class PlayerPet
 
     public void SetPet(string name, NPCColorEnum color, float hp, Vector3 position, Quaternion rotation)
     {
-        // Any active pet is killed first, so a pet already active before the call is gone even if
-        // a later check returns early.
+        NPCTemplate called = ParseObjects.instance.npcs.GetTemplateByName(name);
+        if (called == null) return;
+        // Each water check returns before anything is changed, so a refused call leaves the active
+        // pet as it was.
+        if(UserControlPerson.instance.m_Character.inWater)
+        {
+            if(!called.tame.canUnderwater && !called.tame.canBottom)
+            {
+                WorldEvents.SystemMsg(Localization.GetText("#CannotDoItHere"));
+                return;
+            }
+        }
+        if (UserControlPerson.instance.m_Character.onWater)
+        {
+            if(!called.tame.canSwim && !called.tame.canBottom)
+            {
+                WorldEvents.SystemMsg(Localization.GetText("#CannotDoItHere"));
+                return;
+            }
+        }
+        if (!UserControlPerson.instance.m_Character.inWater && !UserControlPerson.instance.m_Character.onWater)
+        {
+            if(called.tame.canUnderwater || called.tame.canSwim)
+            {
+                WorldEvents.SystemMsg(Localization.GetText("#CannotDoItHere"));
+                return;
+            }
+        }
+        // Any active pet is killed only once the call has passed its checks.
         if (id != 0)
             PetDie();
-        template = ParseObjects.instance.npcs.GetTemplateByName(name);
-        if (template == null) return;
+        template = called;
 
         int layerMask = LayerMask.GetMask("Terrain");
         RaycastHit hit;
@@ -77,32 +103,6 @@ public class PlayerPet
         this.name = name;
         this.color = color;
         if (template == null) return;
-        // Each water check returns before id is set, so the pet stays uninitialised but the old
-        // pet is already gone.
-        if(UserControlPerson.instance.m_Character.inWater)
-        {
-            if(!template.tame.canUnderwater && !template.tame.canBottom)
-            {
-                WorldEvents.SystemMsg(Localization.GetText("#CannotDoItHere"));
-                return;
-            }
-        }
-        if (UserControlPerson.instance.m_Character.onWater)
-        {
-            if(!template.tame.canSwim && !template.tame.canBottom)
-            {
-                WorldEvents.SystemMsg(Localization.GetText("#CannotDoItHere"));
-                return;
-            }
-        }
-        if (!UserControlPerson.instance.m_Character.inWater && !UserControlPerson.instance.m_Character.onWater)
-        {
-            if(template.tame.canUnderwater || template.tame.canSwim)
-            {
-                WorldEvents.SystemMsg(Localization.GetText("#CannotDoItHere"));
-                return;
-            }
-        }
 
         // The squared stopping distance is used as the random range. Example: distance 3 gives a
         // range of 9 to 36.

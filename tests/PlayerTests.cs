@@ -146,6 +146,10 @@ public class PlayerTests
         p.petCollection.CallPet("Stego", NPCColorEnum.NORMAL);
         Assert.True(p.pet.IsInit);
         Assert.Equal(new Vector3(0, 0, 3), p.pet.position);
+        // A call refused here leaves the active pet as it was.
+        p.petCollection.CallPet("Galimim", NPCColorEnum.GOLD);
+        Assert.True(p.pet.IsInit);
+        Assert.Equal(("Stego", NPCColorEnum.NORMAL), (p.pet.template.name, p.pet.color));
 
         p.pet.AddHP(1000);
         Assert.Equal(300, p.pet.HP);
