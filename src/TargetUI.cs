@@ -132,9 +132,12 @@ public class TargetUI : MonoBehaviour
 		else
 		{
 			textParentAngle = -90;
-			// WorldToScreenPoint mirrors points behind the camera; negating restores the side, and
-			// the marker pins to the top or bottom edge.
-			pos = -pos;//если объект за камерой
+			_axeTarget.gameObject.SetActive(false);
+			marker.gameObject.SetActive(true);
+			// WorldToScreenPoint mirrors points behind the camera through the screen centre;
+			// mirroring x back across the width restores the side, and the marker pins to the top
+			// or bottom edge.
+			pos = new Vector3(width - pos.x, -pos.y, -pos.z);//если объект за камерой
 			var camPos = _camera.transform.position;
 			if (camPos.y > targetPosition.y)
 			{

@@ -227,6 +227,23 @@ public class PlayerTests
     }
 
     [Fact]
+    public void TheMarkerShowsItsEdgeArrowOnTheTargetsSideOnceTheTargetIsBehindTheCamera()
+    {
+        var ui = TestScene.Build(typeof(SceneIsland), typeof(TargetUI)).Get<TargetUI>();
+        ui.gameObject.AddComponent<RectTransform>();
+        ui.mainCanvas.sizeDelta = new Vector2(Screen.width, Screen.height);
+        Engine.Step();
+        ui.SetTargetPosition(new Vector3(0, 0, 200), TargetUI.TargetAnimationType.Axe);
+        Engine.Step();
+        Assert.False(ui.marker.gameObject.activeSelf);
+        // Behind the camera and to its right.
+        ui.SetTargetPosition(new Vector3(50, 0, -200), TargetUI.TargetAnimationType.Axe);
+        Engine.Step();
+        Assert.True(ui.marker.gameObject.activeSelf);
+        Assert.True(ui.GetComponent<RectTransform>().anchoredPosition.x > Screen.width / 2);
+    }
+
+    [Fact]
     public void ChestStacksFillToTheMaxAndTenStacksAreTheLimit()
     {
         Scene();
