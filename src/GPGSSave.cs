@@ -20,8 +20,8 @@ public class GPGSSave
     public Action<string> callbackURL = null;
     public Action<string> callbackFileName = null;
     /// <summary>
-    /// Set when an operation starts and cleared in its final callback or after a failed open. While
-    /// it is set, new save, load and slot-selection requests return at once.
+    /// Set when an operation starts and cleared in its final callback, after a failed open or when
+    /// a step throws. While it is set, new save, load and slot-selection requests return at once.
     /// </summary>
     public bool isBusy = false;
 
@@ -53,6 +53,7 @@ public class GPGSSave
             // Stored because the data is only written in SavedGameOpened, after the slot has
             // opened.
             instance.saveData = saveData;
+            instance.saveIcon = null;
             instance.playedTime = playedTime;
 
             Debug.Log("Saving progress to the cloud... " + filename);
@@ -65,6 +66,7 @@ public class GPGSSave
         }
         catch
         {
+            instance.isBusy = false;
             WorldEvents.LoadfromCloudError();
         }
     }
@@ -90,6 +92,7 @@ public class GPGSSave
         }
         catch
         {
+            instance.isBusy = false;
             WorldEvents.LoadfromCloudError();
         }
     }
@@ -134,6 +137,7 @@ public class GPGSSave
         }
         catch
         {
+            instance.isBusy = false;
             WorldEvents.LoadfromCloudError();
         }
     }
@@ -181,6 +185,7 @@ public class GPGSSave
         }
         catch
         {
+            instance.isBusy = false;
             WorldEvents.LoadfromCloudError();
         }
     }
@@ -209,6 +214,7 @@ public class GPGSSave
         }
         catch
         {
+            instance.isBusy = false;
             WorldEvents.LoadfromCloudError();
         }
     }
@@ -221,6 +227,9 @@ public class GPGSSave
             if (instance.isBusy)
                 return;
             
+            // Cleared by LoadGameSelected when the picker closes.
+            instance.isBusy = true;
+
             MyAppodeal.SetShow(true);
 
             instance.callbackURL = callbackFileName;
@@ -232,6 +241,7 @@ public class GPGSSave
         }
         catch
         {
+            instance.isBusy = false;
             WorldEvents.LoadfromCloudError();
         }
     }
@@ -317,6 +327,7 @@ public class GPGSSave
         }
         catch
         {
+            instance.isBusy = false;
             WorldEvents.LoadfromCloudError();
         }
     }
