@@ -79,6 +79,7 @@ public class ThirdPersonCharacter : MonoBehaviour
 
     private bool _weaponDisabled;
 
+    private bool _defaultFog;
     private Color _defaultFogColor;
     private float _defaultFogDensity;
     private float _defaultFogStartDistance;
@@ -382,16 +383,16 @@ public class ThirdPersonCharacter : MonoBehaviour
         {
             SceneController.instance.UnderwaterPanel.SetUnderwaterEffect(true);
 
+            // Saves the scene fog at any quality, since RemoveUnderwaterEffect always restores
+            // it; only above quality 1 is it overridden.
+            _defaultFog = RenderSettings.fog;
+            _defaultFogColor = RenderSettings.fogColor;
+            _defaultFogDensity = RenderSettings.fogDensity;
+            _defaultFogStartDistance = RenderSettings.fogStartDistance;
+            _defaultFogMode = RenderSettings.fogMode;
+
             if (MyGameManager.qualityLevel > 1)
             {
-                // Saves the scene fog before overriding it. This only happens when quality is
-                // above 1, so at low quality RemoveUnderwaterEffect restores values that were
-                // never saved.
-                _defaultFogColor = RenderSettings.fogColor;
-                _defaultFogDensity = RenderSettings.fogDensity;
-                _defaultFogStartDistance = RenderSettings.fogStartDistance;
-                _defaultFogMode = RenderSettings.fogMode;
-
                 RenderSettings.fog = true;
                 RenderSettings.fogColor = new Color(0, 0.4f, 0.5f, 0.2f);
                 RenderSettings.fogDensity = 0.005f;
@@ -413,6 +414,7 @@ public class ThirdPersonCharacter : MonoBehaviour
                 m_Cam.GetComponent<GlobalFog>().enabled = false;
 
             SceneIsland.instance.averageFPS.cameraClipLayer.DefaultClipLayer();
+            RenderSettings.fog = _defaultFog;
             RenderSettings.fogColor = _defaultFogColor;
             RenderSettings.fogDensity = _defaultFogDensity;
             RenderSettings.fogStartDistance = _defaultFogStartDistance;
