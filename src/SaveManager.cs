@@ -345,11 +345,11 @@ public class SaveManager : MonoBehaviour
             }
             else
             {
-                // Output size is divided by resize squared, which is what GetPixels(resize)
+                // Output size is divided by 2 to the power resize, which is what GetPixels(resize)
                 // returns for mip level resize. Example: 1920x1080 with resize 2 gives mip 2 at
                 // 480x270.
-                int h = TextureScreanShot.height / (resize * resize);
-                int w = TextureScreanShot.width / (resize * resize);
+                int h = TextureScreanShot.height >> resize;
+                int w = TextureScreanShot.width >> resize;
                 Texture2D texturePhotoPrev = new Texture2D(w, h, TextureFormat.RGB24, false);        // создаем текстуру 
                 texturePhotoPrev.SetPixels(TextureScreanShot.GetPixels(resize));              // задаем пиксели текстуры
                 texturePhotoPrev.Apply();
