@@ -161,6 +161,10 @@ public class PlayerTests
         p.petCollection.CallPet("Stego", NPCColorEnum.NORMAL);
         Assert.True(p.pet.IsInit);
         Assert.Equal(new Vector3(0, 0, 3), p.pet.position);
+        // A call refused here leaves the active pet as it was.
+        p.petCollection.CallPet("Galimim", NPCColorEnum.GOLD);
+        Assert.True(p.pet.IsInit);
+        Assert.Equal(("Stego", NPCColorEnum.NORMAL), (p.pet.template.name, p.pet.color));
 
         p.pet.AddHP(1000);
         Assert.Equal(300, p.pet.HP);
@@ -235,6 +239,23 @@ public class PlayerTests
         gone.gameObject.SetActive(false);
         Assert.Equal(far, target.GetResource());
         Assert.Equal(3, target.Resources.Count);
+    }
+
+    [Fact]
+    public void TheMarkerShowsItsEdgeArrowOnTheTargetsSideOnceTheTargetIsBehindTheCamera()
+    {
+        var ui = TestScene.Build(typeof(SceneIsland), typeof(TargetUI)).Get<TargetUI>();
+        ui.gameObject.AddComponent<RectTransform>();
+        ui.mainCanvas.sizeDelta = new Vector2(Screen.width, Screen.height);
+        Engine.Step();
+        ui.SetTargetPosition(new Vector3(0, 0, 200), TargetUI.TargetAnimationType.Axe);
+        Engine.Step();
+        Assert.False(ui.marker.gameObject.activeSelf);
+        // Behind the camera and to its right.
+        ui.SetTargetPosition(new Vector3(50, 0, -200), TargetUI.TargetAnimationType.Axe);
+        Engine.Step();
+        Assert.True(ui.marker.gameObject.activeSelf);
+        Assert.True(ui.GetComponent<RectTransform>().anchoredPosition.x > Screen.width / 2);
     }
 
     [Fact]
