@@ -206,4 +206,35 @@ public class QuestTests
         Assert.Equal(Localization.GetText("quest_002"), from.ToString());
         Assert.Equal("", with.ToString());
     }
+
+    [Fact]
+    public void AnActionWithAMaxAmountNeedsTheAmountDrawnAtItsStart()
+    {
+        Start();
+        Log(Got("Wood", 10));
+        Engine.Run(2);
+        var get = Started.Single(x => x.Name == "quest_wood").Completes[0].Actions[0];
+        Assert.InRange(get.CurrentAmount, 20, 30);
+        get.CurrentAmount = 28;
+        Log(Got("Wood", 21));
+        Engine.Run(3);
+        Assert.Equal(21f / 28, checker.PercentEntities(get, Started.Single(x => x.Name == "quest_wood")));
+        Assert.DoesNotContain(Completed, x => x.Name == "quest_wood");
+        Log(Got("Wood", 7));
+        Engine.Run(3);
+        Assert.Contains(Completed, x => x.Name == "quest_wood");
+    }
+
+    [Fact]
+    public void ADeathThatFailsATimedQuestInTheCompletesPassLeavesTheOtherStartedQuests()
+    {
+        Start();
+        var quest = Started.Single();
+        quest.Completes[0].Actions.Add(new Time { Amount = 1000, Accumulate = true, TimerGuid = timers.AddTimer() });
+        Started.Add(ParseObjects.instance.incendent.Incindents[0].Incindents[2]);
+        Log(new AtomicDeath());
+        Engine.Run(2);
+        Assert.Equal(new[] { "quest_003" }, Started.Select(x => x.Name));
+        Assert.Contains(ParseObjects.instance.CurrentUserIncendents.Failed[0], x => x.Name == quest.Name);
+    }
 }

@@ -18,6 +18,11 @@ namespace Survival.Incendent
         [XmlAttribute("max_amount")] public float MaxAmountXml { get => MaxAmount.GetValueOrDefault(); set => MaxAmount = value; }
         [XmlIgnore] public bool MaxAmountXmlSpecified => MaxAmount.HasValue;
         [XmlAttribute("current_amount")] public float CurrentAmount;
+        /// <summary>
+        /// The amount to reach: CurrentAmount as drawn at quest start, or Amount where nothing was
+        /// drawn (start conditions).
+        /// </summary>
+        [XmlIgnore] public float Needed => Math.Max(Amount, CurrentAmount);
 
         /// <summary>
         /// Weighted actions of a condition are alternatives: one of them is drawn at quest start.
@@ -118,7 +123,7 @@ namespace Survival.Incendent
     }
 
     /// <summary>
-    /// Stay Amount seconds inside Coords (leaving restarts the count). With Accumulate a death
+    /// Stay Needed seconds inside Coords (leaving restarts the count). With Accumulate a death
     /// since the quest start fails the quest.
     /// </summary>
     public class Time : Action

@@ -71,7 +71,7 @@ namespace Survival.Incendent
             if (Action == null || Action.Switch == SkipSwitch.constant || Scroll == null) return Cost.Value;
             var panel = Scroll.QuestPanel;
             panel.IncendentChecker.PercentEntities(Action, panel.CurrentIncendent, out var sum);
-            return (int) ((Action.Amount - sum) * Action.Cost);
+            return (int) ((Action.Needed - sum) * Action.Cost);
         }
 
         public void Skip()

@@ -574,7 +574,7 @@ namespace Survival.Incendent
 
             // Stores the result on the action as well as returning it, so the latch above takes
             // effect on later ticks.
-            return act.Check = CheckWhatAmount(coordCol, act.Amount);
+            return act.Check = CheckWhatAmount(coordCol, act.Needed);
         }
 
         bool CheckDeathInZone<T>(List<T> list, Incendent incendent) where T : AtomicAction
@@ -600,10 +600,10 @@ namespace Survival.Incendent
         /// </summary>
         bool CheckTimer<T>(List<T> list, Time time, Incendent incendent) where T : AtomicAction
         {
-            var checkFlag = _timerChecker.CheckTimer(time.TimerGuid, time.Amount);
+            var checkFlag = _timerChecker.CheckTimer(time.TimerGuid, time.Needed);
             if (checkFlag == null)
             {
-                checkFlag = _timerChecker.CheckTimer(_timerChecker.Timers.GamestartTimers[SaveController.CurrentSlot], time.Amount);
+                checkFlag = _timerChecker.CheckTimer(_timerChecker.Timers.GamestartTimers[SaveController.CurrentSlot], time.Needed);
                 if (checkFlag == null) throw new ArgumentOutOfRangeException();
             }
 
@@ -631,7 +631,7 @@ namespace Survival.Incendent
         /// <summary>
         /// Counts current inventory: by template name when a name is set, otherwise by subtype.
         /// Entries with no name and subtype none add nothing. The result is the sum divided by
-        /// Amount.
+        /// Needed.
         /// </summary>
         float PercentInventory(Get get, out float sum)
         {
@@ -655,7 +655,7 @@ namespace Survival.Incendent
                 }
             }
 
-            return sum / get.Amount;
+            return sum / get.Needed;
         }
 
         public bool CheckInventory(Get get)
@@ -678,7 +678,7 @@ namespace Survival.Incendent
                     }
                 }
             }
-            return inventoryAmount >= get.Amount;
+            return inventoryAmount >= get.Needed;
         }
 
         /// <summary>
@@ -1102,7 +1102,7 @@ namespace Survival.Incendent
         }
 
         /// <summary>
-        /// Returns the remaining amount, Amount minus what has been counted so far. It is negative
+        /// Returns the remaining amount, Needed minus what has been counted so far. It is negative
         /// once more than needed has been done.
         /// </summary>
         private float DiffEntities<T>(T act, Incendent incendent) where T : Action, new()
@@ -1111,7 +1111,7 @@ namespace Survival.Incendent
 
             var listq = FillAtomicActionList<AtomicAction,T>(list, act, incendent); 
 
-            var isCompl = CheckWhatAmount(listq, act.Amount, out var diffInDouble, out var sum);
+            var isCompl = CheckWhatAmount(listq, act.Needed, out var diffInDouble, out var sum);
 
             return diffInDouble;
         }
@@ -1199,12 +1199,12 @@ namespace Survival.Incendent
         }
         
         /// <summary>
-        /// Progress is elapsed timer seconds over the action's Amount: 30 of 120 gives 0.25.
+        /// Progress is elapsed timer seconds over the action's Needed: 30 of 120 gives 0.25.
         /// </summary>
         public float PercentTimer(Time time, out float sum)
         {
             sum = _timerChecker.ProceedTimer(time.TimerGuid);
-            return sum / time.Amount;
+            return sum / time.Needed;
         }
         
         public float PercentGenericEntities<T>(T act, Incendent incendent) where T : Action, new()
@@ -1220,9 +1220,9 @@ namespace Survival.Incendent
 
             var listq = FillAtomicActionList<AtomicAction, T>(list, act, incendent);
             
-            var isCompl = CheckWhatAmount(listq, act.Amount, out var diffInDouble, out sum);
+            var isCompl = CheckWhatAmount(listq, act.Needed, out var diffInDouble, out sum);
             
-            var res = (float) sum / act.Amount;
+            var res = (float) sum / act.Needed;
             
             return res;
         }
@@ -1640,7 +1640,12 @@ namespace Survival.Incendent
                 i--)
             {
                 var inc = ParseObjects.instance.CurrentUserIncendents.Started[SaveController.CurrentSlot][i];
-                if (CheckIncendentComplete(_atomicChecker.Log.AtomicActionsSlot[SaveController.CurrentSlot], ref inc))
+                var complete = CheckIncendentComplete(_atomicChecker.Log.AtomicActionsSlot[SaveController.CurrentSlot], ref inc);
+                // A Time action that finds a death since the start fails the quest during the
+                // check, which takes it out of Started: index i no longer holds it.
+                if (ParseObjects.instance.CurrentUserIncendents.Started[SaveController.CurrentSlot].ElementAtOrDefault(i) != inc)
+                    continue;
+                if (complete)
                 {
                     CompleteIncendent(i);
                 }

@@ -385,7 +385,7 @@ namespace Survival.Incendent
 
                 // Shows the raw counted sum, so fractional amounts appear as decimals, e.g.
                 // "2.5/5".
-                newModel.ConditionCount = sum + "/" + act.Amount;
+                newModel.ConditionCount = sum + "/" + act.Needed;
                 newModel.MainText = act.Text;
 
                 conditons.Add(newModel);
