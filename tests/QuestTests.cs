@@ -14,6 +14,8 @@ public class QuestTests
 {
     private IncendentChecker checker;
     private TimerChecker timers;
+    private PanelQuest panel;
+    private QuestInfoPanel info;
     private static System.Collections.Generic.List<Incendent> Started => ParseObjects.instance.CurrentUserIncendents.Started[0];
     private static System.Collections.Generic.List<Incendent> Completed => ParseObjects.instance.CurrentUserIncendents.Completed[0];
 
@@ -28,13 +30,13 @@ public class QuestTests
         timers = all.Get<TimerChecker>();
         var closed = new GameObject("closed");
         closed.SetActive(false);
-        var panel = (PanelQuest)TestScene.Child(closed.transform, "PanelQuest", typeof(PanelQuest));
+        panel = (PanelQuest)TestScene.Child(closed.transform, "PanelQuest", typeof(PanelQuest));
         panel.QuestIndex = new IntReactiveProperty(-1);
         var menu = (MenuQuestContainer)TestScene.Child(closed.transform, "Menu", typeof(MenuQuestContainer));
         menu.Panel = panel;
         SceneBuilder.Wire(menu, menu.transform, 1);
         panel.MenuQuestContainer = menu;
-        var info = (QuestInfoPanel)TestScene.Child(closed.transform, "Info", typeof(QuestInfoPanel));
+        info = (QuestInfoPanel)TestScene.Child(closed.transform, "Info", typeof(QuestInfoPanel));
         var go = new GameObject("Quests");
         go.SetActive(false);
         checker = go.AddComponent<IncendentChecker>();
@@ -205,6 +207,54 @@ public class QuestTests
         Assert.Equal(Localization.GetText("quest_001"), what.ToString());
         Assert.Equal(Localization.GetText("quest_002"), from.ToString());
         Assert.Equal("", with.ToString());
+    }
+
+    [Fact]
+    public void TheDetailsPanelFillsTheTextFromEveryConditionAndASecondShowClaimsOnce()
+    {
+        Start();
+        SceneBuilder.Wire(info, info.transform, 1);
+        info.RewardImages = Enumerable.Range(0, 6).Select(_ => (UnityEngine.UI.Image)TestScene.Child(TestScene.Child(info.transform, "Slot", typeof(UnityEngine.UI.Image)).transform, "Icon", typeof(UnityEngine.UI.Image))).ToArray();
+        info.RewardCountText = Enumerable.Range(0, 6).Select(_ => (UnityEngine.UI.Text)TestScene.Child(info.transform, "Count", typeof(UnityEngine.UI.Text))).ToArray();
+        var quest = Started.Single();
+        quest.Completes.Add(new Condition { Actions = { new Get { Whats = new ActionEntityWhat[] { new ActionEntityWhatItem { Name = "Wood" } } } } });
+
+        info.Show(ParseObjects.instance.incendent.Incindents[0].Incindents[1]);
+        info.Show(quest);
+        Assert.Equal("Pick " + Localization.GetText("#GameIconAppleInfo") + Localization.GetText("#GameIconWoodInfo") + " from the trees.", info.QuestDescriptionText.text);
+        float gold = Balance.golds;
+        info.ClaimButton.onClick.Invoke();
+        Assert.Equal(gold + 50, Balance.golds);
+
+        // A refresh that passes the shown rows back keeps them.
+        var scroll = new GameObject("Conditions").AddComponent<QuestConditionsScroll>();
+        scroll.adapterParams = new QuestConditionsScroll.MyParams();
+        var rows = new System.Collections.Generic.List<QuestConditionsScroll.ConditionModel> { new QuestConditionsScroll.ConditionModel() };
+        scroll.UpdateQuests(rows);
+        scroll.UpdateQuests(rows);
+        Assert.Single(scroll.adapterParams.data);
+    }
+
+    [Fact]
+    public void ATileInTimeStateKeepsOneCountdown()
+    {
+        Start();
+        var go = new GameObject("QuestBox");
+        go.SetActive(false);
+        var box = go.AddComponent<QuestBox>();
+        SceneBuilder.Wire(box, go.transform, 1);
+        box.Scroll.QuestPanel = panel;
+        box.Alarm.State = new ReactiveProperty<TimerAlarm.AlarmState>();
+        // No timer: the countdown reads 0 and renotifies the state on every tick.
+        box.Incendent = new Incendent { Properties = new IncendentProperties() };
+        box.IndicatorState = new ReactiveProperty<QuestIndicatorState>();
+        int notes = 0;
+        box.IndicatorState.Subscribe(_ => notes++);
+        Engine.Call(box, "ProcessIndicators", QuestIndicatorState.Time);
+        Engine.Call(box, "ProcessIndicators", QuestIndicatorState.Time);
+        notes = 0;
+        Engine.Run(1.5f);
+        Assert.Equal(1, notes);
     }
 
     [Fact]

@@ -206,7 +206,9 @@ namespace Survival.Incendent
                     // first tick.
                     TimerText.text = Scroll.QuestPanel.IncendentChecker.ParseTimer(Incendent);
                     // Ticks every second in real time, unaffected by time scale; the subscription
-                    // lives until OnDestroy, not until the state leaves Time.
+                    // lives until the next Time state replaces it or OnDestroy, not until the state
+                    // leaves Time.
+                    _disposables.Clear();
                     Observable.Interval(TimeSpan.FromSeconds(1), Scheduler.MainThreadIgnoreTimeScale).Subscribe(y =>
                     {
                         float t;

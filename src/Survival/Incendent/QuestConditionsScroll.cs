@@ -85,9 +85,9 @@ namespace Survival.Incendent
 
         public void UpdateQuests(List<ConditionModel> data)
         {
-            // Clears the previous list before replacing it; if the caller passes the same list
-            // back, it empties its own data.
-            adapterParams.data.Clear();
+            // Clears the previous list before replacing it, unless the caller passes that same
+            // list back.
+            if (adapterParams.data != data) adapterParams.data.Clear();
             adapterParams.data = data;
             _Adapter.ChangeItemCountTo(data.Count);
         }

@@ -67,12 +67,14 @@ namespace Survival.Incendent
         public void Show(Incendent incendent)
         {
             ClickSound.instance.PlayClick5();
+            // A Show while open drops the previous quest's refresh and claim handler first.
+            _disposables.Clear();
             CurrentIncendent = incendent;
             UpdateInfo();
             UpdatePercentage();
 
             // The per-second refresh uses unscaled time so the countdown keeps running while
-            // paused. Hide clears it; a second Show without Hide adds a second refresh.
+            // paused. Hide or the next Show clears it.
             Observable.Interval(TimeSpan.FromSeconds(1), Scheduler.MainThreadIgnoreTimeScale).Subscribe(x => { UpdatePercentage(); }).AddTo(_disposables);
 
             if (!gameObject.activeInHierarchy)
@@ -218,14 +220,12 @@ namespace Survival.Incendent
                     {
                         IncendentChecker.CheckSinglePlacer(action, whatString, fromString, withString);
                     }
-
-                    // Replace runs after each condition, so only the text collected up to the
-                    // first condition that has a given placeholder is used; later conditions find
-                    // no placeholders left.
-                    rawText = rawText.Replace(WHAT_PLACER, whatString.ToString());
-                    rawText = rawText.Replace(FROM_PLACER, fromString.ToString());
-                    rawText = rawText.Replace(WITH_PLACER, withString.ToString());
                 }
+
+                // Replace runs once all conditions are collected, so every condition's text is used.
+                rawText = rawText.Replace(WHAT_PLACER, whatString.ToString());
+                rawText = rawText.Replace(FROM_PLACER, fromString.ToString());
+                rawText = rawText.Replace(WITH_PLACER, withString.ToString());
             }
 
 
@@ -517,8 +517,8 @@ namespace Survival.Incendent
             QuestCaptionText.text = Localization.GetText(CurrentIncendent.Name);
             CheckPlacers(CurrentIncendent.Quest.Properties.Description);
 
-            // This handler is added on every UpdateInfo; it goes away only when Hide clears
-            // _disposables.
+            // This handler is added on every UpdateInfo; it goes away when Hide or the next Show
+            // clears _disposables.
             ClaimButton.onClick.AsObservable().Subscribe(x =>
             {
                 // The panels are closed before ClaimReward runs, so the reward is granted with the
