@@ -60,13 +60,27 @@ public class BuildingTests
     public void FloorSnapsToTheGridValidOnGroundAndInvalidOverAnotherPiece()
     {
         Scene();
+        // Cells are as wide on the negative side: -5.5 lies in the cell at -8.
         var floor = Place("WoodFloor", new Vector3(6.5f, 5, -9), new Vector3(6.5f, 0, -5.5f));
-        Assert.Equal(new Vector3(4, 0, -4), floor.transform.position);
+        Assert.Equal(new Vector3(4, 0, -8), floor.transform.position);
         Assert.True(floor.canBuild);
         build.BuildObject();
         var again = Place("WoodFloor", new Vector3(6.5f, 5, -9), new Vector3(6.5f, 0, -5.5f));
-        Assert.Equal(new Vector3(4, 0, -4), again.transform.position);
+        Assert.Equal(new Vector3(4, 0, -8), again.transform.position);
         Assert.False(again.canBuild);
+    }
+
+    [Fact]
+    public void ATurnedPieceLooksForObstaclesAtItsBoxsTurnedCenter()
+    {
+        Scene();
+        var bench = new GameObject("Bench");
+        bench.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 2);
+        var block = bench.AddComponent<BuildBlockType6>();
+        block.buildType = 6;
+        bench.transform.rotation = Quaternion.Euler(0, 180, 0);
+        new GameObject("BigStone").AddComponent<BoxCollider>().transform.position = new Vector3(0, 0.5f, -2);
+        Assert.True(block.CheckCollision());
     }
 
     [Fact]

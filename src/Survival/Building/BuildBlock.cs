@@ -457,7 +457,7 @@ namespace Survival.Building
                 // With 0.85 and 0.8 the half extents come to 0.34 of the size, e.g. a size of 4
                 // gives a half extent of 1.36.
                 var halfExtents = blockSize * blockSizeScale / 2.0f * 0.8f;
-                var center = transform.position + blockCenter;
+                var center = transform.TransformPoint(blockCenter);
                 var colliders = Physics.OverlapBox(center, halfExtents, transform.rotation);
 
                 string name = string.Empty;// 치려는 타입이 이름에 포함 되면 안된다

@@ -48,12 +48,11 @@ namespace Survival.Building
         public override Vector3 GetCellPos(Vector3 Pos)
         {
             var tempPos = Pos;
-            // The (int) cast truncates toward zero, so negative coordinates snap toward the
-            // origin, e.g. x = -5.5 with size 4 gives -4.
-            tempPos.x = blockSize.x * (int)(tempPos.x / blockSize.x);
-            // y is rounded to the nearest layer by adding half a block before truncating.
-            tempPos.y = blockSize.y * (int)((tempPos.y + blockSize.y / 2.0f) / blockSize.y);
-            tempPos.z = blockSize.z * (int)(tempPos.z / blockSize.z);
+            // Floor snaps down on both sides of the origin, e.g. x = -5.5 with size 4 gives -8.
+            tempPos.x = blockSize.x * Mathf.Floor(tempPos.x / blockSize.x);
+            // y is rounded to the nearest layer by adding half a block before flooring.
+            tempPos.y = blockSize.y * Mathf.Floor((tempPos.y + blockSize.y / 2.0f) / blockSize.y);
+            tempPos.z = blockSize.z * Mathf.Floor(tempPos.z / blockSize.z);
 
             if(clickObject && clickObject.name.Contains("Floor"))
             {
