@@ -5,6 +5,7 @@ using BelnoFen.Data;
 using BelnoFen.Game.Utility.WorldCell;
 using SurvivalClient.EditorHelper;
 using UnityEngine;
+using WelneTo.Helper;
 using Xunit;
 
 public class WorldTests
@@ -205,5 +206,27 @@ public class WorldTests
         MyPlayer.instance.statistic.time = 900;
         Steps(40);
         Assert.True(stone.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheScatterFillsEveryCellOfItsGrid()
+    {
+        TestEnv.Fresh();
+        var ground = Put(null, "Terrain", 50, 50);
+        ground.tag = "Map";
+        ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+        ground.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+        ground.GetComponent<MeshRenderer>().sharedMaterial.SetTexture("_Control", new Texture2D(1, 1));
+        var scatter = new GameObject("Scatter").AddComponent<SwapPrefabOnIsland>();
+        scatter.PointLD = Put(null, "LD", 0, 0).transform;
+        scatter.PointRU = Put(null, "RU", 90, 90).transform;
+        scatter.PoligonParent = new GameObject("Poligon").transform;
+        foreach (var (x, z) in new[] { (0, 0), (0, 90), (90, 90), (90, 0) }) Put(scatter.PoligonParent, "p", x, z);
+        scatter.newTestParent = new GameObject("Scattered").transform;
+        scatter.itemInCell = 1;
+        scatter.Templates = new List<PutTemplates> { new PutTemplates { Channel = "R", templates = new List<PutTemplate> { new PutTemplate { Object = Engine.MakePrefab(new GameObject("palm2")) } } } };
+        scatter.SwapAround();
+        Engine.Step();
+        Assert.Equal(9, scatter.newTestParent.childCount);
     }
 }

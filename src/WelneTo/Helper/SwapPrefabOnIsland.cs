@@ -58,9 +58,9 @@ namespace WelneTo.Helper {
             for (int i = 0; i < points.Length; i++)
                 points[i] = PoligonParent.GetChild(i).position;
 
-            // Runs only to cellCount-2, so the last row and column of cells are never filled.
-            for (int x = 0; x < cellCount - 1; x++) {
-                for (int z = 0; z < cellCount - 1; z++) {
+            // Every cell of the cellCount by cellCount grid.
+            for (int x = 0; x < cellCount; x++) {
+                for (int z = 0; z < cellCount; z++) {
                     Vector3 pos = new Vector3();
                     // Cell centre; cell 1 with dX 30 sits at LD.x + 45.
                     pos.x = posLD.x + dX * x + dX / 2;
