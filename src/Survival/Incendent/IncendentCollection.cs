@@ -227,16 +227,15 @@ namespace Survival.Incendent
             // The explicit root "incindent_collections" overrides the default root name taken from
             // the class name, so reads and writes agree only when both pass it.
             XmlSerializer serializer = new XmlSerializer(typeof(IncendentConfigCollection), new XmlRootAttribute("incindent_collections"));
-            // persistentDataPath is concatenated with no separator, so the directory becomes a
-            // sibling named "<persistentDataPath>sdata" rather than a subfolder.
-            var directory = new DirectoryInfo(Application.persistentDataPath + "sdata");
+            // The data folder inside persistentDataPath.
+            var directory = new DirectoryInfo(Application.persistentDataPath + "/data");
             if (!directory.Exists)
                 directory.Create();
 
-            // The file path is "<persistentDataPath>s" + path, so the directory created above is
+            // The file path is "<persistentDataPath>/" + path, so the directory created above is
             // the target only when path starts with "data/". The append flag is false, so an
             // existing file is overwritten.
-            TextWriter textWriter = new StreamWriter(Application.persistentDataPath + "s" + path, false);
+            TextWriter textWriter = new StreamWriter(Application.persistentDataPath + "/" + path, false);
             serializer.Serialize(textWriter, collections);
             textWriter.Close();
         }
