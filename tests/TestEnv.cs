@@ -22,10 +22,11 @@ public static class TestEnv
         Application.persistentDataPath = dir;
         PlayerPrefs.Reload();
         SaveController.CurrentSlot = 0;
-        // The lazy singletons (the bus with its listeners, the player, the clock, the news texts) and the
-        // balance are made again on their next use; prefabs a test registered go.
+        // The lazy singletons (the bus with its listeners, the player, the clock, the news texts), the
+        // balance and the action log are made again on their next use; prefabs a test registered go.
         foreach (var t in new[] { typeof(Events), typeof(MyPlayer), typeof(MyNetworkTime), typeof(NewsLocalization) }) Reset(t);
         typeof(Balance).GetField("_data", Statics).SetValue(null, null);
+        typeof(Survival.Incendent.AtomicActionChecker).GetField("_log", Statics).SetValue(null, null);
         ((IDictionary)typeof(Resources).GetField("prefabs", Statics).GetValue(null)).Clear();
         return dir;
     }
