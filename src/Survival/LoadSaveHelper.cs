@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Threading;
@@ -20,6 +21,7 @@ namespace Survival
 		/// write or move the same files at once.
 		/// </summary>
 		static object _lock = new object();
+		static readonly ConcurrentDictionary<(Type, string), XmlSerializer> _serializers = new ConcurrentDictionary<(Type, string), XmlSerializer>();
 
 		static void SaveData(XmlSerializer serializer, string path, object toSaveObj)
 		{
@@ -65,7 +67,8 @@ namespace Survival
 		/// </summary>
 		public static void SaveWithBackup<T>(string xmlRoot, T dataObj, string path) where T : class ,new()
 		{
-			XmlSerializer serializer = new XmlSerializer(dataObj.GetType(), new XmlRootAttribute(xmlRoot));
+			// One serializer per type and root: each one made with a root attribute loads a new assembly.
+			XmlSerializer serializer = _serializers.GetOrAdd((dataObj.GetType(), xmlRoot), k => new XmlSerializer(k.Item1, new XmlRootAttribute(k.Item2)));
 			var tempSavePath = $"{Application.persistentDataPath}/{path}Temp.xml";
 			var pathOldData = $"{Application.persistentDataPath}/{path}Old.xml";
 			path = $"{Application.persistentDataPath}/{path}.xml";
@@ -91,7 +94,7 @@ namespace Survival
 			bool result = false;
 			try
 			{
-				XmlReader reader = XmlReader.Create(path);
+				using XmlReader reader = XmlReader.Create(path);
 				var cc = serializer.Deserialize(reader);
 				reader.Close();
 				result = true;

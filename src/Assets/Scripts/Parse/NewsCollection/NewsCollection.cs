@@ -26,11 +26,10 @@ public class CurrentUserNews
         }
 
         XmlSerializer serializer = new XmlSerializer(typeof(CurrentUserNews),new XmlRootAttribute("current_user_news"));
-        var fi = XmlReader.Create(path + "/currentNews.xml");
+        using var fi = XmlReader.Create(path + "/currentNews.xml");
 
        	CurrentUserNews collection=serializer.Deserialize(fi) as CurrentUserNews;
-        // The reader is closed only when deserialization succeeds, because an exception skips this
-        // line.
+        // The using closes the reader as well when deserialization throws.
         fi.Close();
         return collection;
     }
