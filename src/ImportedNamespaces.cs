@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import (TutorialManager, YesNoDinoTutorial, PanelRoulette) but use nothing from.
+// Namespaces that files import (TutorialManager, YesNoDinoTutorial, PanelRoulette) but use nothing from.
 namespace DinoHunter.Models.Entity { }
 namespace DinoHunter.Models.Items { }
 namespace DinoHunter.Models.Proto { }
