@@ -338,9 +338,7 @@ public class GPGSLogin : MonoBehaviour
     #region New Achivments version 2.0
     static void UpdateAchivmentLaunchGame()
     {
-        int v = LaunchGame;
-
-        switch (v)
+        switch (LaunchGame)
         {
             case 10:
             case 20:
@@ -359,14 +357,14 @@ public class GPGSLogin : MonoBehaviour
 
         // Distinct tamed ids are kept under "TameAnimalsID", a key separate from
         // "GPGSTameAnimalsId".
-        List<int> list = new List<int>(PlayerPrefsX.GetIntArray("TameAnimalsID", 0, 0));
+        List<int> tamedIds = new List<int>(PlayerPrefsX.GetIntArray("TameAnimalsID", 0, 0));
 
         // TameAnimalsId rises only for an id not yet in the stored list. For example, taming id 3
         // twice adds 2 to TameAnimals but only 1 to TameAnimalsId.
-        if (list.Count == 0 || list.FindIndex(r => r == id) == -1)
+        if (tamedIds.Count == 0 || tamedIds.FindIndex(r => r == id) == -1)
         {
-            list.Add(id);
-            PlayerPrefsX.SetIntArray("TameAnimalsID", list.ToArray());
+            tamedIds.Add(id);
+            PlayerPrefsX.SetIntArray("TameAnimalsID", tamedIds.ToArray());
             PlayerPrefs.Save();
 
             TameAnimalsId += 1;
@@ -375,9 +373,7 @@ public class GPGSLogin : MonoBehaviour
 
     static void UpdateAchivmentTameAnimals()
     {
-        int v = TameAnimals;
-
-        switch (v)
+        switch (TameAnimals)
         {
             case 1:
             case 2:
@@ -396,9 +392,7 @@ public class GPGSLogin : MonoBehaviour
     }
     static void UpdateAchivmentBuyItem()
     {
-        int v = BuyItem;
-
-        switch (v)
+        switch (BuyItem)
         {
             case 5:
             case 30:
@@ -463,25 +457,25 @@ public class GPGSLogin : MonoBehaviour
         // 1 of the 3 steps.
         if (CreateDict.ContainsKey("Torch") || CreateDict.ContainsKey("Firecamp") || CreateDict.ContainsKey("WallInteriorTorch"))
         {
-            int count5 = 0;
-            count5 += GetCountCreateItem(CreateDict, "Torch", 1);
-            count5 += GetCountCreateItem(CreateDict, "Firecamp", 1);
-            count5 += GetCountCreateItem(CreateDict, "WallInteriorTorch", 1);
-            IncrementAchievement("ACHIEVEMENT_ID_RESTRAIN_INNER_FIRE", count5, 3, "achievement_restrain_inner_fire");
+            int fireCount = 0;
+            fireCount += GetCountCreateItem(CreateDict, "Torch", 1);
+            fireCount += GetCountCreateItem(CreateDict, "Firecamp", 1);
+            fireCount += GetCountCreateItem(CreateDict, "WallInteriorTorch", 1);
+            IncrementAchievement("ACHIEVEMENT_ID_RESTRAIN_INNER_FIRE", fireCount, 3, "achievement_restrain_inner_fire");
         }
         if (CreateDict.ContainsKey("Leaf") || CreateDict.ContainsKey("Berries"))
         {
-            int count6 = 0;
+            int gatherCount = 0;
             // Leaf and Berries are each capped at 30. Leaf 50 with Berries 10 gives 30 + 10 = 40
             // of the 60 steps.
-            count6 += GetCountCreateItem(CreateDict, "Leaf", 30);
-            count6 += GetCountCreateItem(CreateDict, "Berries", 30);
-            IncrementAchievement("ACHIEVEMENT_ID_COLLECTOR", count6, 60, "achievement_collector");
+            gatherCount += GetCountCreateItem(CreateDict, "Leaf", 30);
+            gatherCount += GetCountCreateItem(CreateDict, "Berries", 30);
+            IncrementAchievement("ACHIEVEMENT_ID_COLLECTOR", gatherCount, 60, "achievement_collector");
         }
         if (CreateDict.ContainsKey("Berries"))
         {
-            int count7 = GetCountCreateItem(CreateDict, "Berries", 80);
-            IncrementAchievement("ACHIEVEMENT_ID_MASTER_OF_POTIONMAKING", count7, 80, "achievement_master_of_potionmaking");
+            int berriesCount = GetCountCreateItem(CreateDict, "Berries", 80);
+            IncrementAchievement("ACHIEVEMENT_ID_MASTER_OF_POTIONMAKING", berriesCount, 80, "achievement_master_of_potionmaking");
         }
     }
     public static void UpdateAchivmentGetDamage()
@@ -559,8 +553,8 @@ public class GPGSLogin : MonoBehaviour
             return;
         // The flag key is built from the achievement id, so renaming an id resets its reported
         // state.
-        string k = "ReportProgress_" + achievementId;
-        if (PlayerPrefsX.GetBool(k, false))
+        string reportedKey = "ReportProgress_" + achievementId;
+        if (PlayerPrefsX.GetBool(reportedKey, false))
             return;
 
         try
@@ -573,7 +567,7 @@ public class GPGSLogin : MonoBehaviour
                 }
                 if (result)
                 {
-                    PlayerPrefsX.SetBool(k, true);
+                    PlayerPrefsX.SetBool(reportedKey, true);
                     PlayerPrefs.Save();
                 }
             });

@@ -254,16 +254,16 @@ public class GPGSSave
             instance.isBusy = false;
             if (status == SelectUIStatus.SavedGameSelected)
             {
-                var srt = game.Filename;
+                var fileName = game.Filename;
 
                 // An empty file name gets a generated one: the current slot name, an underscore
                 // and a time stamp string.
-                if (string.IsNullOrEmpty(srt))
+                if (string.IsNullOrEmpty(fileName))
                 {
-                    srt = SaveController.GetSlotName(SaveController.CurrentSlot) + "_" + SaveController.GetDataTimeToString();
+                    fileName = SaveController.GetSlotName(SaveController.CurrentSlot) + "_" + SaveController.GetDataTimeToString();
                 }
 
-                instance.callbackURL(srt);
+                instance.callbackURL(fileName);
             }
             else
             {
