@@ -18,9 +18,9 @@ public class DoOnMainThread : MonoBehaviour
         actions.Enqueue(action);
         if (instance == null && !Thread.CurrentThread.IsBackground)
         {
-            GameObject obj = new GameObject("DoOnMainThread");
-            DontDestroyOnLoad(obj);
-            obj.AddComponent<DoOnMainThread>();
+            GameObject runner = new GameObject("DoOnMainThread");
+            DontDestroyOnLoad(runner);
+            runner.AddComponent<DoOnMainThread>();
         }
     }
 

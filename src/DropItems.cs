@@ -43,18 +43,18 @@ public class DropItems : MonoBehaviour
     void SetBox(DropBox box)
     {
         // The box keeps the prefab's own rotation, and only the position comes from the saved box.
-        GameObject obj = (GameObject)GameObject.Instantiate(Box, box.position, Box.transform.rotation);
+        GameObject boxObject = GameObject.Instantiate(Box, box.position, Box.transform.rotation);
 
-        DropboxController bc = obj.GetComponent<DropboxController>();
+        DropboxController controller = boxObject.GetComponent<DropboxController>();
 
         // Each spawned box carries the id of the box it was made from.
-        bc.Set(box.id);
+        controller.Set(box.id);
 
         // The box is snapped to the terrain only when the character is neither in nor on water.
         // Otherwise it stays at the stored position.
         if (!UserControlPerson.instance.m_Character.inWater && !UserControlPerson.instance.m_Character.onWater)
         {
-            WelneTo.Helper.SetOnTerrain.Set(obj.transform, 10f, true);
+            WelneTo.Helper.SetOnTerrain.Set(boxObject.transform, 10f, true);
         }
         
     }

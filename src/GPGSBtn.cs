@@ -25,9 +25,9 @@ public class GPGSBtn : MonoBehaviour
     void SetInteractable(bool value)
     {
         // The object may have no Button, and in that case the call does nothing.
-        Button b = GetComponent<Button>();
-        if (b != null)
-            b.interactable = value;
+        Button button = GetComponent<Button>();
+        if (button != null)
+            button.interactable = value;
     }
     void SetActive(bool value)
     {

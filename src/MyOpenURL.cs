@@ -9,7 +9,7 @@ using UnityEngine;
 public class MyOpenURL
 {
     private static MyOpenURL _instance;
-    protected System.Timers.Timer aTimer;
+    protected System.Timers.Timer timer;
     protected Action<bool> lastAction;
     protected bool isWaiting;
 
@@ -60,51 +60,51 @@ public class MyOpenURL
         instance.lastAction(true);
         instance.isWaiting = true;
 
-        instance.aTimer = new System.Timers.Timer(1000);
-        instance.aTimer.Elapsed -= instance.OnTimedEvent;
-        instance.aTimer.Elapsed += instance.OnTimedEvent;
+        instance.timer = new System.Timers.Timer(1000);
+        instance.timer.Elapsed -= instance.OnTimedEvent;
+        instance.timer.Elapsed += instance.OnTimedEvent;
         // Fires only once.
-        instance.aTimer.AutoReset = false;
-        instance.aTimer.Enabled = true;
+        instance.timer.AutoReset = false;
+        instance.timer.Enabled = true;
     }
 
     public static void OpenUrlMoreApps()
     {
-        OpenUrl((bool val) =>
+        OpenUrl((bool app) =>
         {
-            Debug.Log(GameURL.urlMoreApps(val));
+            Debug.Log(GameURL.urlMoreApps(app));
         });
     }
 
     public static void OpenUrlReview()
     {
-        OpenUrl((bool val) =>
+        OpenUrl((bool app) =>
         {
-            Debug.Log(GameURL.urlReview(val));
+            Debug.Log(GameURL.urlReview(app));
         });
     }
 
     public static void OpenUrlHelp()
     {
-        OpenUrl((bool val) =>
+        OpenUrl((bool app) =>
         {
-            Debug.Log(GameURL.urlHelp(val));
+            Debug.Log(GameURL.urlHelp(app));
         });
     }
 
     public static void OpenUrlVKontakte()
     {
-        OpenUrl((bool val) =>
+        OpenUrl((bool app) =>
         {
-            Debug.Log(GameURL.urlVK(val));
+            Debug.Log(GameURL.urlVK(app));
         });
     }
 
     public static void OpenUrlFacebook()
     {
-        OpenUrl((bool val) =>
+        OpenUrl((bool app) =>
         {
-            Debug.Log(GameURL.urlFB(val));
+            Debug.Log(GameURL.urlFB(app));
         });
     }
 }
