@@ -16,9 +16,7 @@ public class ItemCollection
 		TextAsset textAsset=Resources.Load<TextAsset>(path);
 		XmlSerializer serializer=new XmlSerializer(typeof(ItemCollection),new XmlRootAttribute("item_templates"));
 		
-		ItemCollection collection=serializer.Deserialize(new StringReader(textAsset.text)) as ItemCollection;
-
-        return collection;
+		return serializer.Deserialize(new StringReader(textAsset.text)) as ItemCollection;
     }
 
     public ItemTemplate GetTemplate(string name)
@@ -62,9 +60,9 @@ public class ItemCollection
             // actions defaults to an empty array, but XML can still replace it, so Length assumes
             // it is not null.
             part = part+" actions " + item.actions.Length;
-            foreach (ItemActions heal in item.actions)
+            foreach (ItemActions action in item.actions)
             {
-                part += heal.stat.ToString();
+                part += action.stat.ToString();
             }
 
             resultStr = resultStr + part + "\n";

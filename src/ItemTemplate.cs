@@ -97,10 +97,10 @@ public class  ItemTemplate
     {
         string res = string.Empty;
 
-        foreach (ItemActions heal in actions)
+        foreach (ItemActions action in actions)
         {
-            if (heal.value > 0)
-                res += Localization.GetText("#Stat_" + heal.stat) + " +" + heal.value + "\n";
+            if (action.value > 0)
+                res += Localization.GetText("#Stat_" + action.stat) + " +" + action.value + "\n";
         }
 
 
@@ -112,7 +112,7 @@ public class  ItemTemplate
     {
         string res = string.Empty;
         // Attack range and speed are never listed, even when positive.
-        List<StatEnum> changedStat = new List<StatEnum>()
+        List<StatEnum> hiddenStats = new List<StatEnum>()
         {
             StatEnum.ATTACK_RANGE,
             StatEnum.ATTACK_SPEED
@@ -120,13 +120,13 @@ public class  ItemTemplate
 
         foreach (ItemStat stat in stats)
         {
-            if (stat.value > 0 && !changedStat.Contains(stat.name))
+            if (stat.value > 0 && !hiddenStats.Contains(stat.name))
             {
                 // A value of 1 or less is shown as a percentage, so 0.25 shows as "25%" and 1
                 // shows as "100%". A flat stat of exactly 1 would also show as a percentage.
-                string temp = stat.value <= 1 ? string.Format("{0}%",stat.value*100) : string.Format("{0}",stat.value);
+                string valueText = stat.value <= 1 ? string.Format("{0}%",stat.value*100) : string.Format("{0}",stat.value);
 
-                res += Localization.GetText("#Stat_" + stat.name.ToString()) + " " +	temp + "\n";                
+                res += Localization.GetText("#Stat_" + stat.name.ToString()) + " " +	valueText + "\n";                
 
             }
         }
@@ -140,7 +140,7 @@ public class  ItemTemplate
     {
         string res = string.Empty;
 
-        List<StatEnum> changedStat = new List<StatEnum>()
+        List<StatEnum> hiddenStats = new List<StatEnum>()
         {
             StatEnum.ATTACK_RANGE,
             StatEnum.ATTACK_SPEED
@@ -148,10 +148,10 @@ public class  ItemTemplate
 
         foreach (ItemStatModify stat in stats_modify)
         {
-            if (stat.value > 0 && !changedStat.Contains(stat.name))
+            if (stat.value > 0 && !hiddenStats.Contains(stat.name))
             {
-                string temp = stat.value <= 1 ? string.Format("{0}%",stat.value*100) : string.Format("{0}",stat.value);
-                res += Localization.GetText("#Stat_" + stat.name.ToString()) + " " +	temp;
+                string valueText = stat.value <= 1 ? string.Format("{0}%",stat.value*100) : string.Format("{0}",stat.value);
+                res += Localization.GetText("#Stat_" + stat.name.ToString()) + " " +	valueText;
 
                 string part = string.Empty;
                 // The modify string may mix weapon types and item names. The types are listed
@@ -229,9 +229,7 @@ public class  ItemTemplate
         resultStr += GetDurabilityLocalization();
         // The trim removes the trailing newline of each section and the leading newline when the
         // description is empty.
-        resultStr = resultStr.Trim();
-
-        return resultStr;
+        return resultStr.Trim();
     }
 
     private Sprite _icon = null;
@@ -242,9 +240,7 @@ public class  ItemTemplate
         // call.
         if (_icon == null)
         {
-            string prefix = itemName;
-
-            _icon = MyLoad.GetIcon(prefix);
+            _icon = MyLoad.GetIcon(itemName);
         }
         return _icon;
     }
@@ -308,8 +304,8 @@ public class ItemStatModify
         if (modify == string.Empty)
             return true;
 
-        List<string> types = ItemStatModify.PaseToStringList(modify);
-        foreach (string item in types)
+        List<string> items = ItemStatModify.PaseToStringList(modify);
+        foreach (string item in items)
         {
             if (item.CompareTo(itemName) == 0)
                 return true;
@@ -321,7 +317,7 @@ public class ItemStatModify
 
     public static List<WeaponType> PaseToWeaponTypeList(string str)
     {
-        List<WeaponType> temp = new List<WeaponType>();
+        List<WeaponType> types = new List<WeaponType>();
         string[] names = str.Split(',');
         foreach (string name in names)
         {
@@ -333,18 +329,18 @@ public class ItemStatModify
                 WeaponType type = (WeaponType)Enum.Parse(typeof(WeaponType), name);
                 if (Enum.IsDefined(typeof(WeaponType), type))
                 {
-                    temp.Add(type);
+                    types.Add(type);
                 }
             }
             catch (ArgumentException) { }
         }
 
-        return temp;
+        return types;
     }
 
     public static List<string> PaseToStringList(string str)
     {
-        List<string> temp = new List<string>();
+        List<string> itemNames = new List<string>();
         string[] names = str.Split(',', StringSplitOptions.RemoveEmptyEntries);
         foreach (string name in names)
         {
@@ -356,16 +352,16 @@ public class ItemStatModify
                 WeaponType type = (WeaponType)Enum.Parse(typeof(WeaponType), name);
                 if (!Enum.IsDefined(typeof(WeaponType), type))
                 {
-                    temp.Add(name);
+                    itemNames.Add(name);
                 }
             }
             catch (ArgumentException)
             {
-                temp.Add(name);
+                itemNames.Add(name);
             }
         }
 
-        return temp;
+        return itemNames;
     }
 }
 

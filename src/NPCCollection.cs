@@ -15,9 +15,7 @@ public class NPCCollection
         TextAsset textAsset = Resources.Load<TextAsset>(path);
         XmlSerializer serializer = new XmlSerializer(typeof(NPCCollection), new XmlRootAttribute("npc_templates"));
 
-        NPCCollection collection = serializer.Deserialize(new StringReader(textAsset.text)) as NPCCollection;
-
-        return collection;
+        return serializer.Deserialize(new StringReader(textAsset.text)) as NPCCollection;
     }
 
     public NPCTemplate GetTemplateById(int id)
@@ -34,15 +32,15 @@ public class NPCCollection
 
     public List<NPCTemplate> GetTame()
     {
-        List<NPCTemplate> temp = new List<NPCTemplate>();
+        List<NPCTemplate> tameable = new List<NPCTemplate>();
         foreach (NPCTemplate template in NPCs)
         {
             // Only templates that have a tame element count as tameable.
             if(template.tame!=null)
-                temp.Add(template);
+                tameable.Add(template);
         }
 
-        return temp;
+        return tameable;
     }
 
     public void PrintArray()
