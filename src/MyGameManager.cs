@@ -50,7 +50,7 @@ public class MyGameManager
     {
         get
         {
-            return PlayerPrefs.GetInt("firstLaunchBegin", 0) == 0 ? true : false;
+            return PlayerPrefs.GetInt("firstLaunchBegin", 0) == 0;
         }
         set
         {
@@ -62,7 +62,7 @@ public class MyGameManager
     {
         get
         {
-            return PlayerPrefs.GetInt("firstLaunchComplete", 0) == 0 ? true : false;
+            return PlayerPrefs.GetInt("firstLaunchComplete", 0) == 0;
         }
         set
         {
@@ -90,7 +90,7 @@ public class MyGameManager
     {
         get
         {
-            return PlayerPrefs.GetInt("firstLaunch2Days", 0) == 0 ? true : false;
+            return PlayerPrefs.GetInt("firstLaunch2Days", 0) == 0;
         }
         set
         {
@@ -102,7 +102,7 @@ public class MyGameManager
     {
         get
         {
-            return PlayerPrefs.GetInt("firstLaunch7Days", 0) == 0 ? true : false;
+            return PlayerPrefs.GetInt("firstLaunch7Days", 0) == 0;
         }
         set
         {
@@ -114,7 +114,7 @@ public class MyGameManager
     {
         get
         {
-            return PlayerPrefs.GetInt("firstLaunch14Days", 0) == 0 ? true : false;
+            return PlayerPrefs.GetInt("firstLaunch14Days", 0) == 0;
         }
         set
         {
@@ -126,7 +126,7 @@ public class MyGameManager
     {
         get
         {
-            return PlayerPrefs.GetInt("firstLaunch30Days", 0) == 0 ? true : false;
+            return PlayerPrefs.GetInt("firstLaunch30Days", 0) == 0;
         }
         set
         {
@@ -159,7 +159,7 @@ public class MyGameManager
             if (!instance._autoTargetIsInit)
             {
                 instance._autoTargetIsInit = true;
-                instance._autoTarget = PlayerPrefs.GetInt("autoTarget", 0) == 0 ? true : false;
+                instance._autoTarget = PlayerPrefs.GetInt("autoTarget", 0) == 0;
             }
             return instance._autoTarget;
         }
@@ -180,7 +180,7 @@ public class MyGameManager
             if (!instance._fogIsInit)
             {
                 instance._fogIsInit = true;
-                instance._fog = PlayerPrefs.GetInt("fog", 0) == 0 ? true : false;
+                instance._fog = PlayerPrefs.GetInt("fog", 0) == 0;
             }
             return instance._fog;
         }
@@ -285,7 +285,7 @@ public class MyGameManager
             if (!instance._autoDistanceIsInit)
             {
                 instance._autoDistanceIsInit = true;
-                instance._autoDistance = PlayerPrefs.GetInt("autoDistance", 0) == 0 ? true : false;
+                instance._autoDistance = PlayerPrefs.GetInt("autoDistance", 0) == 0;
             }
             return instance._autoDistance;
         }
@@ -313,9 +313,9 @@ public class MyGameManager
         set
         {
             // The value is clamped to 600..2000, so setting 2500 stores and caches 2000.
-            var v = Mathf.Clamp(value, MinCameraDistance, MaxCameraDistance);
-            instance._cameraDistance = v;
-            PlayerPrefs.SetInt("cameraDistance", v);
+            var clamped = Mathf.Clamp(value, MinCameraDistance, MaxCameraDistance);
+            instance._cameraDistance = clamped;
+            PlayerPrefs.SetInt("cameraDistance", clamped);
             save();
         }
     }
