@@ -34,8 +34,7 @@ public class MApplication
 
         MySound.volume = MyGameManager.soundVolume;
         MyMusic.volume = MyGameManager.musicVolume;
-        var currentDomain = AppDomain.CurrentDomain;
-        currentDomain.UnhandledException += new UnhandledExceptionEventHandler(UnhandledExceptionHandler);
+        AppDomain.CurrentDomain.UnhandledException += UnhandledExceptionHandler;
     }
 
     public static MApplication instance

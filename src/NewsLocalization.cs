@@ -38,7 +38,7 @@ public class NewsLocalization
         {
             _dictionary = new Dictionary<string, string>();
         }
-        TextAsset csv_file = (TextAsset)Resources.Load<TextAsset>(PATH);
+        TextAsset csv_file = Resources.Load<TextAsset>(PATH);
 
         string[,] grid = CSVReader.SplitCsvGrid(csv_file.text);
 
@@ -46,7 +46,7 @@ public class NewsLocalization
 
         // Column 1 is used when no header matches the current language. It is also the fallback
         // for empty cells in the chosen column.
-        int n = 1; // column default
+        int column = 1; // column default
 
         //Get correct column of the languge.
         for (int i = 1; i < grid.GetUpperBound(0); i++)
@@ -55,7 +55,7 @@ public class NewsLocalization
             // the word codes.
             if (grid[i, 0].CompareTo(language) == 0)
             {
-                n = i;
+                column = i;
                 break;
             }
         }
@@ -66,7 +66,7 @@ public class NewsLocalization
             if( string.IsNullOrEmpty(grid[0, i]) || grid[0, i][0] == '$' ) continue;
 
             string wordCode = grid[0, i];
-            string wordValue = grid[n, i];
+            string wordValue = grid[column, i];
 
             // An empty cell falls back to column 1, then to the code itself.
             if (wordValue == string.Empty)
