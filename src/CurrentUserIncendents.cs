@@ -49,12 +49,12 @@ public class UserIncendentsSlot
 public struct IncendentsBySlot
 {
     private readonly CurrentUserIncendents owner;
-    private readonly int list;
+    private readonly int listIndex;
 
-    public IncendentsBySlot(CurrentUserIncendents owner, int list)
+    public IncendentsBySlot(CurrentUserIncendents owner, int listIndex)
     {
         this.owner = owner;
-        this.list = list;
+        this.listIndex = listIndex;
     }
 
     public List<Incendent> this[int slot]
@@ -62,7 +62,7 @@ public struct IncendentsBySlot
         get
         {
             UserIncendentsSlot s = owner.GetSlot(slot);
-            return list == 0 ? s.Started : list == 1 ? s.Completed : s.Failed;
+            return listIndex == 0 ? s.Started : listIndex == 1 ? s.Completed : s.Failed;
         }
     }
 }
