@@ -75,16 +75,16 @@ public class SlidersController : MonoBehaviour
 
 	private void UpdateHP()
 	{
-		float num = MyPlayer.instance.stats.GetStatValue(StatEnum.HP) / MyPlayer.instance.stats.GetStatValue(StatEnum.MAX_HP);
-		HPBar.fillAmount = num;
-		HPAddButton.SetActive(num < 0.5f);
+		float fill = MyPlayer.instance.stats.GetStatValue(StatEnum.HP) / MyPlayer.instance.stats.GetStatValue(StatEnum.MAX_HP);
+		HPBar.fillAmount = fill;
+		HPAddButton.SetActive(fill < CRITICAL_VALUE);
 	}
 
 	private void UpdateFood()
 	{
-		float num = MyPlayer.instance.stats.GetStatValue(StatEnum.FOOD) / MyPlayer.instance.stats.GetStatValue(StatEnum.MAX_FOOD);
-		FoodBar.fillAmount = num;
-		FoodAddButton.SetActive(num < 0.5f);
+		float fill = MyPlayer.instance.stats.GetStatValue(StatEnum.FOOD) / MyPlayer.instance.stats.GetStatValue(StatEnum.MAX_FOOD);
+		FoodBar.fillAmount = fill;
+		FoodAddButton.SetActive(fill < CRITICAL_VALUE);
 	}
 
 	private void UpdatePetHP()
@@ -93,9 +93,9 @@ public class SlidersController : MonoBehaviour
 		petHPPad.SetActive(petExist);
 		// A pet with MAX_HP of zero makes this ratio NaN or infinite, which fillAmount then
 		// receives.
-		float num = MyPlayer.instance.pet.HP / MyPlayer.instance.pet.MAX_HP;
-		petHPBar.fillAmount = num;
-		petHPAddButton.SetActive(num < 0.5f);
+		float fill = MyPlayer.instance.pet.HP / MyPlayer.instance.pet.MAX_HP;
+		petHPBar.fillAmount = fill;
+		petHPAddButton.SetActive(fill < CRITICAL_VALUE);
 
 		if (panelBtnAboveSlider != null)
 		{
