@@ -16,7 +16,7 @@ public class StatsCounter : MonoBehaviour
 	{
 		// The string must match the method name, or Unity fails to find it at runtime and the
 		// stats never tick.
-		InvokeRepeating("UpdateStats", 1, 1);
+		InvokeRepeating("UpdateStats", WAIT_TIME, WAIT_TIME);
 	}
 
 	private void UpdateStats()
@@ -24,7 +24,7 @@ public class StatsCounter : MonoBehaviour
 		if (MyPlayer.instance.inMenu)
 			return;
 
-		if (MyPlayer.instance.tutorial.tutorialQuest != true)
+		if (!MyPlayer.instance.tutorial.tutorialQuest)
 			return;
 
 		// When food is empty, health drains and food does not go below zero. Example: HungryPerSec
@@ -33,7 +33,7 @@ public class StatsCounter : MonoBehaviour
 		{
 			MyPlayer.instance.AddHP(HungryPerSec * WAIT_TIME, true);
 		}
-		else if ((int)MyPlayer.instance.tutorial.EnergyQuestTutorialStep < (int)TutorialElement.TutorialStep.BerServiceQuest_2_Finished)
+		else if (MyPlayer.instance.tutorial.EnergyQuestTutorialStep < TutorialElement.TutorialStep.BerServiceQuest_2_Finished)
 		{
 			// cannot lost food if tutorial have not passed but if more 25%
 			float ratio = MyPlayer.instance.stats.GetStatValue(StatEnum.FOOD) / MyPlayer.instance.stats.GetStatValue(StatEnum.MAX_FOOD);
