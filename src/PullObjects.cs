@@ -85,9 +85,9 @@ public class PullObjects : MonoBehaviour {
         List<GameObject> items = this.child[name];
         // Only inactive instances count as free, so callers must activate what they take to keep
         // it from being handed out twice.
-        GameObject result = items.Find((GameObject item) => item != null && item.activeSelf == false);
+        GameObject free = items.Find((GameObject item) => item != null && item.activeSelf == false);
 
-        return result != null ? result : this.AddObject(name);
+        return free != null ? free : this.AddObject(name);
     }
 
     public void ReturnObject(GameObject obj, bool destroy = false)
@@ -138,21 +138,21 @@ public class PullObjects : MonoBehaviour {
 
     private GameObject GetPrefab(string name)
     {
-        GameObject result = null;
-        if (this.loadPrefab.TryGetValue(name, out result) == false)
+        GameObject prefab = null;
+        if (this.loadPrefab.TryGetValue(name, out prefab) == false)
         {
             // Paths are tried in order and the first hit wins, so a name found in two folders
             // always resolves to the earlier one.
             for (int i = 0; i < PullObjects.prefabPaths.Length; ++i)
             {
-                result = QualityManager.GetObject(PullObjects.prefabPaths[i] + name);
-                if (result != null)
+                prefab = QualityManager.GetObject(PullObjects.prefabPaths[i] + name);
+                if (prefab != null)
                 {
                     break;
                 }
             }
 
-            if (result == null)
+            if (prefab == null)
             {
                 Debug.Log("Can't load " + name);
                 return null;
@@ -160,18 +160,18 @@ public class PullObjects : MonoBehaviour {
 
             // Only successful lookups are cached; a missing name repeats the full search and log
             // on every request.
-            this.loadPrefab.Add(name, result);
+            this.loadPrefab.Add(name, prefab);
         }
-        return result;
+        return prefab;
     }
 
     private Transform GetParent(string name) {
         Transform parent;
         if(!this.parents.TryGetValue(name, out parent)) {
-            GameObject obj = new GameObject();
-			obj.transform.parent = transform;
-            obj.name = string.Format("_{0}", name);
-            parent = obj.transform;
+            GameObject holder = new GameObject();
+			holder.transform.parent = transform;
+            holder.name = string.Format("_{0}", name);
+            parent = holder.transform;
             this.parents.Add(name, parent);
         }
 
