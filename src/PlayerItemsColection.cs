@@ -54,14 +54,14 @@ public class PlayerItemsColection
 	/// Overwrites the passed array in place, zeroing ids with no matching item, and returns that
 	/// same array.
 	/// </summary>
-	public int[] CheckItemId(int[] array)
+	public int[] CheckItemId(int[] itemIds)
 	{
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < itemIds.Length; i++)
 		{
-			PlayerItemsTemplate item = GetItemById(array[i]);
-			if (item == null) array[i] = 0;
+			PlayerItemsTemplate item = GetItemById(itemIds[i]);
+			if (item == null) itemIds[i] = 0;
 		}
-		return array;
+		return itemIds;
 	}
 
 	public void UpdateItem(int itemObjectId, int itemCount, int itemDurability, bool isEquipped)
@@ -147,8 +147,8 @@ public class PlayerItemsColection
 	/// </summary>
 	public int GetItemCountByTemplateId(int id)
 	{
-		ItemTemplate temp = ParseObjects.instance.items.GetTemplate(id);
-		return GetItemCountByTemplateId(temp.itemName);
+		ItemTemplate template = ParseObjects.instance.items.GetTemplate(id);
+		return GetItemCountByTemplateId(template.itemName);
 	}
 
 	public int GetItemCountByTemplateId(string templateName)
@@ -201,16 +201,14 @@ public class PlayerItemsColection
 
 	public PlayerItemsTemplate GetItemInMainArm()
 	{
-		PlayerItemsTemplate t = GetItemInSlot(EquipedSlot.RightArm);
-		if (t != null) return t;
-		t = GetItemInSlot(EquipedSlot.BothArm);
-		return t;
+		PlayerItemsTemplate item = GetItemInSlot(EquipedSlot.RightArm);
+		if (item != null) return item;
+		return GetItemInSlot(EquipedSlot.BothArm);
 	}
 
 	public PlayerItemsTemplate GetItemInLeftArm()
 	{
-		PlayerItemsTemplate t = GetItemInSlot(EquipedSlot.LeftArm);
-		return t;
+		return GetItemInSlot(EquipedSlot.LeftArm);
 	}
 
 	public List<SavePlayerItems> GetListForSave()
@@ -309,14 +307,12 @@ public class PlayerItemsColection
 
 	public List<PlayerItemsTemplate> GetItemsWithName(string name)
 	{
-		List<PlayerItemsTemplate> items = Items.FindAll(r => { return r.itemInfo != null && r.itemInfo.itemName.CompareTo(name) == 0; });
-		return items;
+		return Items.FindAll(r => { return r.itemInfo != null && r.itemInfo.itemName.CompareTo(name) == 0; });
 	}
 
 	public PlayerItemsTemplate GetItemWithName(string name)
 	{
-		PlayerItemsTemplate items = Items.Find(r => { return r.itemInfo != null && r.itemInfo.itemName.CompareTo(name) == 0; });
-		return items;
+		return Items.Find(r => { return r.itemInfo != null && r.itemInfo.itemName.CompareTo(name) == 0; });
 	}
 
 	/// <summary>
@@ -396,29 +392,22 @@ public class PlayerItemsColection
 	public bool ShootingWeaponIsEqiped()
 	{
 		PlayerItemsTemplate item = GetItemInSlot(EquipedSlot.BothArm);
-		if (item != null && item.itemInfo.forShooting)
-		{
-			return true;
-		}
-		return false;
+		return item != null && item.itemInfo.forShooting;
 	}
 
 	public List<PlayerItemsTemplate> GetItemsEqip()
 	{
-		List<PlayerItemsTemplate> items = Items.FindAll(r => { return r.isEquipped; });
-		return items;
+		return Items.FindAll(r => { return r.isEquipped; });
 	}
 
 	public List<PlayerItemsTemplate> GetItemsUneqip()
 	{
-		List<PlayerItemsTemplate> items = Items.FindAll(r => { return !r.isEquipped; });
-		return items;
+		return Items.FindAll(r => { return !r.isEquipped; });
 	}
 
 	public List<PlayerItemsTemplate> GetItemsForFastInventory()
 	{
 		// No null check on itemInfo here, unlike the other filters.
-		List<PlayerItemsTemplate> items = Items.FindAll(r => { return r.itemInfo.properties.is_for_use || r.itemInfo.is_for_equip; }) ;
-		return items;
+		return Items.FindAll(r => { return r.itemInfo.properties.is_for_use || r.itemInfo.is_for_equip; }) ;
 	}
 }
