@@ -136,10 +136,10 @@ public class SaveController
                                         if (cloudFileName != string.Empty)
                                         {                                            
                                             var path = Application.streamingAssetsPath + "/logo_cloud.png";
-                                            var r = new WWW(path);
-                                            while (!r.isDone)
+                                            var request = new WWW(path);
+                                            while (!request.isDone)
                                             ;
-                                            var texture = r.bytes;
+                                            var texture = request.bytes;
                                             TimeSpan time = TimeSpan.FromSeconds(data.GetStatisticTime());
                                             GPGSSave.SaveToCloud(cloudFileName, saveData, texture, time);                                            
                                         }
@@ -264,24 +264,23 @@ public class SaveController
             return null;
         }
 
-        byte[] loadedData = File.ReadAllBytes(path);
-        return loadedData;
+        return File.ReadAllBytes(path);
     }
 
     //Превращение класса в массив байт
-    private static byte[] ObjectToByteArray(SaveLoad obj)
+    private static byte[] ObjectToByteArray(SaveLoad data)
     {
-        if (obj == null)
+        if (data == null)
         {
             return null;
         }
 
         BinaryFormatter formatter = new BinaryFormatter();
 
-        using (MemoryStream fs = new MemoryStream())
+        using (MemoryStream stream = new MemoryStream())
         {
-            formatter.Serialize(fs, obj);
-            return fs.ToArray();
+            formatter.Serialize(stream, data);
+            return stream.ToArray();
         }
     }
 
@@ -307,17 +306,17 @@ public class SaveController
         BinaryFormatter binForm = new BinaryFormatter();
         memStream.Write(arrBytes, 0, arrBytes.Length);
         memStream.Seek(0, SeekOrigin.Begin);
-        SaveLoad obj = null;
+        SaveLoad data = null;
         try
         {
-            obj = (SaveLoad)binForm.Deserialize(memStream);
+            data = (SaveLoad)binForm.Deserialize(memStream);
         }
         catch (System.Runtime.Serialization.SerializationException exception)
         {
             Debug.Log(exception.ToString());
         }
 
-        return obj;
+        return data;
     }
 
     public static Sprite ByteToSprite(byte[] data)
@@ -381,8 +380,7 @@ public class SaveController
     {
         for (int i = 0; i < 3; i++)
         {
-            string path = string.Empty;
-            path = GetPathData(i);
+            string path = GetPathData(i);
             if (File.Exists(path))
             {
                 File.Delete(path);
