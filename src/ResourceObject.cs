@@ -82,10 +82,10 @@ public class ResourceObject : UniqueObject
     }
 
     /// <summary>
-    /// Swaps each material found in arrayMats1 for the material at the same index in arrayMats2, so
+    /// Swaps each material found in fromMats for the material at the same index in toMats, so
     /// the two arrays must be index-aligned.
     /// </summary>
-    private void SetMaterials(Material[] arrayMats1, Material[] arrayMats2)
+    private void SetMaterials(Material[] fromMats, Material[] toMats)
     {
         // The renderer list is rebuilt on every swap and then dropped, so renderers added later
         // are picked up.
@@ -96,10 +96,10 @@ public class ResourceObject : UniqueObject
             Material[] mats = rend.sharedMaterials;
             for (int i = 0; i < mats.Length; i++)
             {
-                int id = MaterialInArray(mats[i], arrayMats1);
-                if (id >= 0)
+                int index = MaterialInArray(mats[i], fromMats);
+                if (index >= 0)
                 {
-                    mats[i] = arrayMats2[id];
+                    mats[i] = toMats[index];
                 }
             }
             rend.sharedMaterials = mats;
@@ -141,11 +141,11 @@ public class ResourceObject : UniqueObject
         rendsList = null;
     }
 
-    private int MaterialInArray(Material mat, Material[] array)
+    private int MaterialInArray(Material mat, Material[] mats)
     {
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < mats.Length; i++)
         {
-            if (array[i].Equals(mat))
+            if (mats[i].Equals(mat))
             {
                 return i;
             }
