@@ -161,7 +161,7 @@ public class PlayerPet
         }
     }
 
-    public void Attacked(UniqueObject obj, float damage)
+    public void Attacked(UniqueObject attacker, float damage)
     {
         // Every hit takes at least 1 HP, even at zero or negative damage.
         if (damage <= 0)
@@ -169,7 +169,7 @@ public class PlayerPet
             damage = 1;
         }
         AddHP(-damage);
-        WorldEvents.PetAttacked(obj);
+        WorldEvents.PetAttacked(attacker);
     }
 
     /// <summary>
