@@ -186,17 +186,11 @@ public class TargetUI : MonoBehaviour
 
 	private bool Behind(Vector3 point)
 	{
-		bool isBehind = false;
 		Vector3 fwd = _camera.transform.TransformDirection(Vector3.forward);
 		Vector3 toTarget = point - _camera.transform.position;
 
 		// A negative dot product means the target is behind the camera plane.
-		if (Vector3.Dot(fwd, toTarget) < 0)
-		{
-			isBehind = true;
-		}
-
-		return isBehind;
+		return Vector3.Dot(fwd, toTarget) < 0;
 	}
 
 	public IEnumerator AxeAnimation(int iterations)
