@@ -109,11 +109,11 @@ public class ThirdPersonCharacter : MonoBehaviour
             // Turns the animation's root displacement this frame into a velocity. The Rigidbody's
             // own vertical speed is kept, so gravity and jumps are not overwritten. Skipped when
             // deltaTime is 0, which would divide by zero.
-            Vector3 v = (m_Animator.deltaPosition * m_MoveSpeedMultiplier) / Time.deltaTime;
+            Vector3 velocity = (m_Animator.deltaPosition * m_MoveSpeedMultiplier) / Time.deltaTime;
 
             m_Rigidbody.ResetInertiaTensor();
-            v.y = m_Rigidbody.velocity.y;
-            m_Rigidbody.velocity = v;
+            velocity.y = m_Rigidbody.velocity.y;
+            m_Rigidbody.velocity = velocity;
         }
     }
 
@@ -441,9 +441,9 @@ public class ThirdPersonCharacter : MonoBehaviour
 
         if (UserControlPerson.instance.isFirst)
         {
-            Vector3 euler2 = new Vector3(0, UserControlPerson.instance.m_CameraController.m_cam.rotation.eulerAngles.y,
+            Vector3 camEuler = new Vector3(0, UserControlPerson.instance.m_CameraController.m_cam.rotation.eulerAngles.y,
                 0);
-            euler.y = euler2.y;
+            euler.y = camEuler.y;
         }
         else if (isMovig)
         {
@@ -522,19 +522,19 @@ public class ThirdPersonCharacter : MonoBehaviour
             // surface is above that point, so the character counts as fully submerged.
             Ray ray = new Ray(transform.position + Vector3.up * 15, Vector3.up);
 
-            bool waterCheckIsAvailable = Physics.Raycast(ray, out hitInfo, m_waterCheckDistance, _waterlayer);
+            bool submerged = Physics.Raycast(ray, out hitInfo, m_waterCheckDistance, _waterlayer);
 
 
             // Second probe starts 12 units up. A hit here without the 15-unit hit means the
             // surface lies between 12 and 15 units above the pivot, which is treated as floating
             // on the surface.
             Ray ray2 = new Ray(transform.position + Vector3.up * 12, Vector3.up);
-            var hitGround = Physics.Raycast(ray2, out hitInfo, m_waterCheckDistance, _waterlayer);
-            if (hitGround)
+            var waterAbove = Physics.Raycast(ray2, out hitInfo, m_waterCheckDistance, _waterlayer);
+            if (waterAbove)
             {
                 _waterLine = hitInfo.transform.position.y;
 
-                if (waterCheckIsAvailable)
+                if (submerged)
                 {
                     CapsuleCollider.gameObject.SetActive(false);
                     BoxCollider.gameObject.SetActive(true);
@@ -567,13 +567,13 @@ public class ThirdPersonCharacter : MonoBehaviour
             }
             else if (onWater || inWater)
             {
-                if (!waterCheckIsAvailable)
+                if (!submerged)
                 {
                     // Third probe from 11 units up. Water is only left when even this lower probe
                     // misses, which keeps the state from flickering at the surface edge.
                     Ray ray3 = new Ray(transform.position + Vector3.up * 11, Vector3.up);
-                    var hitGround2 = Physics.Raycast(ray3, out hitInfo, m_waterCheckDistance, _waterlayer);
-                    if (!hitGround2)
+                    var waterAboveLower = Physics.Raycast(ray3, out hitInfo, m_waterCheckDistance, _waterlayer);
+                    if (!waterAboveLower)
                     {
                         // Waits 1.5 s before probing again, so a character stepping out at the
                         // shore is not pulled straight back into water.
@@ -609,10 +609,10 @@ public class ThirdPersonCharacter : MonoBehaviour
 
         Ray ray = new Ray(transform.position + Vector3.up * 14, Vector3.up);
 
-        bool waterCheckIsAvailable = Physics.Raycast(ray, out hitInfo, m_waterCheckDistance, layerMask);
+        bool underwater = Physics.Raycast(ray, out hitInfo, m_waterCheckDistance, layerMask);
         Debug.DrawRay(transform.position + Vector3.up * 14, Vector3.up * m_waterCheckDistance, Color.red);
 
-        if (waterCheckIsAvailable)
+        if (underwater)
         {
             inWater = true;
             return true;
@@ -634,8 +634,8 @@ public class ThirdPersonCharacter : MonoBehaviour
 
         if (isStrafing)
         {
-            Vector3 euler2 = new Vector3(0, m_Cam.transform.rotation.eulerAngles.y, 0);
-            m_Rigidbody.MoveRotation(Quaternion.Euler(euler2));
+            Vector3 camEuler = new Vector3(0, m_Cam.transform.rotation.eulerAngles.y, 0);
+            m_Rigidbody.MoveRotation(Quaternion.Euler(camEuler));
         }
         else
         {
@@ -694,10 +694,10 @@ public class ThirdPersonCharacter : MonoBehaviour
 
                 // Jump direction is up plus half the forward and turn amounts, then scaled by jump
                 // power. At full forward with no turn this is (0.5 fwd + 1 up) × 12.
-                Vector3 v = (transform.forward * (m_ForwardAmount / 2)) +
+                Vector3 direction = (transform.forward * (m_ForwardAmount / 2)) +
                             (transform.up) +
                             (transform.right * (m_TurnAmount / 2));
-                m_Rigidbody.velocity = v * m_JumpPower;
+                m_Rigidbody.velocity = direction * m_JumpPower;
 
                 m_groundCheckDistance = m_AirGroundCheckDistance;
                 if (isGroundedPrev)
@@ -849,32 +849,32 @@ public class ThirdPersonCharacter : MonoBehaviour
 
     public void SwitchWeaponType()
     {
-        float axeType = 0;
+        float weaponType = 0;
         var itemR = MyPlayer.instance.items.GetItemInSlot(EquipedSlot.RightArm);
         if (itemR == null)
         {
             var itemB = MyPlayer.instance.items.GetItemInSlot(EquipedSlot.BothArm);
             if (itemB == null)
             {
-                axeType = 0;
+                weaponType = 0;
             }
             else
             {
                 // Weapon type comes from substrings of the item name. Right arm takes priority; a
                 // name matching none of them stays 0.
-                if (itemB.itemInfo.itemName.Contains("Pike")) axeType = 5;
-                else if (itemB.itemInfo.itemName.Contains("Bow")) axeType = 1;
+                if (itemB.itemInfo.itemName.Contains("Pike")) weaponType = 5;
+                else if (itemB.itemInfo.itemName.Contains("Bow")) weaponType = 1;
             }
         }
         else
         {
-            if (itemR.itemInfo.itemName.Contains("Axe")) axeType = 2;
-            else if (itemR.itemInfo.itemName.Contains("Kirk")) axeType = 3;
+            if (itemR.itemInfo.itemName.Contains("Axe")) weaponType = 2;
+            else if (itemR.itemInfo.itemName.Contains("Kirk")) weaponType = 3;
             else if (itemR.itemInfo.itemName.Contains("Sword") ||
-                     itemR.itemInfo.itemName.Contains("Hammer")) axeType = 4;
+                     itemR.itemInfo.itemName.Contains("Hammer")) weaponType = 4;
         }
 
-        m_Animator.SetFloat("WeaponType", axeType);
+        m_Animator.SetFloat("WeaponType", weaponType);
     }
 
     public void SwitchMovementType()
@@ -883,29 +883,29 @@ public class ThirdPersonCharacter : MonoBehaviour
                        MyPlayer.instance.items.GetItemInSlotEqiped(EquipedSlot.BothArm);
         var leftArm = MyPlayer.instance.items.GetItemInSlotEqiped(EquipedSlot.LeftArm);
 
-        float main = 0;
+        float movementType = 0;
 
         // Both hands give 1.5, right or both-arm only gives 1, left only gives 2, and none gives
         // 0.
-        if (rightArm && leftArm != false)
-            main = 1.5f;
+        if (rightArm && leftArm)
+            movementType = 1.5f;
         else if (rightArm && !leftArm)
-            main = 1;
-        else if (!rightArm && leftArm != false)
-            main = 2;
+            movementType = 1;
+        else if (!rightArm && leftArm)
+            movementType = 2;
         else
-            main = 0;
+            movementType = 0;
 
-        m_Animator.SetFloat("MovementType", main);
+        m_Animator.SetFloat("MovementType", movementType);
     }
 
     public void Take(PlayerItemsTemplate item)
     {
-        float localMovementType = GetTakeSlot(item);
+        float takeSlot = GetTakeSlot(item);
         float takeType = GetTakeStatus(item);
 
         m_Animator.SetFloat("Take", takeType);
-        m_Animator.SetFloat("TakeSlot", localMovementType);
+        m_Animator.SetFloat("TakeSlot", takeSlot);
     }
 
     public void SetRiding(bool value)
@@ -958,25 +958,25 @@ public class ThirdPersonCharacter : MonoBehaviour
 
     public static float GetTakeSlot(PlayerItemsTemplate item)
     {
-        var result = 0f;
+        var slot = 0f;
         if (item != null)
         {
             switch (item.itemInfo.slot)
             {
                 case EquipedSlot.RightArm:
-                    result = 1;
+                    slot = 1;
                     break;
                 case EquipedSlot.LeftArm:
-                    result = 2;
+                    slot = 2;
                     break;
                 case EquipedSlot.BothArm:
-                    if (item.itemInfo.itemName.Contains("Pike")) result = 3;
-                    else if (item.itemInfo.itemName.Contains("Bow")) result = 4;
+                    if (item.itemInfo.itemName.Contains("Pike")) slot = 3;
+                    else if (item.itemInfo.itemName.Contains("Bow")) slot = 4;
                     break;
             }
         }
 
-        return result;
+        return slot;
     }
 
     public static float GetTakeStatus(PlayerItemsTemplate item)
