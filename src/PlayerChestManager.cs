@@ -57,12 +57,12 @@ public class PlayerChestManager
 		DropBox dropBox = Get(id);
 		int itemcount = item.itemCount;
 		ItemTemplate template = ParseObjects.instance.items.GetTemplate(item.itemTemplateId);
-		foreach (SavePlayerItems t in dropBox.items)
+		foreach (SavePlayerItems stack in dropBox.items)
 		{
-			if (t.itemTemplateId == template.itemId && t.itemCount < template.max_stack)
+			if (stack.itemTemplateId == template.itemId && stack.itemCount < template.max_stack)
 			{
-				int cc = Mathf.Min(itemcount, template.max_stack - t.itemCount);
-				itemcount -= cc;
+				int fill = Mathf.Min(itemcount, template.max_stack - stack.itemCount);
+				itemcount -= fill;
 				if (itemcount <= 0)
 				{
 					break;
@@ -72,15 +72,11 @@ public class PlayerChestManager
 		int need_cell = 0;
 		while (itemcount > 0)
 		{
-			int c = Mathf.Min(itemcount, template.max_stack);
-			itemcount -= c;
+			int stackCount = Mathf.Min(itemcount, template.max_stack);
+			itemcount -= stackCount;
 			need_cell++;
 		}
-		if (dropBox.items.Count + need_cell <= MAX_SIZE)
-		{
-			return true;
-		}
-		return false;
+		return dropBox.items.Count + need_cell <= MAX_SIZE;
 	}
 
 	/// <summary>
@@ -91,19 +87,19 @@ public class PlayerChestManager
 	{
 		DropBox dropBox = Get(id);
 		ItemTemplate template = ParseObjects.instance.items.GetTemplate(item.itemTemplateId);
-		List<SavePlayerItems> itemsOne = dropBox.items.FindAll(r =>
+		List<SavePlayerItems> sameItems = dropBox.items.FindAll(r =>
 		{
 			return r.itemTemplateId == item.itemTemplateId;
 		});
-		itemsOne.Sort((v1, v2) => v2.itemCount.CompareTo(v1.itemCount));
-		foreach (SavePlayerItems t in itemsOne)
+		sameItems.Sort((v1, v2) => v2.itemCount.CompareTo(v1.itemCount));
+		foreach (SavePlayerItems stack in sameItems)
 		{
-			if (t.itemCount < template.max_stack)
+			if (stack.itemCount < template.max_stack)
 			{
-				int cc = Mathf.Min(item.itemCount, template.max_stack - t.itemCount);
-				Debug.Log(cc);
-				t.itemCount += cc;
-				item.itemCount -= cc;
+				int fill = Mathf.Min(item.itemCount, template.max_stack - stack.itemCount);
+				Debug.Log(fill);
+				stack.itemCount += fill;
+				item.itemCount -= fill;
 				if (item.itemCount <= 0)
 				{
 					break;
@@ -112,9 +108,9 @@ public class PlayerChestManager
 		}
 		while (item.itemCount > 0)
 		{
-			int c = Mathf.Min(item.itemCount, template.max_stack);
-			item.itemCount -= c;
-			dropBox.items.Add(new SavePlayerItems(item, c));
+			int stackCount = Mathf.Min(item.itemCount, template.max_stack);
+			item.itemCount -= stackCount;
+			dropBox.items.Add(new SavePlayerItems(item, stackCount));
 		}
 	}
 
