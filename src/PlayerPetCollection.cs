@@ -97,8 +97,8 @@ public class PlayerPetCollection
     {
         if (!isTame(name)) return;
         TamePetsInfo pet = pets[name];
-        Quaternion rotl = UserControlPerson.instance.transform.rotation;
-        Vector3 posl = UserControlPerson.instance.transform.position;
+        Quaternion rotation = UserControlPerson.instance.transform.rotation;
+        Vector3 position = UserControlPerson.instance.transform.position;
 
         // This reads SceneIsland.instance with no null check, unlike BuyPet and Resurrect.
         AtomicCallPet action = new AtomicCallPet()
@@ -119,7 +119,7 @@ public class PlayerPetCollection
         AtomicActionChecker.AddAction(action);
 
         // The stored HP is passed in, so a dead pet is called back with 0 HP.
-        MyPlayer.instance.pet.SetPet(name, color , pet.HP, posl, rotl);
+        MyPlayer.instance.pet.SetPet(name, color , pet.HP, position, rotation);
     }
     
     public float GetHP(string name)
