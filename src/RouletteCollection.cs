@@ -15,10 +15,10 @@ public class RouletteAwards
 	{
 		// Name match is ordinal-culture CompareTo, so "Axe" and "axe" count as different items; a
 		// null stored name throws here.
-		ShopTemplateActionsItems shopTemplateActionsItems = items.Find((ShopTemplateActionsItems match) => match.name.CompareTo(name) == 0);
-		if (shopTemplateActionsItems != null)
+		ShopTemplateActionsItems existing = items.Find((ShopTemplateActionsItems match) => match.name.CompareTo(name) == 0);
+		if (existing != null)
 		{
-			shopTemplateActionsItems.amount += amount;
+			existing.amount += amount;
 		}
 		else
 		{
@@ -28,10 +28,10 @@ public class RouletteAwards
 
 	public void AddMoney(Currency currency, int amount)
 	{
-		ShopTemplateActionsMoney shopTemplateActionsMoney = moneys.Find((ShopTemplateActionsMoney match) => match.currency == currency);
-		if (shopTemplateActionsMoney != null)
+		ShopTemplateActionsMoney existing = moneys.Find((ShopTemplateActionsMoney match) => match.currency == currency);
+		if (existing != null)
 		{
-			shopTemplateActionsMoney.amount += amount;
+			existing.amount += amount;
 		}
 		else
 		{
