@@ -66,8 +66,8 @@ public class ShopTemplate {
     {
         if (items.Length == 1)
         {
-            ItemTemplate prefab = ParseObjects.instance.items.GetTemplate(items[0].name);
-            return prefab != null ? prefab.GetIcon() : null;
+            ItemTemplate template = ParseObjects.instance.items.GetTemplate(items[0].name);
+            return template != null ? template.GetIcon() : null;
         }else
         {
             return MyLoad.GetIcon(properties.icon, false);
@@ -75,14 +75,14 @@ public class ShopTemplate {
     }
 
     /// <summary>
-    /// Unlike GetIcon, an unknown single item throws here because prefab is not checked.
+    /// Unlike GetIcon, an unknown single item throws here because template is not checked.
     /// </summary>
     public string GetName()
     {
         if (items.Length == 1)
         {
-            ItemTemplate prefab = ParseObjects.instance.items.GetTemplate(items[0].name);
-            return prefab.GetNameLocalization();
+            ItemTemplate template = ParseObjects.instance.items.GetTemplate(items[0].name);
+            return template.GetNameLocalization();
         }
         else
         {
@@ -94,8 +94,8 @@ public class ShopTemplate {
     {
         if (items.Length == 1)
         {
-            ItemTemplate prefab = ParseObjects.instance.items.GetTemplate(items[0].name);
-            return prefab.itemName;
+            ItemTemplate template = ParseObjects.instance.items.GetTemplate(items[0].name);
+            return template.itemName;
         }
         else
         {
@@ -107,8 +107,8 @@ public class ShopTemplate {
     {
         if (items.Length == 1)
         {
-            ItemTemplate prefab = ParseObjects.instance.items.GetTemplate(items[0].name);
-            return prefab.GetDescriptionLocalization();
+            ItemTemplate template = ParseObjects.instance.items.GetTemplate(items[0].name);
+            return template.GetDescriptionLocalization();
         }
         else
         {
@@ -123,16 +123,16 @@ public class ShopTemplate {
     {
         if (items.Length == 1)
         {
-            ItemTemplate prefab = ParseObjects.instance.items.GetTemplate(items[0].name);
-            if (prefab.is_for_equip)
+            ItemTemplate template = ParseObjects.instance.items.GetTemplate(items[0].name);
+            if (template.is_for_equip)
             {
                 var str = string.Empty;
-                str += prefab.GetStatsLocalization();
-                str += prefab.GetDurabilityLocalization();
+                str += template.GetStatsLocalization();
+                str += template.GetDurabilityLocalization();
                 return str;
             } else
             {
-                return prefab.GetDescriptionLocalization();
+                return template.GetDescriptionLocalization();
             }            
         }
         else
