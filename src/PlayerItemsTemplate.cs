@@ -94,13 +94,13 @@ public class PlayerItemsTemplate
 
     public PlayerItemsTemplate Clone()
     {
-        PlayerItemsTemplate t = new PlayerItemsTemplate();
-        t.itemInfo = itemInfo;
-        t.itemObjectId = itemObjectId;
-        t.itemCount = itemCount;
-        t.itemDurability = itemDurability;
-        t.isEquipped = isEquipped;
-        return t;
+        PlayerItemsTemplate clone = new PlayerItemsTemplate();
+        clone.itemInfo = itemInfo;
+        clone.itemObjectId = itemObjectId;
+        clone.itemCount = itemCount;
+        clone.itemDurability = itemDurability;
+        clone.isEquipped = isEquipped;
+        return clone;
     }
 
     /// <summary>
