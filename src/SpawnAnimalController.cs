@@ -59,7 +59,7 @@ public class SpawnAnimalController : SpawnController
 
     private void ActionDespawnStatickObject(EventAnimalDespawn res)
     {
-        UniqueObject pc = GetObjectsById(res.objectUniqueId);
-        DespawnStatickObject(pc);
+        UniqueObject animal = GetObjectsById(res.objectUniqueId);
+        DespawnStatickObject(animal);
     }
 }
