@@ -27,7 +27,7 @@ public class YesNoDinoTutorial : MonoBehaviour {
     private void Gift() {
 
         // One reward entry: 100 of the "GalimimEgg" item.
-        ShopTemplateActionsItems[] item = new ShopTemplateActionsItems[] { new ShopTemplateActionsItems("GalimimEgg", 100, false) };
-        RewardPanel.Instance.Show(item, null, null , Currency.GOLD, new ActionEntityWhereFromShop());
+        ShopTemplateActionsItems[] items = new ShopTemplateActionsItems[] { new ShopTemplateActionsItems("GalimimEgg", 100, false) };
+        RewardPanel.Instance.Show(items, null, null , Currency.GOLD, new ActionEntityWhereFromShop());
     }
 }
