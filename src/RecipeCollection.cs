@@ -37,13 +37,13 @@ public class RecipeCollection
     /// </summary>
     public List<RecipeTemplate> GetRecipeTemplate(string craft_place, string type){
         bool static_type = IsStaticTypes(type);
-        List<RecipeTemplate> list = new List<RecipeTemplate>();
-        foreach(var res in Recipes){
-            if(res.type == type){
-                list.Add(res);
+        List<RecipeTemplate> recipes = new List<RecipeTemplate>();
+        foreach(var recipe in Recipes){
+            if(recipe.type == type){
+                recipes.Add(recipe);
             }
         }
-        return list;
+        return recipes;
     }
 
     public RecipeTemplate FindItemIdInRecipe(string name){
