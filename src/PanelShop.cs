@@ -23,19 +23,19 @@ public class PanelShop : MonoBehaviour
             TypeGroups[i].SetActive(i == (int)type);
 
         var sales = SalesChecker.Instance;
-        var list = new StringBuilder();
+        var text = new StringBuilder();
         foreach (var template in ParseObjects.instance.shop.GetTemplatesType(type))
         {
             int cost = (int)template.cost;
             int addAmount = 0;
             var onSale = sales != null && sales.CurrentSale != null && sales.GetCurrentCostAmount(template, out cost, out addAmount);
             var amount = template.items.Length == 0 && template.money.Length > 0 ? template.money[0].amount : template.GetCount();
-            list.Append(template.GetName()).Append(" x").Append(amount + addAmount)
+            text.Append(template.GetName()).Append(" x").Append(amount + addAmount)
                 .Append(' ').Append(onSale ? cost : template.cost).Append(' ').Append(template.currency);
             if (onSale)
-                list.Append(" SALE");
-            list.AppendLine();
+                text.Append(" SALE");
+            text.AppendLine();
         }
-        ListText.text = list.ToString();
+        ListText.text = text.ToString();
     }
 }
