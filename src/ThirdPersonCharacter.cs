@@ -222,18 +222,18 @@ public class ThirdPersonCharacter : MonoBehaviour
         float vert = CrossPlatformInputManager.GetAxis("Vertical");
         float horiz = CrossPlatformInputManager.GetAxis("Horizontal");
 
-        Vector3 v = Vector3.zero;
+        Vector3 swimVelocity = Vector3.zero;
         if (m_Cam != null)
         {
-            v = m_Cam.transform.forward * vert + m_Cam.transform.right * horiz;
+            swimVelocity = m_Cam.transform.forward * vert + m_Cam.transform.right * horiz;
         }
 
         // The squared-magnitude threshold of 0.1 means roughly 0.32 of stick deflection counts as
         // moving, before the up/down axis is added.
-        isMovig = v.sqrMagnitude > 0.1f;
+        isMovig = swimVelocity.sqrMagnitude > 0.1f;
 
         var vertUpDown = CrossPlatformInputManager.GetAxis("SwimmingVirtualAxis");
-        v += Vector3.up * vertUpDown;
+        swimVelocity += Vector3.up * vertUpDown;
         // Pitch target is -40° times the up/down axis, eased at 5× frame time. Full downward input
         // (-1) aims for +40°, nose down.
         swimAngle = Mathf.Lerp(swimAngle, -vertUpDown * 40, Time.deltaTime * 5);
@@ -248,7 +248,7 @@ public class ThirdPersonCharacter : MonoBehaviour
             // velocity and pitch are cleared, and only a negative axis starts a dive.
             if (vertUpDown >= 0)
             {
-                v = new Vector3(v.x, 0, v.z);
+                swimVelocity = new Vector3(swimVelocity.x, 0, swimVelocity.z);
                 swimAngle = 0;
             }
             else
@@ -274,7 +274,7 @@ public class ThirdPersonCharacter : MonoBehaviour
             if (MyGameManager.qualityLevel > 1)
                 Bubbles.gameObject.SetActive(false);
 
-            if (v.magnitude > 0.1f)
+            if (swimVelocity.magnitude > 0.1f)
             {
                 if (MyGameManager.qualityLevel > 1)
                 {
@@ -327,7 +327,7 @@ public class ThirdPersonCharacter : MonoBehaviour
             var waterTrailEmission = WaterTrail.emission;
             waterTrailEmission.rate = 0;
 
-            if (v.magnitude > 0.1f)
+            if (swimVelocity.magnitude > 0.1f)
             {
                 if (!inButtle)
                 {
@@ -350,11 +350,11 @@ public class ThirdPersonCharacter : MonoBehaviour
 
         // Direct position step of half the input vector each call. It does not scale with frame
         // time, so the speed depends on how often Move is called.
-        transform.position += v / 2;
+        transform.position += swimVelocity / 2;
 
-        UpdateSwimmingRotation(v);
+        UpdateSwimmingRotation(swimVelocity);
 
-        m_ForwardAmount = v.magnitude;
+        m_ForwardAmount = swimVelocity.magnitude;
         isGrounded = true;
 
         // Passing 0 makes UpdateAnimator set isMovig false. The isMovig computed above only lasts
