@@ -40,15 +40,15 @@ public class UniqueObject : MonoBehaviour {
     }
 
     protected void SetCollider(bool value) {
-        Collider[] cs = GetComponents<Collider>();
-        foreach (Collider c in cs) {
+        Collider[] colliders = GetComponents<Collider>();
+        foreach (Collider c in colliders) {
             c.enabled = value;
         }
 
         // GetComponentsInChildren also returns the root's colliders, so those are set twice; the
         // result is the same.
-        cs = GetComponentsInChildren<Collider>();
-        foreach (Collider c in cs) {
+        colliders = GetComponentsInChildren<Collider>();
+        foreach (Collider c in colliders) {
             c.enabled = value;
         }
     }
