@@ -19,7 +19,7 @@ public class PushController : MonoBehaviour
     /// </summary>
     private void Init()
     {
-        bool isInit = UTNotifications.Manager.Instance.Initialize(false, 0, false);
+        UTNotifications.Manager.Instance.Initialize(false, 0, false);
         CancelAllLocalNotifications();
 
         List<PushDate> dates = new List<PushDate>();
