@@ -55,10 +55,10 @@ public class RecipeCollection
     /// with no ingredient elements, because ingredient is then null.
     /// </summary>
     public RecipeTemplate FindItemIdInIngredients(string name){
-        foreach(var t in Recipes){
-            foreach(var m in t.ingredient){
-                if(m.item_name.CompareTo(name) == 0){
-                    return t;
+        foreach(var recipe in Recipes){
+            foreach(var ingredient in recipe.ingredient){
+                if(ingredient.item_name.CompareTo(name) == 0){
+                    return recipe;
                 }
             }
         }
@@ -76,11 +76,11 @@ public class RecipeCollection
 
     public void PrintArray(){
         Debug.Log("ItemCollection Count:" + Recipes.Length);
-        foreach(var i in Recipes){
+        foreach(var recipe in Recipes){
             string str = string.Empty;
-            str += " recipe_name " + i.recipe_name;
-            str += " product_item_count " + i.product_item_count;
-            str += " ingredient " + i.ingredient.Length;
+            str += " recipe_name " + recipe.recipe_name;
+            str += " product_item_count " + recipe.product_item_count;
+            str += " ingredient " + recipe.ingredient.Length;
             Debug.Log(str);
         }
     }
