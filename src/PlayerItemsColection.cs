@@ -132,12 +132,12 @@ public class PlayerItemsColection
 
 	public void PrintItem()
 	{
-		foreach (PlayerItemsTemplate i in Items)
+		foreach (PlayerItemsTemplate item in Items)
 		{
 			string txt = string.Empty;
-			txt += " itemObjectId " + i.itemObjectId;
-			txt += " itemCount " + i.itemCount;
-			txt += " itemName " + i.itemInfo.itemName;
+			txt += " itemObjectId " + item.itemObjectId;
+			txt += " itemCount " + item.itemCount;
+			txt += " itemName " + item.itemInfo.itemName;
 			Debug.Log(txt);
 		}
 	}
