@@ -510,17 +510,15 @@ namespace Survival.Incendent
             }
 
             var convertedList = new List<T>();
-            foreach (var act1 in listOfAtomic)
+            foreach (var atomic in listOfAtomic)
             {
-                if (AtomicActionCastHelper.Cast(act1, out T res1))
-                    convertedList.Add(res1);
+                if (AtomicActionCastHelper.Cast(atomic, out T converted))
+                    convertedList.Add(converted);
             }
 
             IEnumerable<T> coordCol = convertedList;
 
-            DateTime start;
-
-            start = incendent.Properties.StartTime;
+            DateTime start = incendent.Properties.StartTime;
             
             // Only actions logged on or after the quest's StartTime count. SetTimer moves
             // StartTime to "now" on start and on AddTime, so earlier actions stop counting after
@@ -533,32 +531,32 @@ namespace Survival.Incendent
             // Renaming one of these fields on an action class quietly turns its filter off, with
             // no compile error.
             var type = typeof(U);
-            var arr = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-            var whatsF = arr.AsEnumerable().Where(q => q.Name == "Whats");
-            var whatsFroms = arr.AsEnumerable().Where(q => q.Name == "Froms");
-            var whatsWiths = arr.AsEnumerable().Where(q => q.Name == "Withs");
+            var fields = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var fieldsWhats = fields.AsEnumerable().Where(q => q.Name == "Whats");
+            var fieldsFroms = fields.AsEnumerable().Where(q => q.Name == "Froms");
+            var fieldsWiths = fields.AsEnumerable().Where(q => q.Name == "Withs");
 
             // The filter order is type, time, area, then Whats, Withs, Froms. Each stage only sees
             // what the previous one kept.
-            if (whatsF.Any())
+            if (fieldsWhats.Any())
             {
-                var f = whatsF.First();
-                var aePArr = f.GetValue(act) as ActionEntityWhat[];
-                coordCol = FillListByWhat(coordCol, aePArr);
+                var field = fieldsWhats.First();
+                var whats = field.GetValue(act) as ActionEntityWhat[];
+                coordCol = FillListByWhat(coordCol, whats);
             }
             
-            if (whatsWiths.Any())
+            if (fieldsWiths.Any())
             {
-                var f = whatsWiths.First();
-                var aePArr = f.GetValue(act) as ActionEntityWhereWith[];
-                coordCol = FillListByWhereWith(coordCol, aePArr);
+                var field = fieldsWiths.First();
+                var withs = field.GetValue(act) as ActionEntityWhereWith[];
+                coordCol = FillListByWhereWith(coordCol, withs);
             }
             
-            if (whatsFroms.Any())
+            if (fieldsFroms.Any())
             {
-                var f = whatsFroms.First();
-                var aePArr = f.GetValue(act) as ActionEntityWhereFrom[];
-                coordCol = FillListByWhereFrom(coordCol, aePArr);
+                var field = fieldsFroms.First();
+                var froms = field.GetValue(act) as ActionEntityWhereFrom[];
+                coordCol = FillListByWhereFrom(coordCol, froms);
             }
 
             return coordCol;
@@ -1109,11 +1107,11 @@ namespace Survival.Incendent
         {
             var list = _atomicChecker.Log.AtomicActionsSlot[SaveController.CurrentSlot];
 
-            var listq = FillAtomicActionList<AtomicAction,T>(list, act, incendent); 
+            var matching = FillAtomicActionList<AtomicAction,T>(list, act, incendent); 
 
-            var isCompl = CheckWhatAmount(listq, act.Needed, out var diffInDouble, out var sum);
+            CheckWhatAmount(matching, act.Needed, out var difference, out var sum);
 
-            return diffInDouble;
+            return difference;
         }
 
         /// <summary>
@@ -1152,45 +1150,43 @@ namespace Survival.Incendent
 
         public float PercentEntities(Action action, Incendent incendent, out float sum)
         {
-            if (ActionCastHelper.Cast<Get>(action, out var act))
+            if (ActionCastHelper.Cast<Get>(action, out var getAction))
             {
-                if (act.Accumulate)
+                if (getAction.Accumulate)
                 {
-                    var res = PercentGenericEntities(act, incendent, out sum);
-                    return res;
+                    return PercentGenericEntities(getAction, incendent, out sum);
                 }
 
-                var pI = PercentInventory(act, out sum);
-                return pI;
+                return PercentInventory(getAction, out sum);
             }
 
-            if (ActionCastHelper.Cast<Use>(action, out var acti))
-                return PercentGenericEntities(acti, incendent, out sum);
+            if (ActionCastHelper.Cast<Use>(action, out var useAction))
+                return PercentGenericEntities(useAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Destruction>(action, out var acti1))
-                return PercentGenericEntities(acti1, incendent, out sum);
+            if (ActionCastHelper.Cast<Destruction>(action, out var destructionAction))
+                return PercentGenericEntities(destructionAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Accustom>(action, out var acti2))
-                return PercentGenericEntities(acti2, incendent, out sum);
+            if (ActionCastHelper.Cast<Accustom>(action, out var accustomAction))
+                return PercentGenericEntities(accustomAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Spend>(action, out var acti3))
-                return PercentGenericEntities(acti3, incendent, out sum);
+            if (ActionCastHelper.Cast<Spend>(action, out var spendAction))
+                return PercentGenericEntities(spendAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Implement>(action, out var acti4))
-                return PercentGenericEntities(acti4, incendent, out sum);
+            if (ActionCastHelper.Cast<Implement>(action, out var implementAction))
+                return PercentGenericEntities(implementAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Resurrect>(action, out var acti5))
-                return PercentGenericEntities(acti5, incendent, out sum);
+            if (ActionCastHelper.Cast<Resurrect>(action, out var resurrectAction))
+                return PercentGenericEntities(resurrectAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<CallPet>(action, out var acti6))
-                return PercentGenericEntities(acti6, incendent, out sum);
+            if (ActionCastHelper.Cast<CallPet>(action, out var callPetAction))
+                return PercentGenericEntities(callPetAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<ButtonAction>(action, out var acti8))
-                return PercentGenericEntities(acti8, incendent, out sum);
+            if (ActionCastHelper.Cast<ButtonAction>(action, out var buttonAction))
+                return PercentGenericEntities(buttonAction, incendent, out sum);
             
             // Anything not matched above is treated as a Time action.
-            ActionCastHelper.Cast<Time>(action, out var acti7);
-            return PercentTimer(acti7, out sum);
+            ActionCastHelper.Cast<Time>(action, out var timeAction);
+            return PercentTimer(timeAction, out sum);
         }
 
         public float PercentTimer(Time time)
@@ -1209,22 +1205,18 @@ namespace Survival.Incendent
         
         public float PercentGenericEntities<T>(T act, Incendent incendent) where T : Action, new()
         {
-            var res = PercentGenericEntities(act, incendent, out var sum);
-            
-            return res;
+            return PercentGenericEntities(act, incendent, out var sum);
         }
 
         public float PercentGenericEntities<T>(T act, Incendent incendent, out float sum) where T : Action, new()
         {
             var list = _atomicChecker.Log.AtomicActionsSlot[SaveController.CurrentSlot];
 
-            var listq = FillAtomicActionList<AtomicAction, T>(list, act, incendent);
+            var matching = FillAtomicActionList<AtomicAction, T>(list, act, incendent);
             
-            var isCompl = CheckWhatAmount(listq, act.Needed, out var diffInDouble, out sum);
+            CheckWhatAmount(matching, act.Needed, out var difference, out sum);
             
-            var res = (float) sum / act.Needed;
-            
-            return res;
+            return sum / act.Needed;
         }
 
         /// <summary>
@@ -1377,10 +1369,10 @@ namespace Survival.Incendent
             StringBuilder withsString) where T : Action
         {
             var type = typeof(T);
-            var arr = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-            var fieldsWhats = arr.AsEnumerable().Where(q => q.Name == "Whats").ToList();
-            var fieldsFroms = arr.AsEnumerable().Where(q => q.Name == "Froms").ToList();
-            var fieldsWiths = arr.AsEnumerable().Where(q => q.Name == "Withs").ToList();
+            var fields = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var fieldsWhats = fields.AsEnumerable().Where(q => q.Name == "Whats").ToList();
+            var fieldsFroms = fields.AsEnumerable().Where(q => q.Name == "Froms").ToList();
+            var fieldsWiths = fields.AsEnumerable().Where(q => q.Name == "Withs").ToList();
             if (fieldsWhats.Any())
             {
                 var field = fieldsWhats.First();
@@ -1396,25 +1388,25 @@ namespace Survival.Incendent
             if (fieldsFroms.Any())
             {
                 var field = fieldsFroms.First();
-                var actionEntityWhat = field.GetValue(act) as ActionEntityWhereFrom[];
-                if (actionEntityWhat != null)
-                    for (int i = 0; i < actionEntityWhat.Length; i++)
+                var froms = field.GetValue(act) as ActionEntityWhereFrom[];
+                if (froms != null)
+                    for (int i = 0; i < froms.Length; i++)
                     {
                         if (i > 0)
                             fromsString.Append(", ");
-                        CheckSingleActionWhereFromEntityPlacer(actionEntityWhat[i], fromsString);
+                        CheckSingleActionWhereFromEntityPlacer(froms[i], fromsString);
                     }
             }
             if (fieldsWiths.Any())
             {
                 var field = fieldsWiths.First();
-                var actionEntityWhat = field.GetValue(act) as ActionEntityWhereWith[];
-                if (actionEntityWhat != null)
-                    for (int i = 0; i < actionEntityWhat.Length; i++)
+                var withs = field.GetValue(act) as ActionEntityWhereWith[];
+                if (withs != null)
+                    for (int i = 0; i < withs.Length; i++)
                     {
                         if (i > 0)
                             withsString.Append(", ");
-                        CheckSingleActionWhereWithEntityPlacer(actionEntityWhat[i], withsString);
+                        CheckSingleActionWhereWithEntityPlacer(withs[i], withsString);
                     }
             }
         }
@@ -1838,14 +1830,14 @@ namespace Survival.Incendent
         public bool CheckWhereFromType(AtomicAction action, ActionEntityWhereFrom from)
         {
             var type = action.GetType();
-            var arr = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-            var fromsF = arr.AsEnumerable().Where(q => q.Name == "From").ToList();
+            var fields = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var fieldsFrom = fields.AsEnumerable().Where(q => q.Name == "From").ToList();
 
-            if (fromsF.Any())
+            if (fieldsFrom.Any())
             {
-                var f = fromsF.First();
-                var fromF = f.GetValue(action) as ActionEntityWhereFrom;
-                if (fromF.GetType().Name == from.GetType().Name) return true;
+                var field = fieldsFrom.First();
+                var loggedFrom = field.GetValue(action) as ActionEntityWhereFrom;
+                if (loggedFrom.GetType().Name == from.GetType().Name) return true;
             }
 
             return false;
