@@ -77,7 +77,7 @@ namespace Survival.Incendent
 
             // Ticks once a second in real time, so a game paused with timeScale 0 still checks
             // timers and quests.
-            var inc = Observable.Interval(TimeSpan.FromSeconds(1), Scheduler.MainThreadIgnoreTimeScale)
+            Observable.Interval(TimeSpan.FromSeconds(1), Scheduler.MainThreadIgnoreTimeScale)
                 .Subscribe(x =>
                 {
                     // Only slots 0 to 2 are valid. Outside that range the indexing by CurrentSlot
@@ -90,19 +90,12 @@ namespace Survival.Incendent
 
         public bool CheckTime(DateTime startTime, DateTime endTime, DateTime actTime)
         {
-            var act = actTime;
-            if (act <= endTime && startTime <= act) 
-                return true;
-
-            return false;
+            return actTime <= endTime && startTime <= actTime;
         }
 
         public bool CheckWhen(AtomicAction action, DateTime min, DateTime max)
         {
-            if (action.Time > min && action.Time < max) 
-                return true;
-
-            return false;
+            return action.Time > min && action.Time < max;
         }
 
         public bool CheckWhatName(AtomicAction action, ActionEntityWhat item)
@@ -271,9 +264,7 @@ namespace Survival.Incendent
             
             // Both totals are cut to whole numbers before comparing, so fractions never count: sum
             // 2.9 against 3 gives 2 >= 3, false, while sum 3.5 against 3.9 gives 3 >= 3, true.
-            if ((int) sum >= (int) i) 
-                return true;
-            return false;
+            return (int) sum >= (int) i;
         }
 
         public bool CheckWhereWithInstrumentCategory(AtomicAction action, ActionEntityWhereWithInstrument instrument)
@@ -580,16 +571,11 @@ namespace Survival.Incendent
             IEnumerable<T> coordCol = from q in list where AtomicActionCastHelper.Cast<AtomicDeath>(q, out var act) select q;
             List<AtomicDeath> deaths = new List<AtomicDeath>();
             foreach(var c in coordCol) if(AtomicActionCastHelper.Cast<AtomicDeath>(c, out var act)) deaths.Add(act); 
-            DateTime start;
-
-            start = incendent.Properties.StartTime;
+            DateTime start = incendent.Properties.StartTime;
             
-            var res = deaths.Where(q => CheckTime(start, DateTime.MaxValue, q.Time)).ToList();
+            var deathsSinceStart = deaths.Where(q => CheckTime(start, DateTime.MaxValue, q.Time)).ToList();
 
-            if (res.Any())
-                return true;
-            
-            return false;
+            return deathsSinceStart.Any();
         }
         
         /// <summary>
@@ -742,8 +728,7 @@ namespace Survival.Incendent
             foreach (var act in actionsWithWeight)
             {
                 sum += act.Weight.Value;
-                var k = sum;
-                _weightLine.Add(k);
+                _weightLine.Add(sum);
             }
             
             var rnd = UnityEngine.Random.Range(0f, sum);
@@ -778,8 +763,7 @@ namespace Survival.Incendent
                 return;
             }
 
-            var rnd = UnityEngine.Random.Range(action.Amount, action.MaxAmount.Value);
-            action.CurrentAmount = rnd;
+            action.CurrentAmount = UnityEngine.Random.Range(action.Amount, action.MaxAmount.Value);
         }
 
         /// <summary>
@@ -1006,8 +990,7 @@ namespace Survival.Incendent
                 {
                     if (wInc.Weight == null) continue;
                     sum += wInc.Weight.Value;
-                    var k = sum;
-                    _weightLine.Add(k);
+                    _weightLine.Add(sum);
                 }
 
                 var rnd = UnityEngine.Random.Range(0f, sum);
@@ -1025,7 +1008,7 @@ namespace Survival.Incendent
                 
                 // Refreshes the quest scroll a few ticks later, after the newly started quest has
                 // been added to the lists.
-                var fixWeightListPositions = Observable.Timer(TimeSpan.FromTicks(5), Scheduler.MainThreadIgnoreTimeScale)
+                Observable.Timer(TimeSpan.FromTicks(5), Scheduler.MainThreadIgnoreTimeScale)
                     .Subscribe(x => {
                     Panel.UpdateQuestScroll();
                     Panel.MenuQuestContainer.UpdateQuestScroll();
@@ -1489,8 +1472,7 @@ namespace Survival.Incendent
             var checkRes = _timerChecker.CheckTimer(incendent.Properties.Timer.TimerGuid, incendent.Properties.Timer.Timer);
             if (checkRes == null) throw new ArgumentOutOfRangeException();
 
-            if (checkRes.Value) return true;
-            return false;
+            return checkRes.Value;
         }
         
         void TimerAddZero(int i, ref StringBuilder sB)
@@ -1800,10 +1782,7 @@ namespace Survival.Incendent
         public bool CheckCoordinates(RectCoords _coords, float x, float z)
         {
             if (_coords == null) return true;
-            if (x < _coords.BX && x > _coords.AX && z < _coords.BY && z > _coords.AY)
-                return true;
-
-            return false;
+            return x < _coords.BX && x > _coords.AX && z < _coords.BY && z > _coords.AY;
         }
 
         public bool CheckWhereFromName(AtomicAction action, ActionEntityWhereFrom from)
