@@ -175,9 +175,9 @@ namespace Survival.Incendent
             return false;
         }
 
-        public bool CheckWhatAmount<T>(IEnumerable<T> _actionsList, float i) where T : AtomicAction
+        public bool CheckWhatAmount<T>(IEnumerable<T> actions, float needed) where T : AtomicAction
         {
-            return CheckWhatAmount(_actionsList, i, out _, out _);
+            return CheckWhatAmount(actions, needed, out _, out _);
         }
         
         /// <summary>
@@ -185,10 +185,10 @@ namespace Survival.Incendent
         /// null What add nothing. Duplicates in the input are counted again, so a list built from
         /// several filters can count one action twice.
         /// </summary>
-        public bool CheckWhatAmount<T>(IEnumerable<T> _actionsList, float i, out float difference, out float sum) where T : AtomicAction
+        public bool CheckWhatAmount<T>(IEnumerable<T> actions, float needed, out float difference, out float sum) where T : AtomicAction
         {
             sum = 0f;
-            foreach (var x in _actionsList)
+            foreach (var x in actions)
             {
                 if (AtomicActionCastHelper.Cast<AtomicGet>(x, out var get))
                 {
@@ -253,18 +253,18 @@ namespace Survival.Incendent
                     sum += resurrect.What.Amount;
                 }
                 
-                if (AtomicActionCastHelper.Cast<AtomicButton>(x, out var getB)) 
-                    if(getB.What != null)
-                        sum += getB.What.Amount;
+                if (AtomicActionCastHelper.Cast<AtomicButton>(x, out var button)) 
+                    if(button.What != null)
+                        sum += button.What.Amount;
             }
 
             // Difference is the raw float shortfall, taken before truncation, so it can be
-            // positive even when the truncated check passes (sum 3.5, i 3.9 gives 0.4).
-            difference = i - sum;
+            // positive even when the truncated check passes (sum 3.5, needed 3.9 gives 0.4).
+            difference = needed - sum;
             
             // Both totals are cut to whole numbers before comparing, so fractions never count: sum
             // 2.9 against 3 gives 2 >= 3, false, while sum 3.5 against 3.9 gives 3 >= 3, true.
-            return (int) sum >= (int) i;
+            return (int) sum >= (int) needed;
         }
 
         public bool CheckWhereWithInstrumentCategory(AtomicAction action, ActionEntityWhereWithInstrument instrument)
@@ -1104,7 +1104,7 @@ namespace Survival.Incendent
         /// </summary>
         public float ComputeCompletionPercentage(Incendent incendent)
         {
-            float res = 0f;
+            float percentage = 0f;
             var compInPart = 1f / incendent.Completes.Count;
             foreach (var cond in incendent.Completes)
             {
@@ -1119,11 +1119,11 @@ namespace Survival.Incendent
                     else
                         analogAddPercent = Mathf.Clamp(PercentEntities(act, incendent), 0f, 1f);
 
-                    res += analogAddPercent * actInPart;
+                    percentage += analogAddPercent * actInPart;
                 }
             }
 
-            return res;
+            return percentage;
         }
 
         public float PercentEntities(Action action, Incendent incendent)
@@ -1437,10 +1437,10 @@ namespace Survival.Incendent
         private void CompleteIncendent(int i)
         {
             var completed = ParseObjects.instance.CurrentUserIncendents.Started[SaveController.CurrentSlot][i];
-            var res = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == completed.Name);
-            if (res != null)
+            var stored = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == completed.Name);
+            if (stored != null)
             {
-                completed = res;
+                completed = stored;
             }
             else
             {
@@ -1902,7 +1902,7 @@ namespace Survival.Incendent
             
             // Logs the claim as an Implement of this quest, so other quests can require finishing
             // it.
-            var c = new AtomicImplement
+            var claimAction = new AtomicImplement
             {
                 Time = MyNetworkTime.Instance.GetTimeUTC(),
                 Position = new Coordinate
@@ -1913,7 +1913,7 @@ namespace Survival.Incendent
                 What = new ActionEntityWhatIncendent() {Amount = 1f, Name = incendent.Name}
             };
 
-            AtomicActionChecker.AddAction(c);
+            AtomicActionChecker.AddAction(claimAction);
 
             if (incendent.Properties != null && incendent.Properties.Repeats != null)
             {
@@ -1921,11 +1921,11 @@ namespace Survival.Incendent
                 // on every claim.
                 if (incendent.Properties.Repeats.Repeats == null)
                 {
-                    var res = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == incendent.Name);
-                    if (res != null)
+                    var stored = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == incendent.Name);
+                    if (stored != null)
                     {
-                        ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Remove(res);
-                        StartIncendent(res);
+                        ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Remove(stored);
+                        StartIncendent(stored);
                     }
                 }
                 else
@@ -1939,11 +1939,11 @@ namespace Survival.Incendent
                     }
                     if (incendent.Properties.Repeats.Repeats > 0)
                     {
-                        var res = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == incendent.Name);
-                        if (res != null)
+                        var stored = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == incendent.Name);
+                        if (stored != null)
                         {
-                            ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Remove(res);
-                            StartIncendent(res);
+                            ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Remove(stored);
+                            StartIncendent(stored);
                         }
                     }
                 }
