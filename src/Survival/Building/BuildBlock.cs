@@ -275,10 +275,10 @@ namespace Survival.Building
         /// </summary>
         protected virtual void DestroyObjectAction()
         {
-            var isFire = GetComponent<FireObject>();
-            if(isFire)
+            var fire = GetComponent<FireObject>();
+            if(fire)
             {
-                isFire.SetFireActive(true);
+                fire.SetFireActive(true);
             }
 
             SetObstacle(true);
@@ -378,19 +378,19 @@ namespace Survival.Building
             // The ray starts one block height above the pivot and runs 1.5 heights down, so it
             // reaches half a height below the pivot.
             tempPos.y += blockSize.y;
-            var lg = blockSize.y * 1.5F;
-            return CheckSide(tempPos, -transform.up, lg, nonColName);
+            var length = blockSize.y * 1.5F;
+            return CheckSide(tempPos, -transform.up, length, nonColName);
         }
 
         public int CheckBack(string[] nonColName)
         {
-            var lg = blockSize.z;
+            var length = blockSize.z;
             var tempPos = transform.position;
             // The ray starts half a depth in front of the pivot and runs a full depth back, so it
             // ends half a depth behind.
-            tempPos += transform.forward * lg / 2.0f;
+            tempPos += transform.forward * length / 2.0f;
 
-            return CheckSide(tempPos, -transform.forward, lg, nonColName);
+            return CheckSide(tempPos, -transform.forward, length, nonColName);
         }
 
         /// <summary>
@@ -398,16 +398,16 @@ namespace Survival.Building
         /// and 0 if nothing was. The blocking case wins whatever the hit order. Only hits on this
         /// exact GameObject are skipped, not its children.
         /// </summary>
-        private int CheckSide(Vector3 StartPos, Vector3 StartDir, float lnght, string[] nonColName)
+        private int CheckSide(Vector3 StartPos, Vector3 StartDir, float length, string[] nonColName)
         {
-            int ischeck = 0;
+            int sideResult = 0;
             if(BuildSettings.isDebug)
             {
-                Debug.DrawLine(StartPos, StartPos + StartDir * lnght, Color.green);
+                Debug.DrawLine(StartPos, StartPos + StartDir * length, Color.green);
             }
 
             var ray = new Ray(StartPos, StartDir);
-            var hits = Physics.RaycastAll(ray, lnght);
+            var hits = Physics.RaycastAll(ray, length);
 
             foreach(var hit in hits)
             {
@@ -430,11 +430,11 @@ namespace Survival.Building
                         return -1;
                     }
 
-                    ischeck = 1;
+                    sideResult = 1;
                 }
             }
 
-            return ischeck;
+            return sideResult;
         }
 
         public bool CheckCollision()
@@ -442,7 +442,7 @@ namespace Survival.Building
             // A taken cell (as reported by the spawn controller) counts as a collision before any
             // physics runs. Type 2 pieces only use that test, because they sit inside their wall's
             // own box.
-            if(SceneIsland.instance.spawnBuildingController.CheckPosition((byte)buildType, transform.position))
+            if(SceneIsland.instance.spawnBuildingController.CheckPosition(buildType, transform.position))
             {
                 return true;
             }

@@ -36,13 +36,13 @@ namespace Survival.Building
 
         protected override bool Checks()
         {
-            bool flag = !CheckCollision();
+            bool canPlace = !CheckCollision();
 
             int isDown = CheckDown(NotBuildOn);
 
-            flag &= (isDown > 0);
+            canPlace &= (isDown > 0);
 
-            return flag;
+            return canPlace;
         }
 
         public override Vector3 GetCellPos(Vector3 Pos)

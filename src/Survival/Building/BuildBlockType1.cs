@@ -46,9 +46,7 @@ namespace Survival.Building
         {
             if(clickObject)
             {
-                Vector3 tempPos;
-                var temppos = Pos - clickObject.GetRealPosition();
-                tempPos = temppos.normalized;
+                Vector3 tempPos = (Pos - clickObject.GetRealPosition()).normalized;
 
                 // A wall placed on a wall stacks directly on top of it, one block higher, and
                 // copies its rotation.
@@ -139,8 +137,8 @@ namespace Survival.Building
 
         protected override bool Checks()
         {
-            bool flag = !CheckCollision();
-            if(!flag)
+            bool canPlace = !CheckCollision();
+            if(!canPlace)
             {
                 return false;
             }
@@ -150,11 +148,11 @@ namespace Survival.Building
                 // Walls cannot attach to type 4 pieces or to interior pieces.
                 if(clickObject.buildType == 4 || clickObject.name.Contains("Interior"))
                 {
-                    flag = false;
+                    canPlace = false;
                 }
             }
 
-            return flag;
+            return canPlace;
         }
     }
 }

@@ -50,9 +50,9 @@ namespace Survival.Building
         {
             if(clickObject)
             {
-                var flag = !CheckCollision();
+                var canPlace = !CheckCollision();
 
-                if(!flag)
+                if(!canPlace)
                 {
                     return false;
                 }
@@ -60,9 +60,9 @@ namespace Survival.Building
                 // Windows need a wall named WallWindow and doors one named WallDoor. Any other
                 // name, or having no wall, is refused.
                 if(name.Contains("Window"))
-                    return flag && clickObject.name.Contains("WallWindow");
+                    return canPlace && clickObject.name.Contains("WallWindow");
                 else if(name.Contains("Door"))
-                    return flag && clickObject.name.Contains("WallDoor");
+                    return canPlace && clickObject.name.Contains("WallDoor");
             }
             return false;
         }

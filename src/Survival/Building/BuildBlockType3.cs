@@ -22,9 +22,7 @@ namespace Survival.Building
 
                 var clickPos = clickObject.GetRealPosition();
                 var clickP = clickObject.GetPosition();
-                Vector3 tempPos;
-                var temppos = Pos - clickPos;
-                tempPos = temppos.normalized;
+                Vector3 tempPos = (Pos - clickPos).normalized;
                 tempPos = FindMaxValue(tempPos);
                 // The offset is one whole own block from the clicked piece's reference position,
                 // so the piece lands in the neighbouring cell.
@@ -51,8 +49,8 @@ namespace Survival.Building
 
         protected override bool Checks()
         {
-            bool flag = !CheckCollision();
-            if(!flag)
+            bool canPlace = !CheckCollision();
+            if(!canPlace)
             {
                 return false;
             }
@@ -60,10 +58,10 @@ namespace Survival.Building
             int isDown = CheckDown(NotBuildOn);
             // A check result of 0 (nothing below) is accepted. Only a hit whose name matches
             // NotBuildOn is refused.
-            flag &= (isDown >= 0);
+            canPlace &= (isDown >= 0);
 
 
-            return flag;
+            return canPlace;
         }
     }
 }

@@ -22,9 +22,7 @@ namespace Survival.Building
 
                 var clickPos = clickObject.GetRealPosition();
                 var clickP = clickObject.GetPosition();
-                Vector3 tempPos;
-                var temppos = Pos - clickPos;
-                tempPos = temppos.normalized;
+                Vector3 tempPos = (Pos - clickPos).normalized;
                 tempPos = FindMaxValue(tempPos);
                 tempPos.x = tempPos.x * blockSize.x;
                 tempPos.z = tempPos.z * blockSize.z;
@@ -52,8 +50,8 @@ namespace Survival.Building
 
         protected override bool Checks()
         {
-            bool flag = !CheckCollision();
-            if(!flag)
+            bool canPlace = !CheckCollision();
+            if(!canPlace)
             {
                 return false;
             }
@@ -61,9 +59,9 @@ namespace Survival.Building
             int isDown = CheckDown(NotBuildOn);
             // Same rule as type 3: free space below is allowed, and only names in NotBuildOn
             // refuse placement.
-            flag &= (isDown >= 0);
+            canPlace &= (isDown >= 0);
 
-            return flag;
+            return canPlace;
         }
     }
 }

@@ -23,16 +23,16 @@ namespace Survival.Building
 
         protected override bool Checks()
         {
-            bool flag = !CheckCollision();
-            if(!flag)
+            bool canPlace = !CheckCollision();
+            if(!canPlace)
             {
                 return false;
             }
 
             int isDown = CheckDown(NotBuildOn);
             // Needs something solid below that does not match NotBuildOn.
-            flag &= (isDown > 0);
-            return flag;
+            canPlace &= (isDown > 0);
+            return canPlace;
         }
     }
 }

@@ -26,9 +26,7 @@ namespace Survival.Building
             int isBack = CheckBack(NotBuildOn);
             // Only the blocking result (-1, a hit whose name contains "Wall") passes. There is no
             // overlap test.
-            var flag = (isBack < 0);
-
-            return flag;
+            return isBack < 0;
         }
     }
 }

@@ -20,8 +20,8 @@ namespace Survival.Building
 
         protected override bool Checks()
         {
-            bool flag = !CheckCollision();
-            if(!flag)
+            bool canPlace = !CheckCollision();
+            if(!canPlace)
             {
                 return false;
             }
@@ -29,8 +29,8 @@ namespace Survival.Building
             // Needs support below. Any hit whose name contains one of these (including
             // "SmallInterior") refuses placement.
             int isDown = CheckDown(NotBuildOn);
-            flag &= (isDown > 0);
-            return flag;
+            canPlace &= (isDown > 0);
+            return canPlace;
         }
     }
 }
