@@ -211,15 +211,15 @@ namespace Survival.Incendent
                     _disposables.Clear();
                     Observable.Interval(TimeSpan.FromSeconds(1), Scheduler.MainThreadIgnoreTimeScale).Subscribe(y =>
                     {
-                        float t;
-                        TimerText.text = Scroll.QuestPanel.IncendentChecker.ParseTimer(Incendent, out t);
+                        float timeLeft;
+                        TimerText.text = Scroll.QuestPanel.IncendentChecker.ParseTimer(Incendent, out timeLeft);
                         // Critical is checked before attention, so a time under both thresholds
                         // gets the strongest alarm.
-                        if (t < ParseObjects.instance.incendent.CriticalTime)
+                        if (timeLeft < ParseObjects.instance.incendent.CriticalTime)
                         {
                             Alarm.State.Value = TimerAlarm.AlarmState.FFFUUUUUUUU;
                         }
-                        else if (t < ParseObjects.instance.incendent.AttentionTime)
+                        else if (timeLeft < ParseObjects.instance.incendent.AttentionTime)
                         {
                             Alarm.State.Value = TimerAlarm.AlarmState.Alarm;
                         }
@@ -229,7 +229,7 @@ namespace Survival.Incendent
                         }
                         // When the countdown runs out the indicator is recomputed, which may
                         // switch the tile out of Time.
-                        if (t <= 0)
+                        if (timeLeft <= 0)
                         {
                             IndicatorState.SetValueAndForceNotify(QuestPresenter.CheckIndicator(Incendent, Scroll.QuestPanel.TimerCheck));
                         }

@@ -179,16 +179,16 @@ namespace Survival.Incendent
 
                 foreach (var action in condition.Actions)
                 {
-                    float p;
+                    float actionPercent;
 
                     // A checked action counts as full even if its entity count is lower; other
                     // values are clamped so overshooting one action cannot make up for another.
                     if (action.Check)
-                        p = 1f;
+                        actionPercent = 1f;
                     else
-                        p = Mathf.Clamp(IncendentChecker.PercentEntities(action, CurrentIncendent), 0, 1);
+                        actionPercent = Mathf.Clamp(IncendentChecker.PercentEntities(action, CurrentIncendent), 0, 1);
 
-                    sum += p * actionAmount;
+                    sum += actionPercent * actionAmount;
                 }
             }
 
@@ -203,9 +203,9 @@ namespace Survival.Incendent
         /// Fills the localized description's placeholders with text gathered from every action,
         /// then shows it.
         /// </summary>
-        private void CheckPlacers(string x)
+        private void CheckPlacers(string descriptionKey)
         {
-            var rawText = Localization.GetText(x);
+            var rawText = Localization.GetText(descriptionKey);
 
             if (rawText.Contains(WHAT_PLACER) || rawText.Contains(FROM_PLACER) ||
                 rawText.Contains(WITH_PLACER))
@@ -436,29 +436,29 @@ namespace Survival.Incendent
                 { 
                     // A timer result of null or true leaves the claim button visible but disabled;
                     // only false shows the countdown in its place.
-                    var time = _timerChecker.CheckTimer(CurrentIncendent.Properties.Timer.TimerGuid, CurrentIncendent.Properties.Timer.Timer);
+                    var timeUp = _timerChecker.CheckTimer(CurrentIncendent.Properties.Timer.TimerGuid, CurrentIncendent.Properties.Timer.Timer);
 
-                    if (time != null)
+                    if (timeUp != null)
                     {
-                        if (!time.Value)
+                        if (!timeUp.Value)
                         {
                             ClaimButton.transform.parent.gameObject.SetActive(false);
                             TimerBack.SetActive(true);
                             
                             if (Alarm.State != null)
                             {
-                                float t;
+                                float timeLeft;
 
-                                TimerText.text = IncendentChecker.ParseTimer(CurrentIncendent, out t);
+                                TimerText.text = IncendentChecker.ParseTimer(CurrentIncendent, out timeLeft);
 
                                 // A lower remaining time raises the alarm level: below
                                 // CriticalTime is the highest level, below AttentionTime the
                                 // middle one.
-                                if (t < ParseObjects.instance.incendent.CriticalTime)
+                                if (timeLeft < ParseObjects.instance.incendent.CriticalTime)
                                 {
                                     Alarm.State.Value = TimerAlarm.AlarmState.FFFUUUUUUUU;
                                 }
-                                else if (t < ParseObjects.instance.incendent.AttentionTime)
+                                else if (timeLeft < ParseObjects.instance.incendent.AttentionTime)
                                 {
                                     Alarm.State.Value = TimerAlarm.AlarmState.Alarm;
                                 }
