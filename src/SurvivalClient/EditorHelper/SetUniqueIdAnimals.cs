@@ -35,11 +35,11 @@ namespace SurvivalClient.EditorHelper {
             return dicCount[key];
         }
 
-        private void DictSetVlue(int key, int val) {
+        private void DictSetVlue(int key, int count) {
             if (!dicCount.ContainsKey(key))
-                dicCount.Add(key, val);
+                dicCount.Add(key, count);
             else
-                dicCount[key] = val;
+                dicCount[key] = count;
         }
     }
 }

@@ -24,20 +24,20 @@ namespace SurvivalClient.EditorHelper {
             dicCount = new Dictionary<int, int>();
             // Groups sharing a Type continue from the count where the previous group stopped, so
             // numbers never repeat within a type.
-            var result = FindObjectsOfType<UniqueIdGroupResources>();
+            var groups = FindObjectsOfType<UniqueIdGroupResources>();
 
-            foreach (var res in result) {
-                int count = DictGetValue(res.Type);
-                ResourceObject[] children = res.gameObject.GetComponentsInChildren<ResourceObject>();
+            foreach (var group in groups) {
+                int count = DictGetValue(group.Type);
+                ResourceObject[] children = group.gameObject.GetComponentsInChildren<ResourceObject>();
                 for (int i = 0; i < children.Length; i++) {
-                    children[i].typeId = res.Type;
+                    children[i].typeId = group.Type;
                     // Only zero ids are assigned, so existing ids stay stable; the count still
                     // advances for every child, so gaps remain where ids were kept.
                     if (children[i].uniqueId == 0)
-                        children[i].uniqueId = maxCount * res.Type + count;
+                        children[i].uniqueId = maxCount * group.Type + count;
                     count++;
                 }
-                DictSetVlue(res.Type, count);
+                DictSetVlue(group.Type, count);
             }
         }
 
@@ -47,11 +47,11 @@ namespace SurvivalClient.EditorHelper {
             return dicCount[key];
         }
 
-        private void DictSetVlue(int key, int val) {
+        private void DictSetVlue(int key, int count) {
             if (!dicCount.ContainsKey(key))
-                dicCount.Add(key, val);
+                dicCount.Add(key, count);
             else
-                dicCount[key] = val;
+                dicCount[key] = count;
         }
     }
 }

@@ -44,12 +44,11 @@ namespace WelneTo.Helper {
         }
 
         private static TerrainPoint GetPoint(Transform obj, Vector3 pos, float hight) {
-            List<RaycastHit> list = new List<RaycastHit>();
-            list = FindPointOnMap(obj, pos, hight);
+            List<RaycastHit> list = FindPointOnMap(obj, pos, hight);
 
             if (list.Count > 0) {
-                var res = FindMaxY(list);
-                return new TerrainPoint(res.point, res.normal);
+                var highest = FindMaxY(list);
+                return new TerrainPoint(highest.point, highest.normal);
             }
            
             // With no qualifying hit, the object keeps its position and up, so an offset is still

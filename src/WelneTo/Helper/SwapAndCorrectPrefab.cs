@@ -20,7 +20,7 @@ namespace WelneTo.Helper {
             for (int i = count - 1; i >= 0; i--) {
                 var child = transform.GetChild(i);
 
-                GameObject newGo = Instantiate(newTemplate) as GameObject;
+                GameObject newGo = Instantiate(newTemplate);
                 newGo.transform.parent = child.transform.parent;
                 newGo.transform.localScale = child.transform.localScale;
                 newGo.transform.position = child.transform.position - dPos;

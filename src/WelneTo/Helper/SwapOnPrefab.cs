@@ -14,7 +14,7 @@ namespace WelneTo.Helper {
             for (int i = count - 1; i >= 0; i--) {
                 var child = transform.GetChild(i);
 
-                GameObject newGo = Instantiate(Template) as GameObject;
+                GameObject newGo = Instantiate(Template);
                 newGo.transform.parent = child.transform.parent;
                 newGo.transform.position = child.transform.position;
                 newGo.transform.rotation = child.transform.rotation;

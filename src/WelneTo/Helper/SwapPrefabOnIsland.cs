@@ -124,11 +124,10 @@ namespace WelneTo.Helper {
                     Texture2D terrainColor = material.GetTexture("_Control") as Texture2D;
                     // UV coordinates become pixel indices; with a 512-wide texture, u 0.5 gives x
                     // 256.
-                    int width = (int)(terrainColor.width * hit.textureCoord.x);
-                    int height = (int)(terrainColor.height * hit.textureCoord.y);
+                    int pixelX = (int)(terrainColor.width * hit.textureCoord.x);
+                    int pixelY = (int)(terrainColor.height * hit.textureCoord.y);
                     if (use_color_map) {
-                        Color color = terrainColor.GetPixel(width, height);
-                        return color;
+                        return terrainColor.GetPixel(pixelX, pixelY);
                     } else {
                         // Without the color map every point reads as the red channel.
                         return Color.red;
@@ -140,11 +139,11 @@ namespace WelneTo.Helper {
 
         private GameObject GetObject(Color color) {
             var channel = GetMaxChannel(color);
-            var temp = Templates.Find(r => r.Channel == channel);
+            var channelTemplates = Templates.Find(r => r.Channel == channel);
 
-            if (temp == null) return null;
+            if (channelTemplates == null) return null;
 
-            return GetRandomObject(temp);
+            return GetRandomObject(channelTemplates);
         }
 
         private string GetMaxChannel(Color color) {
