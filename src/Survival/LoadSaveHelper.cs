@@ -91,20 +91,17 @@ namespace Survival
 		/// </summary>
 		static bool CheckData(string path, XmlSerializer serializer)
 		{
-			bool result = false;
 			try
 			{
 				using XmlReader reader = XmlReader.Create(path);
-				var cc = serializer.Deserialize(reader);
+				serializer.Deserialize(reader);
 				reader.Close();
-				result = true;
+				return true;
 			}
 			catch
 			{
-				result = false;
+				return false;
 			}
-
-			return result;
 		}
 
 		/// <summary>

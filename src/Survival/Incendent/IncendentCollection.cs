@@ -253,9 +253,7 @@ namespace Survival.Incendent
 
             // The root name passed to the serializer must match the one used in
             // NewTestCollections, or files written there will not load here.
-            IncendentConfigCollection collection = serializer.Deserialize(new StringReader(textAsset.text)) as IncendentConfigCollection;
-
-            return collection;
+            return serializer.Deserialize(new StringReader(textAsset.text)) as IncendentConfigCollection;
         }
 
     }

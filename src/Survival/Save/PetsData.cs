@@ -37,7 +37,6 @@ namespace Survival.Save
         /// </summary>
         public static BalanceDataCollection LoadFromPersistentData(string path)
         {
-            BalanceDataCollection result;
             XmlSerializer serializer = new XmlSerializer(typeof(BalanceDataCollection), new XmlRootAttribute("balance"));
             var DirInfo = new DirectoryInfo(path);
             if (!DirInfo.Exists)
@@ -51,11 +50,9 @@ namespace Survival.Save
             }
 
             XmlReader reader = XmlReader.Create(path);
-            var cc = serializer.Deserialize(reader);
+            var loaded = serializer.Deserialize(reader);
             reader.Close();
-            result = cc as BalanceDataCollection;
-
-            return result;
+            return loaded as BalanceDataCollection;
         }
 
         /// <summary>

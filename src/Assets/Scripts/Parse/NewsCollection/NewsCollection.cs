@@ -26,11 +26,11 @@ public class CurrentUserNews
         }
 
         XmlSerializer serializer = new XmlSerializer(typeof(CurrentUserNews),new XmlRootAttribute("current_user_news"));
-        using var fi = XmlReader.Create(path + "/currentNews.xml");
+        using var reader = XmlReader.Create(path + "/currentNews.xml");
 
-       	CurrentUserNews collection=serializer.Deserialize(fi) as CurrentUserNews;
+       	CurrentUserNews collection=serializer.Deserialize(reader) as CurrentUserNews;
         // The using closes the reader as well when deserialization throws.
-        fi.Close();
+        reader.Close();
         return collection;
     }
 
@@ -46,14 +46,14 @@ public class CurrentUserNews
 
     }
 
-    public static void SaveCurrentUserNews(CurrentUserNews offers)
+    public static void SaveCurrentUserNews(CurrentUserNews news)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(CurrentUserNews), new XmlRootAttribute("current_user_news"));
         // Always writes under "<persistentDataPath>/data", whatever path was passed to
         // LoadFromPersistentData; the two match only when that path was this folder. The folder
         // must already exist.
         TextWriter textWriter = new StreamWriter(Application.persistentDataPath + "/data/currentNews.xml");
-        serializer.Serialize(textWriter, offers);
+        serializer.Serialize(textWriter, news);
         textWriter.Close();
     }
 
@@ -122,9 +122,7 @@ namespace Assets.Scripts.Parse.NewsCollection{
             TextAsset textAsset = Resources.Load<TextAsset>(path);
             XmlSerializer serializer = new XmlSerializer(typeof(NewsCollection), new XmlRootAttribute("news_collection"));
 
-            NewsCollection collection = serializer.Deserialize(new StringReader(textAsset.text)) as NewsCollection;
-
-            return collection;
+            return serializer.Deserialize(new StringReader(textAsset.text)) as NewsCollection;
         }
 
         public List<News> GetNews()
