@@ -94,11 +94,11 @@ namespace Survival.TimeEnviroment
             }
         }
 
-        private void ActionUpdateWorldCell(EventUpdateWorldCell arg)
+        private void ActionUpdateWorldCell(EventUpdateWorldCell cellUpdate)
         {
-            foreach (UniqueObject obj in arg.objects)
+            foreach (UniqueObject obj in cellUpdate.objects)
             {
-                if (!arg.loaded)
+                if (!cellUpdate.loaded)
                 {
                     UniqueObject current;
                     if (objects.TryGetValue(obj.uniqueId, out current) && current == obj)

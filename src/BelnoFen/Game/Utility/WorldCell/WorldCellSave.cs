@@ -46,9 +46,9 @@ namespace BelnoFen.Game.Utility.WorldCell {
 		private List<WorldStaticObjectTemplate> GetStaticObjectTemplate() {
 			List<WorldStaticObjectTemplate> result = new List<WorldStaticObjectTemplate>();
 
-			WorldGroupeStaticObject[] wgso = FindObjectsOfType<WorldGroupeStaticObject>();
+			WorldGroupeStaticObject[] groups = FindObjectsOfType<WorldGroupeStaticObject>();
 
-			foreach(WorldGroupeStaticObject item in wgso) {
+			foreach(WorldGroupeStaticObject item in groups) {
 
 				Transform parent = item.transform;
 				int childCount = parent.childCount;
@@ -80,9 +80,9 @@ namespace BelnoFen.Game.Utility.WorldCell {
 		private List<WorldUniqueObjectTemplate> GetUniqueObjectsTemplate() {
 			List<WorldUniqueObjectTemplate> result = new List<WorldUniqueObjectTemplate>();
 
-			WorldGroupeUniqueObject[] wuo = FindObjectsOfType<WorldGroupeUniqueObject>();
+			WorldGroupeUniqueObject[] groups = FindObjectsOfType<WorldGroupeUniqueObject>();
 
-			foreach(WorldGroupeUniqueObject item in wuo) {
+			foreach(WorldGroupeUniqueObject item in groups) {
 
 				Transform parent = item.transform;
 				int childCount = parent.childCount;
@@ -112,9 +112,9 @@ namespace BelnoFen.Game.Utility.WorldCell {
 		private List<WorldUniqueObjectTemplate> GetAnimalObjectsTemplate() {
 			List<WorldUniqueObjectTemplate> result = new List<WorldUniqueObjectTemplate>();
 
-			WorldGroupeAnimalObject[] wuo = FindObjectsOfType<WorldGroupeAnimalObject>();
+			WorldGroupeAnimalObject[] groups = FindObjectsOfType<WorldGroupeAnimalObject>();
 
-			foreach(WorldGroupeAnimalObject item in wuo) {
+			foreach(WorldGroupeAnimalObject item in groups) {
 
 				Transform parent = item.transform;
 				int childCount = parent.childCount;

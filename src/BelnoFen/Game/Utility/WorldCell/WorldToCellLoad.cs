@@ -214,20 +214,20 @@ namespace BelnoFen.Game.Utility.WorldCell {
 				// several frames.
 				yield return new WaitForFixedUpdate();
 				int idx = ItemToLoad.Count - 1;
-				IEnumerator b = null;
+				IEnumerator load = null;
 				switch (ItemToLoad[idx].action)
 				{
 					case CellAction.LOAD_STATIC:
-						b = ItemToLoad[idx].cell.LoadWorldStatic();
+						load = ItemToLoad[idx].cell.LoadWorldStatic();
 						break;
 					case CellAction.LOAD_UNIQUE:
-						b = ItemToLoad[idx].cell.LoadWorldUnique();
+						load = ItemToLoad[idx].cell.LoadWorldUnique();
 						break;
 					case CellAction.LOAD_ANIMAL:
-						b = ItemToLoad[idx].cell.LoadWorldAnimal();
+						load = ItemToLoad[idx].cell.LoadWorldAnimal();
 						break;
 				}
-				yield return b;
+				yield return load;
 				// Removed only after loading, so the list end still names the entry being
 				// processed while it runs.
 				ItemToLoad.RemoveAt(idx);
@@ -237,9 +237,9 @@ namespace BelnoFen.Game.Utility.WorldCell {
 		
 		private void UpdateCellsFromTimerRepeating()
 		{
-			Vector3 tpoint = this.worldPoint.GetCell(TargetPoint.position);
+			Vector3 targetCell = this.worldPoint.GetCell(TargetPoint.position);
 			// Any difference between cell positions means the target moved to another cell.
-			if(tpoint.getDistanceXZ(TargetPointLastCell) > 0)
+			if(targetCell.getDistanceXZ(TargetPointLastCell) > 0)
 			{
 				UpdateCells();
 			}
