@@ -917,19 +917,19 @@ namespace Survival.Incendent
                 // the checks below.
                 var intersection = currInc.Intersect(newInc).ToList();
                 
-                bool IsWeightDefine = false;
+                bool isWeightDefined = false;
                 if(intersection.Any())
                 {
                     foreach(var intersect in intersection)
                     {
                         if(intersect.Weight != null)
                         {
-                            IsWeightDefine = true;
+                            isWeightDefined = true;
                         }
                     }
                 }
 
-                if(IsWeightDefine)
+                if(isWeightDefined)
                 {
                     continue;
                 }

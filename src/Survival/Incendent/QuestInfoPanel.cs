@@ -252,13 +252,13 @@ namespace Survival.Incendent
                 var type = action.GetType();
                 var fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 
-                var wats = fields.AsEnumerable().Where(q => q.Name == "Whats").ToList();
+                var fieldsWhats = fields.AsEnumerable().Where(q => q.Name == "Whats").ToList();
 
-                if (wats.Any())
+                if (fieldsWhats.Any())
                 {
-                    var arr = wats.First().GetValue(action) as ActionEntityWhat[];
-                    // An empty Whats array throws on arr[0].
-                    if (arr != null) newModel.ImagePath = arr[0].Name;
+                    var whats = fieldsWhats.First().GetValue(action) as ActionEntityWhat[];
+                    // An empty Whats array throws on whats[0].
+                    if (whats != null) newModel.ImagePath = whats[0].Name;
                 }
             }
         }
@@ -542,27 +542,27 @@ namespace Survival.Incendent
             // aftermath; only the first six get a slot.
             var rewardActions = new List<ShopTemplateAction>();
 
-            foreach (var afts in CurrentIncendent.Aftermaths)
+            foreach (var aftermath in CurrentIncendent.Aftermaths)
             {
-                foreach (var items in afts.Items)
+                foreach (var reward in aftermath.Items)
                 {
-                    rewardActions.Add(items);
+                    rewardActions.Add(reward);
                 }
             }
 
-            foreach (var afts in CurrentIncendent.Aftermaths)
+            foreach (var aftermath in CurrentIncendent.Aftermaths)
             {
-                foreach (var items in afts.Money)
+                foreach (var reward in aftermath.Money)
                 {
-                    rewardActions.Add(items);
+                    rewardActions.Add(reward);
                 }
             }
             
-            foreach (var afts in CurrentIncendent.Aftermaths)
+            foreach (var aftermath in CurrentIncendent.Aftermaths)
             {
-                foreach (var items in afts.Pet)
+                foreach (var reward in aftermath.Pet)
                 {
-                    rewardActions.Add(items);
+                    rewardActions.Add(reward);
                 }
             }
 
