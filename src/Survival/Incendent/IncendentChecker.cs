@@ -77,7 +77,7 @@ namespace Survival.Incendent
 
             // Ticks once a second in real time, so a game paused with timeScale 0 still checks
             // timers and quests.
-            var inc = Observable.Interval(TimeSpan.FromSeconds(1), Scheduler.MainThreadIgnoreTimeScale)
+            Observable.Interval(TimeSpan.FromSeconds(1), Scheduler.MainThreadIgnoreTimeScale)
                 .Subscribe(x =>
                 {
                     // Only slots 0 to 2 are valid. Outside that range the indexing by CurrentSlot
@@ -90,19 +90,12 @@ namespace Survival.Incendent
 
         public bool CheckTime(DateTime startTime, DateTime endTime, DateTime actTime)
         {
-            var act = actTime;
-            if (act <= endTime && startTime <= act) 
-                return true;
-
-            return false;
+            return actTime <= endTime && startTime <= actTime;
         }
 
         public bool CheckWhen(AtomicAction action, DateTime min, DateTime max)
         {
-            if (action.Time > min && action.Time < max) 
-                return true;
-
-            return false;
+            return action.Time > min && action.Time < max;
         }
 
         public bool CheckWhatName(AtomicAction action, ActionEntityWhat item)
@@ -182,9 +175,9 @@ namespace Survival.Incendent
             return false;
         }
 
-        public bool CheckWhatAmount<T>(IEnumerable<T> _actionsList, float i) where T : AtomicAction
+        public bool CheckWhatAmount<T>(IEnumerable<T> actions, float needed) where T : AtomicAction
         {
-            return CheckWhatAmount(_actionsList, i, out _, out _);
+            return CheckWhatAmount(actions, needed, out _, out _);
         }
         
         /// <summary>
@@ -192,10 +185,10 @@ namespace Survival.Incendent
         /// null What add nothing. Duplicates in the input are counted again, so a list built from
         /// several filters can count one action twice.
         /// </summary>
-        public bool CheckWhatAmount<T>(IEnumerable<T> _actionsList, float i, out float difference, out float sum) where T : AtomicAction
+        public bool CheckWhatAmount<T>(IEnumerable<T> actions, float needed, out float difference, out float sum) where T : AtomicAction
         {
             sum = 0f;
-            foreach (var x in _actionsList)
+            foreach (var x in actions)
             {
                 if (AtomicActionCastHelper.Cast<AtomicGet>(x, out var get))
                 {
@@ -260,20 +253,18 @@ namespace Survival.Incendent
                     sum += resurrect.What.Amount;
                 }
                 
-                if (AtomicActionCastHelper.Cast<AtomicButton>(x, out var getB)) 
-                    if(getB.What != null)
-                        sum += getB.What.Amount;
+                if (AtomicActionCastHelper.Cast<AtomicButton>(x, out var button)) 
+                    if(button.What != null)
+                        sum += button.What.Amount;
             }
 
             // Difference is the raw float shortfall, taken before truncation, so it can be
-            // positive even when the truncated check passes (sum 3.5, i 3.9 gives 0.4).
-            difference = i - sum;
+            // positive even when the truncated check passes (sum 3.5, needed 3.9 gives 0.4).
+            difference = needed - sum;
             
             // Both totals are cut to whole numbers before comparing, so fractions never count: sum
             // 2.9 against 3 gives 2 >= 3, false, while sum 3.5 against 3.9 gives 3 >= 3, true.
-            if ((int) sum >= (int) i) 
-                return true;
-            return false;
+            return (int) sum >= (int) needed;
         }
 
         public bool CheckWhereWithInstrumentCategory(AtomicAction action, ActionEntityWhereWithInstrument instrument)
@@ -510,17 +501,15 @@ namespace Survival.Incendent
             }
 
             var convertedList = new List<T>();
-            foreach (var act1 in listOfAtomic)
+            foreach (var atomic in listOfAtomic)
             {
-                if (AtomicActionCastHelper.Cast(act1, out T res1))
-                    convertedList.Add(res1);
+                if (AtomicActionCastHelper.Cast(atomic, out T converted))
+                    convertedList.Add(converted);
             }
 
             IEnumerable<T> coordCol = convertedList;
 
-            DateTime start;
-
-            start = incendent.Properties.StartTime;
+            DateTime start = incendent.Properties.StartTime;
             
             // Only actions logged on or after the quest's StartTime count. SetTimer moves
             // StartTime to "now" on start and on AddTime, so earlier actions stop counting after
@@ -533,32 +522,32 @@ namespace Survival.Incendent
             // Renaming one of these fields on an action class quietly turns its filter off, with
             // no compile error.
             var type = typeof(U);
-            var arr = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-            var whatsF = arr.AsEnumerable().Where(q => q.Name == "Whats");
-            var whatsFroms = arr.AsEnumerable().Where(q => q.Name == "Froms");
-            var whatsWiths = arr.AsEnumerable().Where(q => q.Name == "Withs");
+            var fields = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var fieldsWhats = fields.AsEnumerable().Where(q => q.Name == "Whats");
+            var fieldsFroms = fields.AsEnumerable().Where(q => q.Name == "Froms");
+            var fieldsWiths = fields.AsEnumerable().Where(q => q.Name == "Withs");
 
             // The filter order is type, time, area, then Whats, Withs, Froms. Each stage only sees
             // what the previous one kept.
-            if (whatsF.Any())
+            if (fieldsWhats.Any())
             {
-                var f = whatsF.First();
-                var aePArr = f.GetValue(act) as ActionEntityWhat[];
-                coordCol = FillListByWhat(coordCol, aePArr);
+                var field = fieldsWhats.First();
+                var whats = field.GetValue(act) as ActionEntityWhat[];
+                coordCol = FillListByWhat(coordCol, whats);
             }
             
-            if (whatsWiths.Any())
+            if (fieldsWiths.Any())
             {
-                var f = whatsWiths.First();
-                var aePArr = f.GetValue(act) as ActionEntityWhereWith[];
-                coordCol = FillListByWhereWith(coordCol, aePArr);
+                var field = fieldsWiths.First();
+                var withs = field.GetValue(act) as ActionEntityWhereWith[];
+                coordCol = FillListByWhereWith(coordCol, withs);
             }
             
-            if (whatsFroms.Any())
+            if (fieldsFroms.Any())
             {
-                var f = whatsFroms.First();
-                var aePArr = f.GetValue(act) as ActionEntityWhereFrom[];
-                coordCol = FillListByWhereFrom(coordCol, aePArr);
+                var field = fieldsFroms.First();
+                var froms = field.GetValue(act) as ActionEntityWhereFrom[];
+                coordCol = FillListByWhereFrom(coordCol, froms);
             }
 
             return coordCol;
@@ -582,16 +571,11 @@ namespace Survival.Incendent
             IEnumerable<T> coordCol = from q in list where AtomicActionCastHelper.Cast<AtomicDeath>(q, out var act) select q;
             List<AtomicDeath> deaths = new List<AtomicDeath>();
             foreach(var c in coordCol) if(AtomicActionCastHelper.Cast<AtomicDeath>(c, out var act)) deaths.Add(act); 
-            DateTime start;
-
-            start = incendent.Properties.StartTime;
+            DateTime start = incendent.Properties.StartTime;
             
-            var res = deaths.Where(q => CheckTime(start, DateTime.MaxValue, q.Time)).ToList();
+            var deathsSinceStart = deaths.Where(q => CheckTime(start, DateTime.MaxValue, q.Time)).ToList();
 
-            if (res.Any())
-                return true;
-            
-            return false;
+            return deathsSinceStart.Any();
         }
         
         /// <summary>
@@ -744,8 +728,7 @@ namespace Survival.Incendent
             foreach (var act in actionsWithWeight)
             {
                 sum += act.Weight.Value;
-                var k = sum;
-                _weightLine.Add(k);
+                _weightLine.Add(sum);
             }
             
             var rnd = UnityEngine.Random.Range(0f, sum);
@@ -780,8 +763,7 @@ namespace Survival.Incendent
                 return;
             }
 
-            var rnd = UnityEngine.Random.Range(action.Amount, action.MaxAmount.Value);
-            action.CurrentAmount = rnd;
+            action.CurrentAmount = UnityEngine.Random.Range(action.Amount, action.MaxAmount.Value);
         }
 
         /// <summary>
@@ -935,19 +917,19 @@ namespace Survival.Incendent
                 // the checks below.
                 var intersection = currInc.Intersect(newInc).ToList();
                 
-                bool IsWeightDefine = false;
+                bool isWeightDefined = false;
                 if(intersection.Any())
                 {
                     foreach(var intersect in intersection)
                     {
                         if(intersect.Weight != null)
                         {
-                            IsWeightDefine = true;
+                            isWeightDefined = true;
                         }
                     }
                 }
 
-                if(IsWeightDefine)
+                if(isWeightDefined)
                 {
                     continue;
                 }
@@ -1008,8 +990,7 @@ namespace Survival.Incendent
                 {
                     if (wInc.Weight == null) continue;
                     sum += wInc.Weight.Value;
-                    var k = sum;
-                    _weightLine.Add(k);
+                    _weightLine.Add(sum);
                 }
 
                 var rnd = UnityEngine.Random.Range(0f, sum);
@@ -1027,7 +1008,7 @@ namespace Survival.Incendent
                 
                 // Refreshes the quest scroll a few ticks later, after the newly started quest has
                 // been added to the lists.
-                var fixWeightListPositions = Observable.Timer(TimeSpan.FromTicks(5), Scheduler.MainThreadIgnoreTimeScale)
+                Observable.Timer(TimeSpan.FromTicks(5), Scheduler.MainThreadIgnoreTimeScale)
                     .Subscribe(x => {
                     Panel.UpdateQuestScroll();
                     Panel.MenuQuestContainer.UpdateQuestScroll();
@@ -1109,11 +1090,11 @@ namespace Survival.Incendent
         {
             var list = _atomicChecker.Log.AtomicActionsSlot[SaveController.CurrentSlot];
 
-            var listq = FillAtomicActionList<AtomicAction,T>(list, act, incendent); 
+            var matching = FillAtomicActionList<AtomicAction,T>(list, act, incendent); 
 
-            var isCompl = CheckWhatAmount(listq, act.Needed, out var diffInDouble, out var sum);
+            CheckWhatAmount(matching, act.Needed, out var difference, out var sum);
 
-            return diffInDouble;
+            return difference;
         }
 
         /// <summary>
@@ -1123,7 +1104,7 @@ namespace Survival.Incendent
         /// </summary>
         public float ComputeCompletionPercentage(Incendent incendent)
         {
-            float res = 0f;
+            float percentage = 0f;
             var compInPart = 1f / incendent.Completes.Count;
             foreach (var cond in incendent.Completes)
             {
@@ -1138,11 +1119,11 @@ namespace Survival.Incendent
                     else
                         analogAddPercent = Mathf.Clamp(PercentEntities(act, incendent), 0f, 1f);
 
-                    res += analogAddPercent * actInPart;
+                    percentage += analogAddPercent * actInPart;
                 }
             }
 
-            return res;
+            return percentage;
         }
 
         public float PercentEntities(Action action, Incendent incendent)
@@ -1152,45 +1133,43 @@ namespace Survival.Incendent
 
         public float PercentEntities(Action action, Incendent incendent, out float sum)
         {
-            if (ActionCastHelper.Cast<Get>(action, out var act))
+            if (ActionCastHelper.Cast<Get>(action, out var getAction))
             {
-                if (act.Accumulate)
+                if (getAction.Accumulate)
                 {
-                    var res = PercentGenericEntities(act, incendent, out sum);
-                    return res;
+                    return PercentGenericEntities(getAction, incendent, out sum);
                 }
 
-                var pI = PercentInventory(act, out sum);
-                return pI;
+                return PercentInventory(getAction, out sum);
             }
 
-            if (ActionCastHelper.Cast<Use>(action, out var acti))
-                return PercentGenericEntities(acti, incendent, out sum);
+            if (ActionCastHelper.Cast<Use>(action, out var useAction))
+                return PercentGenericEntities(useAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Destruction>(action, out var acti1))
-                return PercentGenericEntities(acti1, incendent, out sum);
+            if (ActionCastHelper.Cast<Destruction>(action, out var destructionAction))
+                return PercentGenericEntities(destructionAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Accustom>(action, out var acti2))
-                return PercentGenericEntities(acti2, incendent, out sum);
+            if (ActionCastHelper.Cast<Accustom>(action, out var accustomAction))
+                return PercentGenericEntities(accustomAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Spend>(action, out var acti3))
-                return PercentGenericEntities(acti3, incendent, out sum);
+            if (ActionCastHelper.Cast<Spend>(action, out var spendAction))
+                return PercentGenericEntities(spendAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Implement>(action, out var acti4))
-                return PercentGenericEntities(acti4, incendent, out sum);
+            if (ActionCastHelper.Cast<Implement>(action, out var implementAction))
+                return PercentGenericEntities(implementAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<Resurrect>(action, out var acti5))
-                return PercentGenericEntities(acti5, incendent, out sum);
+            if (ActionCastHelper.Cast<Resurrect>(action, out var resurrectAction))
+                return PercentGenericEntities(resurrectAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<CallPet>(action, out var acti6))
-                return PercentGenericEntities(acti6, incendent, out sum);
+            if (ActionCastHelper.Cast<CallPet>(action, out var callPetAction))
+                return PercentGenericEntities(callPetAction, incendent, out sum);
             
-            if (ActionCastHelper.Cast<ButtonAction>(action, out var acti8))
-                return PercentGenericEntities(acti8, incendent, out sum);
+            if (ActionCastHelper.Cast<ButtonAction>(action, out var buttonAction))
+                return PercentGenericEntities(buttonAction, incendent, out sum);
             
             // Anything not matched above is treated as a Time action.
-            ActionCastHelper.Cast<Time>(action, out var acti7);
-            return PercentTimer(acti7, out sum);
+            ActionCastHelper.Cast<Time>(action, out var timeAction);
+            return PercentTimer(timeAction, out sum);
         }
 
         public float PercentTimer(Time time)
@@ -1209,22 +1188,18 @@ namespace Survival.Incendent
         
         public float PercentGenericEntities<T>(T act, Incendent incendent) where T : Action, new()
         {
-            var res = PercentGenericEntities(act, incendent, out var sum);
-            
-            return res;
+            return PercentGenericEntities(act, incendent, out var sum);
         }
 
         public float PercentGenericEntities<T>(T act, Incendent incendent, out float sum) where T : Action, new()
         {
             var list = _atomicChecker.Log.AtomicActionsSlot[SaveController.CurrentSlot];
 
-            var listq = FillAtomicActionList<AtomicAction, T>(list, act, incendent);
+            var matching = FillAtomicActionList<AtomicAction, T>(list, act, incendent);
             
-            var isCompl = CheckWhatAmount(listq, act.Needed, out var diffInDouble, out sum);
+            CheckWhatAmount(matching, act.Needed, out var difference, out sum);
             
-            var res = (float) sum / act.Needed;
-            
-            return res;
+            return sum / act.Needed;
         }
 
         /// <summary>
@@ -1377,10 +1352,10 @@ namespace Survival.Incendent
             StringBuilder withsString) where T : Action
         {
             var type = typeof(T);
-            var arr = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-            var fieldsWhats = arr.AsEnumerable().Where(q => q.Name == "Whats").ToList();
-            var fieldsFroms = arr.AsEnumerable().Where(q => q.Name == "Froms").ToList();
-            var fieldsWiths = arr.AsEnumerable().Where(q => q.Name == "Withs").ToList();
+            var fields = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var fieldsWhats = fields.AsEnumerable().Where(q => q.Name == "Whats").ToList();
+            var fieldsFroms = fields.AsEnumerable().Where(q => q.Name == "Froms").ToList();
+            var fieldsWiths = fields.AsEnumerable().Where(q => q.Name == "Withs").ToList();
             if (fieldsWhats.Any())
             {
                 var field = fieldsWhats.First();
@@ -1396,25 +1371,25 @@ namespace Survival.Incendent
             if (fieldsFroms.Any())
             {
                 var field = fieldsFroms.First();
-                var actionEntityWhat = field.GetValue(act) as ActionEntityWhereFrom[];
-                if (actionEntityWhat != null)
-                    for (int i = 0; i < actionEntityWhat.Length; i++)
+                var froms = field.GetValue(act) as ActionEntityWhereFrom[];
+                if (froms != null)
+                    for (int i = 0; i < froms.Length; i++)
                     {
                         if (i > 0)
                             fromsString.Append(", ");
-                        CheckSingleActionWhereFromEntityPlacer(actionEntityWhat[i], fromsString);
+                        CheckSingleActionWhereFromEntityPlacer(froms[i], fromsString);
                     }
             }
             if (fieldsWiths.Any())
             {
                 var field = fieldsWiths.First();
-                var actionEntityWhat = field.GetValue(act) as ActionEntityWhereWith[];
-                if (actionEntityWhat != null)
-                    for (int i = 0; i < actionEntityWhat.Length; i++)
+                var withs = field.GetValue(act) as ActionEntityWhereWith[];
+                if (withs != null)
+                    for (int i = 0; i < withs.Length; i++)
                     {
                         if (i > 0)
                             withsString.Append(", ");
-                        CheckSingleActionWhereWithEntityPlacer(actionEntityWhat[i], withsString);
+                        CheckSingleActionWhereWithEntityPlacer(withs[i], withsString);
                     }
             }
         }
@@ -1462,10 +1437,10 @@ namespace Survival.Incendent
         private void CompleteIncendent(int i)
         {
             var completed = ParseObjects.instance.CurrentUserIncendents.Started[SaveController.CurrentSlot][i];
-            var res = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == completed.Name);
-            if (res != null)
+            var stored = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == completed.Name);
+            if (stored != null)
             {
-                completed = res;
+                completed = stored;
             }
             else
             {
@@ -1497,8 +1472,7 @@ namespace Survival.Incendent
             var checkRes = _timerChecker.CheckTimer(incendent.Properties.Timer.TimerGuid, incendent.Properties.Timer.Timer);
             if (checkRes == null) throw new ArgumentOutOfRangeException();
 
-            if (checkRes.Value) return true;
-            return false;
+            return checkRes.Value;
         }
         
         void TimerAddZero(int i, ref StringBuilder sB)
@@ -1808,10 +1782,7 @@ namespace Survival.Incendent
         public bool CheckCoordinates(RectCoords _coords, float x, float z)
         {
             if (_coords == null) return true;
-            if (x < _coords.BX && x > _coords.AX && z < _coords.BY && z > _coords.AY)
-                return true;
-
-            return false;
+            return x < _coords.BX && x > _coords.AX && z < _coords.BY && z > _coords.AY;
         }
 
         public bool CheckWhereFromName(AtomicAction action, ActionEntityWhereFrom from)
@@ -1838,14 +1809,14 @@ namespace Survival.Incendent
         public bool CheckWhereFromType(AtomicAction action, ActionEntityWhereFrom from)
         {
             var type = action.GetType();
-            var arr = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
-            var fromsF = arr.AsEnumerable().Where(q => q.Name == "From").ToList();
+            var fields = type.GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public);
+            var fieldsFrom = fields.AsEnumerable().Where(q => q.Name == "From").ToList();
 
-            if (fromsF.Any())
+            if (fieldsFrom.Any())
             {
-                var f = fromsF.First();
-                var fromF = f.GetValue(action) as ActionEntityWhereFrom;
-                if (fromF.GetType().Name == from.GetType().Name) return true;
+                var field = fieldsFrom.First();
+                var loggedFrom = field.GetValue(action) as ActionEntityWhereFrom;
+                if (loggedFrom.GetType().Name == from.GetType().Name) return true;
             }
 
             return false;
@@ -1931,7 +1902,7 @@ namespace Survival.Incendent
             
             // Logs the claim as an Implement of this quest, so other quests can require finishing
             // it.
-            var c = new AtomicImplement
+            var claimAction = new AtomicImplement
             {
                 Time = MyNetworkTime.Instance.GetTimeUTC(),
                 Position = new Coordinate
@@ -1942,7 +1913,7 @@ namespace Survival.Incendent
                 What = new ActionEntityWhatIncendent() {Amount = 1f, Name = incendent.Name}
             };
 
-            AtomicActionChecker.AddAction(c);
+            AtomicActionChecker.AddAction(claimAction);
 
             if (incendent.Properties != null && incendent.Properties.Repeats != null)
             {
@@ -1950,11 +1921,11 @@ namespace Survival.Incendent
                 // on every claim.
                 if (incendent.Properties.Repeats.Repeats == null)
                 {
-                    var res = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == incendent.Name);
-                    if (res != null)
+                    var stored = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == incendent.Name);
+                    if (stored != null)
                     {
-                        ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Remove(res);
-                        StartIncendent(res);
+                        ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Remove(stored);
+                        StartIncendent(stored);
                     }
                 }
                 else
@@ -1968,11 +1939,11 @@ namespace Survival.Incendent
                     }
                     if (incendent.Properties.Repeats.Repeats > 0)
                     {
-                        var res = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == incendent.Name);
-                        if (res != null)
+                        var stored = ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].ToList().Find(x => x.Name == incendent.Name);
+                        if (stored != null)
                         {
-                            ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Remove(res);
-                            StartIncendent(res);
+                            ParseObjects.instance.CurrentUserIncendents.Completed[SaveController.CurrentSlot].Remove(stored);
+                            StartIncendent(stored);
                         }
                     }
                 }
