@@ -19,20 +19,11 @@ namespace Survival.Interface.Game.Offer
 		{
 			public bool Equals(Offer x, Offer y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(Offer offer)
 			{
@@ -40,28 +31,18 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		public class TimedOfferNameComparer : IEqualityComparer<TimedOffer>
 		{
 			public bool Equals(TimedOffer x, TimedOffer y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(TimedOffer offer)
 			{
@@ -69,28 +50,18 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		public class SubscriptionNameComparer : IEqualityComparer<Subscription>
 		{
 			public bool Equals(Subscription x, Subscription y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(Subscription offer)
 			{
@@ -98,28 +69,18 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		public class AutoOfferNameComparer : IEqualityComparer<AutoOffer>
 		{
 			public bool Equals(AutoOffer x, AutoOffer y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(AutoOffer offer)
 			{
@@ -127,28 +88,18 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		public class OfferModelComparer : IEqualityComparer<OfferScroll.OfferModel>
 		{
 			public bool Equals(OfferScroll.OfferModel x, OfferScroll.OfferModel y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(OfferScroll.OfferModel offer)
 			{
@@ -156,8 +107,7 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		/// <summary>
@@ -168,7 +118,6 @@ namespace Survival.Interface.Game.Offer
 		{
 			public int Compare(Offer x, Offer y)
 			{
-				int num;
 				if (x.Sort == null)
 				{
 					if (y.Sort == null)
@@ -177,43 +126,42 @@ namespace Survival.Interface.Game.Offer
 						TimedOffer timedOffer;
 						if (CastHelper.Cast<AutoOffer>(x, out autoOffer) && CastHelper.Cast<TimedOffer>(y, out timedOffer))
 						{
-							num = -1;
+							return -1;
 						}
 						else if (CastHelper.Cast<TimedOffer>(x, out timedOffer) && CastHelper.Cast<AutoOffer>(y, out autoOffer))
 						{
-							num = 1;
+							return 1;
 						}
 						else
 						{
-							num = 0;
+							return 0;
 						}
 					}
 					else
 					{
-						num = 1;
+						return 1;
 					}
 				}
 				else if (y.Sort == null)
 				{
-					num = -1;
+					return -1;
 				}
 				else if (x.Sort.Value == y.Sort.Value)
 				{
-					num = 0;
+					return 0;
 				}
 				else if (x.Sort.Value < y.Sort.Value)
 				{
-					num = -1;
+					return -1;
 				}
 				else if (x.Sort.Value > y.Sort.Value)
 				{
-					num = 1;
+					return 1;
 				}
 				else
 				{
-					num = 0;
+					return 0;
 				}
-				return num;
 			}
 		}
 		private UniRx.BoolReactiveProperty _notLookedOffers;
