@@ -201,16 +201,7 @@ namespace Survival.Interface.Game.Offer
 		private readonly CompositeDisposable _chainSubscription = new CompositeDisposable();
 		public bool StartEndTimesCheck(Offer offer, DateTime time)
 		{
-			bool result;
-			if (time >= this.FirstTimeLaunch.Add(TimeSpan.FromSeconds((double)offer.TimeParams.AfterStart)) && time >= offer.TimeParams.StartTime && offer.TimeParams.EndTime >= time)
-			{
-				result = true;
-			}
-			else
-			{
-				result = false;
-			}
-			return result;
+			return time >= this.FirstTimeLaunch.Add(TimeSpan.FromSeconds((double)offer.TimeParams.AfterStart)) && time >= offer.TimeParams.StartTime && offer.TimeParams.EndTime >= time;
 		}
 		/// <summary>
 		/// Returns true when at least one limited reward can still be given, or when no reward has
@@ -218,14 +209,13 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public bool InstockCheck(Offer offer)
 		{
-			bool result;
 			if (offer.ValuableRewards == null)
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				bool flag = false;
+				bool hasLimitedReward = false;
 				if (offer.ValuableRewards.Items != null)
 				{
 					ShopTemplateActionsItems[] items = offer.ValuableRewards.Items;
@@ -238,10 +228,9 @@ namespace Survival.Interface.Game.Offer
 							int? inStock = shopTemplateActionsItems.InStock;
 							if (inStock != null && inStock.Value > itemCountByTemplateId)
 							{
-								result = true;
-								return result;
+								return true;
 							}
-							flag = true;
+							hasLimitedReward = true;
 						}
 					}
 				}
@@ -254,7 +243,7 @@ namespace Survival.Interface.Game.Offer
 						if (shopTemplateActionsMoney.InStock != null)
 						{
 							string name = shopTemplateActionsMoney.name;
-							float? num = null;
+							float? stock = null;
 							if (name != null)
 							{
 								int? inStock2;
@@ -267,26 +256,22 @@ namespace Survival.Interface.Game.Offer
 										continue;
 									}
 									inStock2 = shopTemplateActionsMoney.InStock;
-									float? num2 = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
-									num = num2;
-									if (num != null && num.Value > Balance.crystalEgg)
+									stock = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
+									if (stock != null && stock.Value > Balance.crystalEgg)
 									{
-										result = true;
-										return result;
+										return true;
 									}
 								}
 								else
 								{
 									inStock2 = shopTemplateActionsMoney.InStock;
-									float? num3 = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
-									num = num3;
-									if (num != null && num.Value > Balance.golds)
+									stock = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
+									if (stock != null && stock.Value > Balance.golds)
 									{
-										result = true;
-										return result;
+										return true;
 									}
 								}
-								flag = true;
+								hasLimitedReward = true;
 							}
 						}
 					}
@@ -299,29 +284,27 @@ namespace Survival.Interface.Game.Offer
 						ShopTemplateActionsPet shopTemplateActionsPet = pet[k];
 						if (shopTemplateActionsPet.InStock != null)
 						{
-							bool flag2 = MyPlayer.instance.petCollection.isTame(shopTemplateActionsPet.name);
+							bool isTamed = MyPlayer.instance.petCollection.isTame(shopTemplateActionsPet.name);
 							int? inStock = shopTemplateActionsPet.InStock;
 							// A limited pet counts as available only while that pet is not yet
 							// tamed.
-							if (inStock != null && inStock.Value > 0 && !flag2)
+							if (inStock != null && inStock.Value > 0 && !isTamed)
 							{
-								result = true;
-								return result;
+								return true;
 							}
-							flag = true;
+							hasLimitedReward = true;
 						}
 					}
 				}
-				if (flag)
+				if (hasLimitedReward)
 				{
-					result = false;
+					return false;
 				}
 				else
 				{
-					result = true;
+					return true;
 				}
 			}
-			return result;
 		}
 		/// <summary>
 		/// The end is the later of the offer's own window and, when bought, the end of its card.
@@ -330,45 +313,43 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public DateTime EndTime(Offer offer, DateTime time)
 		{
-			DateTime dateTime;
+			DateTime cardEnd;
 			if (this.BuyedOffers.Contains<Offer>(offer, new OfferChecker.OfferNameComparer()) && offer.Card != null)
 			{
 				if (offer.Card.Quantity != null)
 				{
-					dateTime = offer.Card.CardStart.AddSeconds((double)(offer.Card.IntervalDuration * offer.Card.Quantity.Value));
+					cardEnd = offer.Card.CardStart.AddSeconds((double)(offer.Card.IntervalDuration * offer.Card.Quantity.Value));
 				}
 				else
 				{
-					dateTime = offer.TimeParams.EndTime;
+					cardEnd = offer.TimeParams.EndTime;
 				}
 			}
 			else
 			{
-				dateTime = DateTime.MinValue;
+				cardEnd = DateTime.MinValue;
 			}
-			DateTime dateTime2;
+			DateTime offerEnd;
 			if (offer.TimeParams.Duration == null)
 			{
-				dateTime2 = offer.TimeParams.EndTime;
+				offerEnd = offer.TimeParams.EndTime;
 			}
-			else if (offer.TimeParams.Duration.Value < 1.40129846E-45f)
+			else if (offer.TimeParams.Duration.Value < float.Epsilon)
 			{
-				dateTime2 = new DateTime(3000, 1, 1);
+				offerEnd = new DateTime(3000, 1, 1);
 			}
 			else
 			{
-				dateTime2 = offer.TimeParams.ActualStartTime.AddSeconds((double)offer.TimeParams.Duration.Value);
+				offerEnd = offer.TimeParams.ActualStartTime.AddSeconds((double)offer.TimeParams.Duration.Value);
 			}
-			DateTime result;
-			if (dateTime2 > dateTime)
+			if (offerEnd > cardEnd)
 			{
-				result = dateTime2;
+				return offerEnd;
 			}
 			else
 			{
-				result = dateTime;
+				return cardEnd;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Time left until the current card interval ends. It reads the interval length from
@@ -377,16 +358,16 @@ namespace Survival.Interface.Game.Offer
 		public TimeSpan EndInterval(Offer offer, DateTime time)
 		{
 			this.CheckCardInterval();
-			DateTime dateTime;
+			DateTime intervalEnd;
 			if (offer.Card.Quantity != null)
 			{
-				dateTime = offer.Card.CardStart.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
+				intervalEnd = offer.Card.CardStart.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
 			}
 			else
 			{
-				dateTime = offer.TimeParams.StartTime.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
+				intervalEnd = offer.TimeParams.StartTime.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
 			}
-			return dateTime - time;
+			return intervalEnd - time;
 		}
 		public TimeSpan LeftDuration(Offer offer, DateTime time)
 		{
@@ -395,16 +376,14 @@ namespace Survival.Interface.Game.Offer
 		}
 		public DateTime StartTime(Offer offer)
 		{
-			DateTime result;
 			if (offer.TimeParams.Duration == null)
 			{
-				result = offer.TimeParams.StartTime;
+				return offer.TimeParams.StartTime;
 			}
 			else
 			{
-				result = offer.TimeParams.ActualStartTime;
+				return offer.TimeParams.ActualStartTime;
 			}
-			return result;
 		}
 		public TimeSpan AfterStartTime(Offer offer, DateTime time)
 		{
@@ -413,10 +392,9 @@ namespace Survival.Interface.Game.Offer
 		}
 		public bool DurationCheck(Offer offer, DateTime time)
 		{
-			bool result;
 			if (this.AfterStartTime(offer, time) >= TimeSpan.Zero && this.LeftDuration(offer, time) > TimeSpan.Zero)
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
@@ -426,9 +404,8 @@ namespace Survival.Interface.Game.Offer
 				{
 					this.AdsPropertyDelayCountSets(offer);
 				}
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		public bool OneBuyCheck(Offer offer)
 		{
@@ -444,55 +421,52 @@ namespace Survival.Interface.Game.Offer
 		}
 		public bool SimpleRewardCheck(Offer offer)
 		{
-			bool result;
 			if (offer.SimpleRewards == null)
 			{
-				result = false;
+				return false;
 			}
 			else if (offer.SimpleRewards.Items != null && offer.SimpleRewards.Items.Length > 0)
 			{
-				result = true;
+				return true;
 			}
 			else if (offer.SimpleRewards.Money != null && offer.SimpleRewards.Money.Length > 0)
 			{
-				result = true;
+				return true;
 			}
 			else if (offer.SimpleRewards.Pet != null && offer.SimpleRewards.Pet.Length > 0)
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		public bool TimedOfferFire(TimedOffer timedOffer, DateTime time)
 		{
-			bool result;
 			if (this.CurrentTimedOffers.Contains(timedOffer, new OfferChecker.TimedOfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.OneBuy && this.BuyedOffers.Contains(timedOffer, new OfferChecker.OfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.IsNoAds && Balance.noAds)
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.OneVision && this.ExpiredOffers.Contains(timedOffer, new OfferChecker.OfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.Currency == Currency.REAL && !MyIAP.instance.GetProductIsInit(timedOffer.Name))
 			{
-				result = false;
+				return false;
 			}
 			else if (!this.InstockCheck(timedOffer))
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.ChainParams != null && timedOffer.ChainParams.ChainName != string.Empty)
 			{
@@ -501,22 +475,21 @@ namespace Survival.Interface.Game.Offer
 				select q).ToList<Offer>();
 				if (matchedOffer.Any<Offer>() && time > timedOffer.ChainParams.CurrentChainTime)
 				{
-					result = true;
+					return true;
 				}
 				else
 				{
-					result = false;
+					return false;
 				}
 			}
 			else if (this.StartEndTimesCheck(timedOffer, time))
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Once a chain's parent offer is bought, each follower is scheduled for a random time
@@ -530,7 +503,7 @@ namespace Survival.Interface.Game.Offer
 			select q).ToList<TimedOffer>();
 			foreach (TimedOffer current in matchedOffer)
 			{
-				float num = (Math.Abs(current.ChainParams.TimeMax) < 1.40129846E-45f) ? current.ChainParams.TimeMin : UnityEngine.Random.Range(current.ChainParams.TimeMin, current.ChainParams.TimeMax);
+				float num = (Math.Abs(current.ChainParams.TimeMax) < float.Epsilon) ? current.ChainParams.TimeMin : UnityEngine.Random.Range(current.ChainParams.TimeMin, current.ChainParams.TimeMax);
 				current.ChainParams.CurrentChainTime = now.AddSeconds((double)num);
 			}
 		}
@@ -553,46 +526,44 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public bool AutoOfferConditionsCheck(AutoOffer offer, DateTime time)
 		{
-			bool result;
 			if (Balance.noAds && offer.IsNoAds)
 			{
-				result = false;
+				return false;
 			}
 			else if (offer.OneBuy && this.BuyedOffers.Contains(offer, new OfferChecker.OfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (offer.OneVision && this.ExpiredOffers.Contains(offer, new OfferChecker.OfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (this.ActiveAutoOffers.Contains(offer, new OfferChecker.AutoOfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (offer.Currency == Currency.REAL && !MyIAP.instance.GetProductIsInit(offer.Name))
 			{
-				result = false;
+				return false;
 			}
 			else if (!this.InstockCheck(offer))
 			{
-				result = false;
+				return false;
 			}
 			// Once the common after-start delay is over, the offer's own delay is waived but not its
 			// start and end times.
 			else if (time >= this.FirstTimeLaunch.AddSeconds((double)ParseObjects.instance.Offers.AfterStart) && time >= offer.TimeParams.StartTime && offer.TimeParams.EndTime >= time)
 			{
-				result = true;
+				return true;
 			}
 			else if (this.StartEndTimesCheck(offer, time))
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Picks one auto offer from the collection by weighted random choice among those that pass
@@ -650,7 +621,7 @@ namespace Survival.Interface.Game.Offer
 			list[i].TimeParams.ActualStartTime = MyNetworkTime.Instance.GetTimeUTC();
 			// The down time reuses the roll variable. A DownTimeMax of about zero means a fixed
 			// DownTimeMin gap; otherwise the gap is drawn between min and max.
-			num3 = ((collection.DownTimeMax < 1.40129846E-45f) ? collection.DownTimeMin : UnityEngine.Random.Range(collection.DownTimeMin, collection.DownTimeMax));
+			num3 = ((collection.DownTimeMax < float.Epsilon) ? collection.DownTimeMin : UnityEngine.Random.Range(collection.DownTimeMin, collection.DownTimeMax));
 			// Without a Duration the next draw waits for the offer's EndTime. With one it waits
 			// for start + Duration + down time. Example: Duration 3600 s and down time 600 s give
 			// a next start 4200 s after activation.
@@ -674,22 +645,21 @@ namespace Survival.Interface.Game.Offer
 		}
 		public bool SubscriptionFire(Subscription subscription, DateTime time)
 		{
-			bool result;
 			if (this.CurrentSubscriptions.Contains(subscription, new OfferChecker.SubscriptionNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (subscription.IsNoAds && Balance.noAds)
 			{
-				result = false;
+				return false;
 			}
 			else if (!MyIAP.instance.GetProductIsInit(subscription.Name))
 			{
-				result = false;
+				return false;
 			}
 			else if (!this.InstockCheck(subscription))
 			{
-				result = false;
+				return false;
 			}
 			else if (subscription.ChainParams != null && subscription.ChainParams.ChainName != string.Empty)
 			{
@@ -698,22 +668,21 @@ namespace Survival.Interface.Game.Offer
 				select q).ToList<Offer>();
 				if (matchedOffer.Any<Offer>() && time > subscription.ChainParams.CurrentChainTime)
 				{
-					result = true;
+					return true;
 				}
 				else
 				{
-					result = false;
+					return false;
 				}
 			}
 			else if (this.StartEndTimesCheck(subscription, time))
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		private void SubscriptionsCheck()
 		{
@@ -780,16 +749,14 @@ namespace Survival.Interface.Game.Offer
 		}
 		public DateTime CardStartTime(Offer offer)
 		{
-			DateTime result;
 			if (offer.Card.Quantity == null)
 			{
-				result = offer.TimeParams.StartTime;
+				return offer.TimeParams.StartTime;
 			}
 			else
 			{
-				result = offer.Card.CardStart;
+				return offer.Card.CardStart;
 			}
-			return result;
 		}
 		public TimeSpan CardAfterStartTime(Offer offer, DateTime time)
 		{
@@ -842,7 +809,7 @@ namespace Survival.Interface.Game.Offer
 			select q).ToList<IndividualOffersCollection>();
 			if (list.Any<IndividualOffersCollection>())
 			{
-				float d = (list[0].DownTimeMax < 1.40129846E-45f) ? list[0].DownTimeMin : UnityEngine.Random.Range(list[0].DownTimeMin, list[0].DownTimeMax);
+				float d = (list[0].DownTimeMax < float.Epsilon) ? list[0].DownTimeMin : UnityEngine.Random.Range(list[0].DownTimeMin, list[0].DownTimeMax);
 				list[0].NextStart = MyNetworkTime.Instance.GetTimeUTC().AddSeconds((double)d);
 			}
 		}
@@ -874,24 +841,22 @@ namespace Survival.Interface.Game.Offer
 		}
 		private bool CheckBuySimple()
 		{
-			bool result;
 			if (OfferChecker.Instance.SelectedOffer.Value == null)
 			{
-				result = false;
+				return false;
 			}
 			else if (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards == null)
 			{
-				result = false;
+				return false;
 			}
 			else if (!this.SimpleRewardCheck(OfferChecker.Instance.SelectedOffer.Value))
 			{
-				result = false;
+				return false;
 			}
 			else
 			{
-				result = true;
+				return true;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Returns every unweighted action plus one weighted action picked at random. A null input
@@ -1155,7 +1120,7 @@ namespace Survival.Interface.Game.Offer
 			}
 			// The view count refills only when Period is positive and the previous period is over;
 			// a Period of zero never refills it.
-			if (offer.AdsProperty.Period > 1.40129846E-45f && now > offer.AdsProperty.ResetTime)
+			if (offer.AdsProperty.Period > float.Epsilon && now > offer.AdsProperty.ResetTime)
 			{
 				offer.AdsProperty.SetTime = now;
 				offer.AdsProperty.ResetTime = now.AddSeconds((double)offer.AdsProperty.Period);
@@ -1173,7 +1138,7 @@ namespace Survival.Interface.Game.Offer
 				return;
 			}
 			DateTime timeUTC = MyNetworkTime.Instance.GetTimeUTC();
-			float num = (offer.AdsProperty.DelayMax > 1.40129846E-45f) ? UnityEngine.Random.Range(offer.AdsProperty.Delay, offer.AdsProperty.DelayMax) : offer.AdsProperty.Delay;
+			float num = (offer.AdsProperty.DelayMax > float.Epsilon) ? UnityEngine.Random.Range(offer.AdsProperty.Delay, offer.AdsProperty.DelayMax) : offer.AdsProperty.Delay;
 			offer.AdsProperty.DelayStop = timeUTC.AddSeconds((double)num);
 			if (offer.AdsProperty.CurrentCount > 0f)
 			{
@@ -1186,31 +1151,29 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public bool CheckDelayDuration()
 		{
-			bool result;
 			if (this.SelectedOffer.Value.AdsProperty == null)
 			{
-				result = false;
+				return false;
 			}
 			else if (this.SelectedOffer.Value.AdsProperty.Count > 0f)
 			{
 				if (this.SelectedOffer.Value.AdsProperty.CurrentCount < 1f)
 				{
-					result = true;
+					return true;
 				}
 				else if (this.SelectedOffer.Value.AdsProperty.DelayStop - MyNetworkTime.Instance.GetTimeUTC() < TimeSpan.FromSeconds(1.0))
 				{
-					result = false;
+					return false;
 				}
 				else
 				{
-					result = true;
+					return true;
 				}
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Walks each list backwards so that RemoveAt does not skip the next element. Each pass
@@ -1283,32 +1246,30 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public ClaimButtonState ClaimButtonStateCheck()
 		{
-			ClaimButtonState result;
 			if (this.SelectedOffer.Value.Card == null)
 			{
-				result = ClaimButtonState.Buy;
+				return ClaimButtonState.Buy;
 			}
 			else if (this.BuyedOffers.Contains(this.SelectedOffer.Value, new OfferChecker.OfferNameComparer()))
 			{
 				this.CheckCardInterval();
 				if (this.SelectedOffer.Value.Card.ClaimedIntervals.Contains(this.CardIntervalNum.Value))
 				{
-					result = ClaimButtonState.Locked;
+					return ClaimButtonState.Locked;
 				}
 				else if (this.SelectedOffer.Value.Card.Quantity != null && this.CardIntervalNum.Value >= this.SelectedOffer.Value.Card.Quantity.Value)
 				{
-					result = ClaimButtonState.Buy;
+					return ClaimButtonState.Buy;
 				}
 				else
 				{
-					result = ClaimButtonState.Claim;
+					return ClaimButtonState.Claim;
 				}
 			}
 			else
 			{
-				result = ClaimButtonState.Buy;
+				return ClaimButtonState.Buy;
 			}
-			return result;
 		}
         public void CheckOffers()
         {
