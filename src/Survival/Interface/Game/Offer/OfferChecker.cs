@@ -503,8 +503,8 @@ namespace Survival.Interface.Game.Offer
 			select q).ToList<TimedOffer>();
 			foreach (TimedOffer current in matchedOffer)
 			{
-				float num = (Math.Abs(current.ChainParams.TimeMax) < float.Epsilon) ? current.ChainParams.TimeMin : UnityEngine.Random.Range(current.ChainParams.TimeMin, current.ChainParams.TimeMax);
-				current.ChainParams.CurrentChainTime = now.AddSeconds((double)num);
+				float delay = (Math.Abs(current.ChainParams.TimeMax) < float.Epsilon) ? current.ChainParams.TimeMin : UnityEngine.Random.Range(current.ChainParams.TimeMin, current.ChainParams.TimeMax);
+				current.ChainParams.CurrentChainTime = now.AddSeconds((double)delay);
 			}
 		}
 		private void TimedOfferCheck()
@@ -578,17 +578,17 @@ namespace Survival.Interface.Game.Offer
 				return;
 			}
 
-			float num = 0f;
-			List<float> first = new List<float>();
-			List<AutoOffer> list = new List<AutoOffer>();
+			float totalWeight = 0f;
+			List<float> upperBounds = new List<float>();
+			List<AutoOffer> candidates = new List<AutoOffer>();
 			foreach (AutoOffer current in collection.IndividualAutoOffers)
 			{
 				if (this.AutoOfferConditionsCheck(current, time))
 				{
-					float num2 = num + current.Weight;
-					list.Add(current);
-					first.Add(num2);
-					num = num2;
+					float upperBound = totalWeight + current.Weight;
+					candidates.Add(current);
+					upperBounds.Add(upperBound);
+					totalWeight = upperBound;
 				}
 			}
 			// Any offer of this collection still in ActiveAutoOffers is retired before a new one
@@ -604,8 +604,8 @@ namespace Survival.Interface.Game.Offer
 			// The roll is taken before the empty check, so with no eligible offer it is discarded.
 			// The currently active offer of this collection has already been removed by then, so
 			// an empty round leaves the collection with nothing shown.
-			float num3 = UnityEngine.Random.Range(0f, num);
-			if (first.Count < 1)
+			float roll = UnityEngine.Random.Range(0f, totalWeight);
+			if (upperBounds.Count < 1)
 			{
 				return;
 			}
@@ -613,27 +613,27 @@ namespace Survival.Interface.Game.Offer
 			// Walks the running totals to the first bucket whose upper bound reaches the roll.
 			// Example: weights 2, 3, 5 give totals 2, 5, 10; a roll of 4.2 stops at index 1. A
 			// roll equal to a bound belongs to the lower bucket.
-			while (num3 > first[i])
+			while (roll > upperBounds[i])
 			{
 				i++;
 			}
-			list[i].ActiveNow = true;
-			list[i].TimeParams.ActualStartTime = MyNetworkTime.Instance.GetTimeUTC();
+			candidates[i].ActiveNow = true;
+			candidates[i].TimeParams.ActualStartTime = MyNetworkTime.Instance.GetTimeUTC();
 			// The down time reuses the roll variable. A DownTimeMax of about zero means a fixed
 			// DownTimeMin gap; otherwise the gap is drawn between min and max.
-			num3 = ((collection.DownTimeMax < float.Epsilon) ? collection.DownTimeMin : UnityEngine.Random.Range(collection.DownTimeMin, collection.DownTimeMax));
+			roll = ((collection.DownTimeMax < float.Epsilon) ? collection.DownTimeMin : UnityEngine.Random.Range(collection.DownTimeMin, collection.DownTimeMax));
 			// Without a Duration the next draw waits for the offer's EndTime. With one it waits
 			// for start + Duration + down time. Example: Duration 3600 s and down time 600 s give
 			// a next start 4200 s after activation.
-			if (list[i].TimeParams.Duration == null)
+			if (candidates[i].TimeParams.Duration == null)
 			{
-				collection.NextStart = list[i].TimeParams.EndTime;
+				collection.NextStart = candidates[i].TimeParams.EndTime;
 			}
 			else
 			{
-				collection.NextStart = list[i].TimeParams.ActualStartTime.AddSeconds((double)list[i].TimeParams.Duration.Value).AddSeconds((double)num3);
+				collection.NextStart = candidates[i].TimeParams.ActualStartTime.AddSeconds((double)candidates[i].TimeParams.Duration.Value).AddSeconds((double)roll);
 			}
-			this.ActiveAutoOffers.Add(list[i]);
+			this.ActiveAutoOffers.Add(candidates[i]);
 		}
 		private void AutoOfferCheck()
 		{
@@ -809,8 +809,8 @@ namespace Survival.Interface.Game.Offer
 			select q).ToList<IndividualOffersCollection>();
 			if (list.Any<IndividualOffersCollection>())
 			{
-				float d = (list[0].DownTimeMax < float.Epsilon) ? list[0].DownTimeMin : UnityEngine.Random.Range(list[0].DownTimeMin, list[0].DownTimeMax);
-				list[0].NextStart = MyNetworkTime.Instance.GetTimeUTC().AddSeconds((double)d);
+				float delay = (list[0].DownTimeMax < float.Epsilon) ? list[0].DownTimeMin : UnityEngine.Random.Range(list[0].DownTimeMin, list[0].DownTimeMax);
+				list[0].NextStart = MyNetworkTime.Instance.GetTimeUTC().AddSeconds((double)delay);
 			}
 		}
 		public void CheckBuyOffer(Offer buyedOffer)
@@ -864,42 +864,42 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		private T[] RandomReward<T>(T[] actions) where T : ShopTemplateAction
 		{
-			List<T> list = new List<T>();
+			List<T> rewards = new List<T>();
 			if (actions == null)
 			{
-				return list.ToArray();
+				return rewards.ToArray();
 			}
-			float num = 0f;
-			List<float> first = new List<float>();
+			float totalWeight = 0f;
+			List<float> upperBounds = new List<float>();
 			List<T> weighted = new List<T>();
 			foreach (T current in actions)
 			{
 				if (current.Weight == null)
 				{
-					list.Add(current);
+					rewards.Add(current);
 				}
 				else
 				{
-					float num2 = num + current.Weight.Value;
-					first.Add(num2);
+					float upperBound = totalWeight + current.Weight.Value;
+					upperBounds.Add(upperBound);
 					weighted.Add(current);
-					num = num2;
+					totalWeight = upperBound;
 				}
 			}
-			if (first.Count > 0)
+			if (upperBounds.Count > 0)
 			{
 				// Same cumulative-weight walk as in AutoOfferFire. Actions with no Weight are
 				// always granted; exactly one weighted action is added on top of them when any
 				// exist.
-				float num3 = UnityEngine.Random.Range(0f, num);
+				float roll = UnityEngine.Random.Range(0f, totalWeight);
 				int i = 0;
-				while (num3 > first[i])
+				while (roll > upperBounds[i])
 				{
 					i++;
 				}
-				list.Add(weighted[i]);
+				rewards.Add(weighted[i]);
 			}
-			return list.ToArray();
+			return rewards.ToArray();
 		}
 		public void GetGoodsCollections(Offer offer, out ShopTemplateActionsItems[] items, out ShopTemplateActionsMoney[] moneys, out ShopTemplateActionsPet[] pets)
 		{
@@ -921,42 +921,42 @@ namespace Survival.Interface.Game.Offer
 			}
 			else
 			{
-				ShopTemplateAction[] args;
+				ShopTemplateAction[] drawnRewards;
 				if (this.CheckBuySimple())
 				{
-					List<ShopTemplateAction> first = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items);
-					List<ShopTemplateAction> second = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money);
-					List<ShopTemplateAction> second2 = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet);
-					args = this.RandomReward<ShopTemplateAction>(first.Union(second).Union(second2).ToArray<ShopTemplateAction>());
+					List<ShopTemplateAction> itemActions = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items);
+					List<ShopTemplateAction> moneyActions = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money);
+					List<ShopTemplateAction> petActions = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet);
+					drawnRewards = this.RandomReward<ShopTemplateAction>(itemActions.Union(moneyActions).Union(petActions).ToArray<ShopTemplateAction>());
 				}
 				else
 				{
-					List<ShopTemplateAction> first2 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items);
-					List<ShopTemplateAction> second3 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money);
-					List<ShopTemplateAction> second4 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet);
-					args = this.RandomReward<ShopTemplateAction>(first2.Union(second3).Union(second4).ToArray<ShopTemplateAction>());
+					List<ShopTemplateAction> itemActions = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items);
+					List<ShopTemplateAction> moneyActions = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money);
+					List<ShopTemplateAction> petActions = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet);
+					drawnRewards = this.RandomReward<ShopTemplateAction>(itemActions.Union(moneyActions).Union(petActions).ToArray<ShopTemplateAction>());
 				}
-				List<ShopTemplateActionsPet> list = new List<ShopTemplateActionsPet>();
-				List<ShopTemplateActionsItems> list2 = new List<ShopTemplateActionsItems>();
-				List<ShopTemplateActionsMoney> list3 = new List<ShopTemplateActionsMoney>();
-				foreach (ShopTemplateAction current in args)
+				List<ShopTemplateActionsPet> petRewards = new List<ShopTemplateActionsPet>();
+				List<ShopTemplateActionsItems> itemRewards = new List<ShopTemplateActionsItems>();
+				List<ShopTemplateActionsMoney> moneyRewards = new List<ShopTemplateActionsMoney>();
+				foreach (ShopTemplateAction current in drawnRewards)
 				{
 					if (current is ShopTemplateActionsItems)
 					{
-						list2.Add(current as ShopTemplateActionsItems);
+						itemRewards.Add(current as ShopTemplateActionsItems);
 					}
 					if (current is ShopTemplateActionsMoney)
 					{
-						list3.Add(current as ShopTemplateActionsMoney);
+						moneyRewards.Add(current as ShopTemplateActionsMoney);
 					}
 					if (current is ShopTemplateActionsPet)
 					{
-						list.Add(current as ShopTemplateActionsPet);
+						petRewards.Add(current as ShopTemplateActionsPet);
 					}
 				}
-				items = list2.ToArray();
-				moneys = list3.ToArray();
-				pets = list.ToArray();
+				items = itemRewards.ToArray();
+				moneys = moneyRewards.ToArray();
+				pets = petRewards.ToArray();
 			}
 		}
 		public void OnAdsShow(Offer offer)
@@ -1138,8 +1138,8 @@ namespace Survival.Interface.Game.Offer
 				return;
 			}
 			DateTime timeUTC = MyNetworkTime.Instance.GetTimeUTC();
-			float num = (offer.AdsProperty.DelayMax > float.Epsilon) ? UnityEngine.Random.Range(offer.AdsProperty.Delay, offer.AdsProperty.DelayMax) : offer.AdsProperty.Delay;
-			offer.AdsProperty.DelayStop = timeUTC.AddSeconds((double)num);
+			float delay = (offer.AdsProperty.DelayMax > float.Epsilon) ? UnityEngine.Random.Range(offer.AdsProperty.Delay, offer.AdsProperty.DelayMax) : offer.AdsProperty.Delay;
+			offer.AdsProperty.DelayStop = timeUTC.AddSeconds((double)delay);
 			if (offer.AdsProperty.CurrentCount > 0f)
 			{
 				offer.AdsProperty.CurrentCount -= 1f;
@@ -1286,30 +1286,23 @@ namespace Survival.Interface.Game.Offer
             this.CheckRemoveOffers<TimedOffer>(this.CurrentTimedOffers, now);
             this.CheckRemoveOffers<AutoOffer>(this.ActiveAutoOffers, now);
             this.HasOffers.Value = (this.ActiveAutoOffers.Any<AutoOffer>() || this.CurrentTimedOffers.Any<TimedOffer>());
-            List<Offer> first = new List<Offer>();
+            List<Offer> timedOffers = new List<Offer>();
             foreach (TimedOffer current in this.CurrentTimedOffers)
             {
-                first.Add(current);
+                timedOffers.Add(current);
             }
-            List<Offer> first2 = new List<Offer>();
+            List<Offer> autoOffers = new List<Offer>();
             foreach (AutoOffer current2 in this.ActiveAutoOffers)
             {
-                first2.Add(current2);
+                autoOffers.Add(current2);
             }
-            List<Offer> second = new List<Offer>();
+            List<Offer> subscriptions = new List<Offer>();
             foreach (Subscription current3 in this.CurrentSubscriptions)
             {
-                second.Add(current3);
+                subscriptions.Add(current3);
             }
-            IEnumerable<Offer> source = first.Union(first2).Union(second).Except(this.LookedOffers, new OfferChecker.OfferNameComparer());
-            if (source.Any<Offer>())
-            {
-                this._notLookedOffers.Value = true;
-            }
-            else
-            {
-                this._notLookedOffers.Value = false;
-            }
+            IEnumerable<Offer> notLookedOffers = timedOffers.Union(autoOffers).Union(subscriptions).Except(this.LookedOffers, new OfferChecker.OfferNameComparer());
+            this._notLookedOffers.Value = notLookedOffers.Any<Offer>();
             foreach (AutoOffer current4 in this.ActiveAutoOffers)
             {
                 this.SetAds(current4, now);
@@ -1327,9 +1320,9 @@ namespace Survival.Interface.Game.Offer
             }).AddTo(this._chainSubscription);
             // The auto offers are listed first so that, when Sort values are equal or missing, the
             // ordering keeps them ahead of timed offers.
-            List<Offer> list = first2.Union(first).Union(second).ToList<Offer>();
-            list.Sort(new OfferChecker.OfferSortComparer());
-            this.PresentedOffers = list.ToReactiveCollection<Offer>();
+            List<Offer> sortedOffers = autoOffers.Union(timedOffers).Union(subscriptions).ToList<Offer>();
+            sortedOffers.Sort(new OfferChecker.OfferSortComparer());
+            this.PresentedOffers = sortedOffers.ToReactiveCollection<Offer>();
             if (this.PresentedOffers.Count > 0)
             {
                 // Selection moves to the first offer only if the selected offer is no longer
@@ -1377,10 +1370,10 @@ namespace Survival.Interface.Game.Offer
 				this.OfferIndicatorObject.SetActive(x);
 				if (x)
 				{
-					Transform component = this.OfferIndicatorObject.GetComponent<Transform>();
-					component.DOKill();
-					component.localScale = Vector3.one;
-					component.DOScale(new Vector3(0.8f, 0.8f, -1f), 0.35f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true).SetEase(Ease.InOutBounce);
+					Transform indicator = this.OfferIndicatorObject.GetComponent<Transform>();
+					indicator.DOKill();
+					indicator.localScale = Vector3.one;
+					indicator.DOScale(new Vector3(0.8f, 0.8f, -1f), 0.35f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true).SetEase(Ease.InOutBounce);
 				}
 			});
 			this.HasOffers = new BoolReactiveProperty();
@@ -1448,30 +1441,30 @@ namespace Survival.Interface.Game.Offer
 		}
 		public Offer GetOffer(string name)
 		{
-			List<Offer> first = new List<Offer>();
+			List<Offer> timedOffers = new List<Offer>();
 			foreach (TimedOffer current in this.CachedTimedOffers)
 			{
-				first.Add(current);
+				timedOffers.Add(current);
 			}
-			List<Offer> second = new List<Offer>();
+			List<Offer> subscriptions = new List<Offer>();
 			foreach (Subscription current2 in this.CachedSubscriptions)
 			{
-				second.Add(current2);
+				subscriptions.Add(current2);
 			}
-			List<Offer> list = first.Union(second).ToList<Offer>();
-			using (List<IndividualOffersCollection>.Enumerator enumerator3 = this.CachedAutoOfferLists.GetEnumerator())
+			List<Offer> offers = timedOffers.Union(subscriptions).ToList<Offer>();
+			using (List<IndividualOffersCollection>.Enumerator enumerator = this.CachedAutoOfferLists.GetEnumerator())
 			{
-				while (enumerator3.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					IndividualOffersCollection current3 = enumerator3.Current;
-					List<Offer> list2 = new List<Offer>();
-					foreach (AutoOffer current4 in current3.IndividualAutoOffers)
+					IndividualOffersCollection collection = enumerator.Current;
+					List<Offer> autoOffers = new List<Offer>();
+					foreach (AutoOffer autoOffer in collection.IndividualAutoOffers)
 					{
-						list2.Add(current4);
+						autoOffers.Add(autoOffer);
 					}
-					list = list.Union(list2).ToList<Offer>();
+					offers = offers.Union(autoOffers).ToList<Offer>();
 				}
-				return list.Find((Offer item) => item.Name == name);
+				return offers.Find((Offer item) => item.Name == name);
 			}
 		}
 		/// <summary>
