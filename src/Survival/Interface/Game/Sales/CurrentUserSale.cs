@@ -45,7 +45,6 @@ namespace Survival.Interface.Game.Sales
 		/// </summary>
 		public static CurrentUserSale LoadFromPersistentData(string path)
 		{
-			CurrentUserSale result;
 			XmlSerializer serializer = new XmlSerializer(typeof(CurrentUserSale), new XmlRootAttribute("current_user_sales"));
 			var DirInfo = new DirectoryInfo(path);
 			if (!DirInfo.Exists)
@@ -61,11 +60,9 @@ namespace Survival.Interface.Game.Sales
 			}
 
 			XmlReader reader = XmlReader.Create(path);
-			var cc = serializer.Deserialize(reader);
+			var loaded = serializer.Deserialize(reader);
 			reader.Close();
-			result = cc as CurrentUserSale;
-
-			return result;
+			return loaded as CurrentUserSale;
 		}
 
 		/// <summary>

@@ -9,10 +9,7 @@ namespace Survival.Interface.Game.Sales
     {
         public bool Equals(CategorySaleParams x, CategorySaleParams y)
         {
-            if (x.SaleCategory == y.SaleCategory)
-                return true;
-
-            return false;
+            return x.SaleCategory == y.SaleCategory;
         }
 
         public int GetHashCode(CategorySaleParams saleParams)
@@ -20,8 +17,7 @@ namespace Survival.Interface.Game.Sales
             if (ReferenceEquals(saleParams, null))
                 return 0;
 
-            int hash = saleParams.SaleCategory.GetHashCode();
-            return hash;
+            return saleParams.SaleCategory.GetHashCode();
         }
     }
 }
