@@ -48,9 +48,7 @@ namespace Survival.Interface.Game.Offer
         private bool CheckSimpleReward<T>(T[] actArr, T shopAct) where T: ShopTemplateAction
 		{
             var matches = actArr.AsEnumerable().Where(q => q.name == shopAct.name);
-            if (matches.Any())
-                return true;
-            return false;
+            return matches.Any();
 		}   
 
         /// <summary>

@@ -178,11 +178,11 @@ namespace Survival.Interface.Game.Offer
         }
 
         /// <summary>
-        /// num counts from one, so num 1 scrolls to item 0; duration is not used.
+        /// position counts from one, so position 1 scrolls to item 0; duration is not used.
         /// </summary>
-        public void ScrollTo(int num, float duration)
+        public void ScrollTo(int position, float duration)
         {
-            _Adapter.ScrollTo(num - 1);
+            _Adapter.ScrollTo(position - 1);
         }
 
         void OnDestroy()

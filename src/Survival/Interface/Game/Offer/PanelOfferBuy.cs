@@ -385,11 +385,11 @@ namespace Survival.Interface.Game.Offer
                 OfferChecker.Instance.CheckCardInterval();
                 var interval = OfferChecker.Instance.GetInterval();
                 OfferChecker.Instance.CheckCard(OfferChecker.Instance.SelectedOffer.Value, interval, out var items,
-                    out var cost, out var pets);
+                    out var money, out var pets);
 
                 petsShop = new List<ShopTemplateAction>(pets);
                 itemsShop = new List<ShopTemplateAction>(items);
-                moneyShop = new List<ShopTemplateAction>(cost);
+                moneyShop = new List<ShopTemplateAction>(money);
             }
             else
             {
@@ -727,16 +727,16 @@ namespace Survival.Interface.Game.Offer
             // special one. Copying counter into a local keeps each closure on its own index.
             foreach (var o in InterfaceVariants)
             {
-                var a = counter;
-                switch (a)
+                var index = counter;
+                switch (index)
                 {
                     case 0:
                     case OFFER_COMMON_CARD:
                     case OFFER_COMMON_DINO:
-                        _offerVariantsDictionary.Add(a, new Action(() => { UpdateCommonOffer(a); }));
+                        _offerVariantsDictionary.Add(index, new Action(() => { UpdateCommonOffer(index); }));
                         break;
                     default:
-                        _offerVariantsDictionary.Add(a, new Action(() => { UpdateSpecOffer(a); }));
+                        _offerVariantsDictionary.Add(index, new Action(() => { UpdateSpecOffer(index); }));
                         break;
                 }
 
@@ -841,7 +841,7 @@ namespace Survival.Interface.Game.Offer
             var interval = OfferChecker.Instance.CardIntervalNum.Value;
 
             OfferChecker.Instance.CheckCard(OfferChecker.Instance.SelectedOffer.Value, interval, out var items,
-                out var cost, out var pets);
+                out var money, out var pets);
 
             var newAction = new AtomicSpend
             {
@@ -865,7 +865,7 @@ namespace Survival.Interface.Game.Offer
 
             AtomicActionChecker.AddAction(newAction);
 
-            RewardPanel.Show(items, cost, pets,
+            RewardPanel.Show(items, money, pets,
                 OfferChecker.Instance.SelectedOffer.Value.Currency,
                 new ActionEntityWhereFromOffer {Name = OfferChecker.Instance.SelectedOffer.Value.Name});
             // The reward is shown and the spend is logged before the interval is marked as
