@@ -58,8 +58,8 @@ namespace Survival.Interface.Game.Building
 
             // The item type name is looked up in selectTypes. An unknown type falls back to index
             // 0, BuildingsWood.
-            var a = GetActiveToggle(itemTemplate.itemInfo.type.ToString());
-            toggleGroup[a].isOn = true;
+            var toggleIndex = GetActiveToggle(itemTemplate.itemInfo.type.ToString());
+            toggleGroup[toggleIndex].isOn = true;
             joystick.SetActionBtn(true);
             SetBuildType(itemTemplate.itemInfo.itemName);
         }
@@ -102,14 +102,14 @@ namespace Survival.Interface.Game.Building
         public void SetSelectType()
         {
             // With no toggle on, index 0 is used, which is BuildingsWood.
-            var a = GetActiveToggle();
-            selectType = selectTypes[a];
+            var toggleIndex = GetActiveToggle();
+            selectType = selectTypes[toggleIndex];
             SetChild();
             buildScript.SetBuildTypeMove();
 
             // Index 3 is BuildingsOther. Opening that category during the BonfireMenu step
             // advances the bonfire tutorial.
-            if (MyPlayer.instance.tutorial.BonfireQuestTutorialStep == Tutorial.BonfireQuestTutorialStep.BonfireMenu && a == 3)
+            if (MyPlayer.instance.tutorial.BonfireQuestTutorialStep == Tutorial.BonfireQuestTutorialStep.BonfireMenu && toggleIndex == 3)
             {
                 SceneTutorial.instance.tutorialController.NextStepBonFire();
             }
