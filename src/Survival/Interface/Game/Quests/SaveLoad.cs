@@ -149,8 +149,8 @@ public class SaveLoad
 
     public long GetStatisticTime()
     {
-        var sustaticticTime = GetStatistic();
-        return sustaticticTime.time;
+        var statistic = GetStatistic();
+        return statistic.time;
     }
 }
 
@@ -191,8 +191,8 @@ public class SavePlayerItems
             }
             else
             {
-                ItemTemplate texItem = ParseObjects.instance.items.GetTemplate(itemTemplateId);
-                return texItem.itemName;
+                ItemTemplate template = ParseObjects.instance.items.GetTemplate(itemTemplateId);
+                return template.itemName;
             }
         }
 
