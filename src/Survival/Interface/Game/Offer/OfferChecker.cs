@@ -1477,60 +1477,60 @@ namespace Survival.Interface.Game.Offer
 			{
 				Version = ParseObjects.instance.Offers.Version
 			};
-			List<Offer> list = new List<Offer>(this.BuyedOffers.Count);
+			List<Offer> offers = new List<Offer>(this.BuyedOffers.Count);
 			for (int i = 0; i < this.BuyedOffers.Count; i++)
 			{
-				list.Add(this.BuyedOffers[i]);
+				offers.Add(this.BuyedOffers[i]);
 			}
-			currentUserOffers.BuyedOffers = list.ToArray();
-			list = new List<Offer>(this.LookedOffers.Count);
+			currentUserOffers.BuyedOffers = offers.ToArray();
+			offers = new List<Offer>(this.LookedOffers.Count);
 			for (int j = 0; j < this.LookedOffers.Count; j++)
 			{
-				list.Add(this.LookedOffers[j]);
+				offers.Add(this.LookedOffers[j]);
 			}
-			currentUserOffers.LookedOffers = list.ToArray();
-			List<AutoOffer> list2 = new List<AutoOffer>(this.ActiveAutoOffers.Count);
+			currentUserOffers.LookedOffers = offers.ToArray();
+			List<AutoOffer> autoOffers = new List<AutoOffer>(this.ActiveAutoOffers.Count);
 			for (int k = 0; k < this.ActiveAutoOffers.Count; k++)
 			{
-				list2.Add(this.ActiveAutoOffers[k]);
+				autoOffers.Add(this.ActiveAutoOffers[k]);
 			}
-			currentUserOffers.ActiveAutoOffers = list2.ToArray();
-			list = new List<Offer>(this.ExpiredOffers.Count);
+			currentUserOffers.ActiveAutoOffers = autoOffers.ToArray();
+			offers = new List<Offer>(this.ExpiredOffers.Count);
 			for (int l = 0; l < this.ExpiredOffers.Count; l++)
 			{
-				list.Add(this.ExpiredOffers[l]);
+				offers.Add(this.ExpiredOffers[l]);
 			}
-			currentUserOffers.ExpiredOffers = list.ToArray();
-			List<TimedOffer> list3 = new List<TimedOffer>(this.CurrentTimedOffers.Count);
+			currentUserOffers.ExpiredOffers = offers.ToArray();
+			List<TimedOffer> timedOffers = new List<TimedOffer>(this.CurrentTimedOffers.Count);
 			for (int m = 0; m < this.CurrentTimedOffers.Count; m++)
 			{
-				list3.Add(this.CurrentTimedOffers[m]);
+				timedOffers.Add(this.CurrentTimedOffers[m]);
 			}
-			currentUserOffers.CurrentTimedOffers = list3.ToArray();
-			List<IndividualOffersCollection> list4 = new List<IndividualOffersCollection>(this.CachedAutoOfferLists.Count);
+			currentUserOffers.CurrentTimedOffers = timedOffers.ToArray();
+			List<IndividualOffersCollection> collections = new List<IndividualOffersCollection>(this.CachedAutoOfferLists.Count);
 			for (int n = 0; n < this.CachedAutoOfferLists.Count; n++)
 			{
-				list4.Add(this.CachedAutoOfferLists[n]);
+				collections.Add(this.CachedAutoOfferLists[n]);
 			}
-			currentUserOffers.CachedAutoOfferLists = list4.ToArray();
-			list3 = new List<TimedOffer>(this.CachedTimedOffers.Count);
-			for (int num = 0; num < this.CachedTimedOffers.Count; num++)
+			currentUserOffers.CachedAutoOfferLists = collections.ToArray();
+			timedOffers = new List<TimedOffer>(this.CachedTimedOffers.Count);
+			for (int i = 0; i < this.CachedTimedOffers.Count; i++)
 			{
-				list3.Add(this.CachedTimedOffers[num]);
+				timedOffers.Add(this.CachedTimedOffers[i]);
 			}
-			currentUserOffers.CachedTimedOffers = list3.ToArray();
-			List<Subscription> list5 = new List<Subscription>(this.CachedSubscriptions.Count);
-			for (int num2 = 0; num2 < this.CachedSubscriptions.Count; num2++)
+			currentUserOffers.CachedTimedOffers = timedOffers.ToArray();
+			List<Subscription> subscriptions = new List<Subscription>(this.CachedSubscriptions.Count);
+			for (int i = 0; i < this.CachedSubscriptions.Count; i++)
 			{
-				list5.Add(this.CachedSubscriptions[num2]);
+				subscriptions.Add(this.CachedSubscriptions[i]);
 			}
-			currentUserOffers.CachedSubscriptions = list5.ToArray();
-			list5 = new List<Subscription>(this.CurrentSubscriptions.Count);
-			for (int num3 = 0; num3 < this.CurrentSubscriptions.Count; num3++)
+			currentUserOffers.CachedSubscriptions = subscriptions.ToArray();
+			subscriptions = new List<Subscription>(this.CurrentSubscriptions.Count);
+			for (int i = 0; i < this.CurrentSubscriptions.Count; i++)
 			{
-				list5.Add(this.CurrentSubscriptions[num3]);
+				subscriptions.Add(this.CurrentSubscriptions[i]);
 			}
-			currentUserOffers.CurrentSubscriptions = list5.ToArray();
+			currentUserOffers.CurrentSubscriptions = subscriptions.ToArray();
 			currentUserOffers.FirstLaunch = this.FirstTimeLaunch;
 			ParseObjects.instance.CurrentUserOffers = currentUserOffers;
 		}
