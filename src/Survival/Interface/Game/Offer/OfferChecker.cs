@@ -771,12 +771,12 @@ namespace Survival.Interface.Game.Offer
 		public int GetInterval()
 		{
 			TimeSpan timeSpan = this.CardAfterStartTime(this.SelectedOffer.Value, MyNetworkTime.Instance.GetTimeUTC());
-			int num = 1;
-			while (TimeSpan.FromSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * num)) < timeSpan)
+			int interval = 1;
+			while (TimeSpan.FromSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * interval)) < timeSpan)
 			{
-				num++;
+				interval++;
 			}
-			return num;
+			return interval;
 		}
 		/// <summary>
 		/// CardIntervalNum is 0 for an offer that has not been bought; interval numbers start at 1
@@ -804,13 +804,13 @@ namespace Survival.Interface.Game.Offer
 			{
 				return;
 			}
-			List<IndividualOffersCollection> list = (from q in this.CachedAutoOfferLists
+			List<IndividualOffersCollection> collections = (from q in this.CachedAutoOfferLists
 			where q.IndividualAutoOffers.Contains(autoOffer, new OfferChecker.AutoOfferNameComparer())
 			select q).ToList<IndividualOffersCollection>();
-			if (list.Any<IndividualOffersCollection>())
+			if (collections.Any<IndividualOffersCollection>())
 			{
-				float delay = (list[0].DownTimeMax < float.Epsilon) ? list[0].DownTimeMin : UnityEngine.Random.Range(list[0].DownTimeMin, list[0].DownTimeMax);
-				list[0].NextStart = MyNetworkTime.Instance.GetTimeUTC().AddSeconds((double)delay);
+				float delay = (collections[0].DownTimeMax < float.Epsilon) ? collections[0].DownTimeMin : UnityEngine.Random.Range(collections[0].DownTimeMin, collections[0].DownTimeMax);
+				collections[0].NextStart = MyNetworkTime.Instance.GetTimeUTC().AddSeconds((double)delay);
 			}
 		}
 		public void CheckBuyOffer(Offer buyedOffer)
