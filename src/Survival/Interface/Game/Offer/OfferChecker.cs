@@ -19,20 +19,11 @@ namespace Survival.Interface.Game.Offer
 		{
 			public bool Equals(Offer x, Offer y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(Offer offer)
 			{
@@ -40,28 +31,18 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		public class TimedOfferNameComparer : IEqualityComparer<TimedOffer>
 		{
 			public bool Equals(TimedOffer x, TimedOffer y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(TimedOffer offer)
 			{
@@ -69,28 +50,18 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		public class SubscriptionNameComparer : IEqualityComparer<Subscription>
 		{
 			public bool Equals(Subscription x, Subscription y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(Subscription offer)
 			{
@@ -98,28 +69,18 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		public class AutoOfferNameComparer : IEqualityComparer<AutoOffer>
 		{
 			public bool Equals(AutoOffer x, AutoOffer y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(AutoOffer offer)
 			{
@@ -127,28 +88,18 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		public class OfferModelComparer : IEqualityComparer<OfferScroll.OfferModel>
 		{
 			public bool Equals(OfferScroll.OfferModel x, OfferScroll.OfferModel y)
 			{
-				bool result;
 				if (x == null || y == null)
 				{
-					result = false;
+					return false;
 				}
-				else if (x.Name == y.Name)
-				{
-					result = true;
-				}
-				else
-				{
-					result = false;
-				}
-				return result;
+				return x.Name == y.Name;
 			}
 			public int GetHashCode(OfferScroll.OfferModel offer)
 			{
@@ -156,8 +107,7 @@ namespace Survival.Interface.Game.Offer
 				{
 					return 0;
 				}
-				int num = (offer.Name != null) ? offer.Name.GetHashCode() : 0;
-				return num;
+				return (offer.Name != null) ? offer.Name.GetHashCode() : 0;
 			}
 		}
 		/// <summary>
@@ -168,7 +118,6 @@ namespace Survival.Interface.Game.Offer
 		{
 			public int Compare(Offer x, Offer y)
 			{
-				int num;
 				if (x.Sort == null)
 				{
 					if (y.Sort == null)
@@ -177,43 +126,42 @@ namespace Survival.Interface.Game.Offer
 						TimedOffer timedOffer;
 						if (CastHelper.Cast<AutoOffer>(x, out autoOffer) && CastHelper.Cast<TimedOffer>(y, out timedOffer))
 						{
-							num = -1;
+							return -1;
 						}
 						else if (CastHelper.Cast<TimedOffer>(x, out timedOffer) && CastHelper.Cast<AutoOffer>(y, out autoOffer))
 						{
-							num = 1;
+							return 1;
 						}
 						else
 						{
-							num = 0;
+							return 0;
 						}
 					}
 					else
 					{
-						num = 1;
+						return 1;
 					}
 				}
 				else if (y.Sort == null)
 				{
-					num = -1;
+					return -1;
 				}
 				else if (x.Sort.Value == y.Sort.Value)
 				{
-					num = 0;
+					return 0;
 				}
 				else if (x.Sort.Value < y.Sort.Value)
 				{
-					num = -1;
+					return -1;
 				}
 				else if (x.Sort.Value > y.Sort.Value)
 				{
-					num = 1;
+					return 1;
 				}
 				else
 				{
-					num = 0;
+					return 0;
 				}
-				return num;
 			}
 		}
 		private UniRx.BoolReactiveProperty _notLookedOffers;
@@ -253,16 +201,7 @@ namespace Survival.Interface.Game.Offer
 		private readonly CompositeDisposable _chainSubscription = new CompositeDisposable();
 		public bool StartEndTimesCheck(Offer offer, DateTime time)
 		{
-			bool result;
-			if (time >= this.FirstTimeLaunch.Add(TimeSpan.FromSeconds((double)offer.TimeParams.AfterStart)) && time >= offer.TimeParams.StartTime && offer.TimeParams.EndTime >= time)
-			{
-				result = true;
-			}
-			else
-			{
-				result = false;
-			}
-			return result;
+			return time >= this.FirstTimeLaunch.Add(TimeSpan.FromSeconds((double)offer.TimeParams.AfterStart)) && time >= offer.TimeParams.StartTime && offer.TimeParams.EndTime >= time;
 		}
 		/// <summary>
 		/// Returns true when at least one limited reward can still be given, or when no reward has
@@ -270,14 +209,13 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public bool InstockCheck(Offer offer)
 		{
-			bool result;
 			if (offer.ValuableRewards == null)
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				bool flag = false;
+				bool hasLimitedReward = false;
 				if (offer.ValuableRewards.Items != null)
 				{
 					ShopTemplateActionsItems[] items = offer.ValuableRewards.Items;
@@ -290,10 +228,9 @@ namespace Survival.Interface.Game.Offer
 							int? inStock = shopTemplateActionsItems.InStock;
 							if (inStock != null && inStock.Value > itemCountByTemplateId)
 							{
-								result = true;
-								return result;
+								return true;
 							}
-							flag = true;
+							hasLimitedReward = true;
 						}
 					}
 				}
@@ -306,7 +243,7 @@ namespace Survival.Interface.Game.Offer
 						if (shopTemplateActionsMoney.InStock != null)
 						{
 							string name = shopTemplateActionsMoney.name;
-							float? num = null;
+							float? stock = null;
 							if (name != null)
 							{
 								int? inStock2;
@@ -319,26 +256,22 @@ namespace Survival.Interface.Game.Offer
 										continue;
 									}
 									inStock2 = shopTemplateActionsMoney.InStock;
-									float? num2 = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
-									num = num2;
-									if (num != null && num.Value > Balance.crystalEgg)
+									stock = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
+									if (stock != null && stock.Value > Balance.crystalEgg)
 									{
-										result = true;
-										return result;
+										return true;
 									}
 								}
 								else
 								{
 									inStock2 = shopTemplateActionsMoney.InStock;
-									float? num3 = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
-									num = num3;
-									if (num != null && num.Value > Balance.golds)
+									stock = (inStock2 != null) ? new float?((float)inStock2.GetValueOrDefault()) : null;
+									if (stock != null && stock.Value > Balance.golds)
 									{
-										result = true;
-										return result;
+										return true;
 									}
 								}
-								flag = true;
+								hasLimitedReward = true;
 							}
 						}
 					}
@@ -351,29 +284,27 @@ namespace Survival.Interface.Game.Offer
 						ShopTemplateActionsPet shopTemplateActionsPet = pet[k];
 						if (shopTemplateActionsPet.InStock != null)
 						{
-							bool flag2 = MyPlayer.instance.petCollection.isTame(shopTemplateActionsPet.name);
+							bool isTamed = MyPlayer.instance.petCollection.isTame(shopTemplateActionsPet.name);
 							int? inStock = shopTemplateActionsPet.InStock;
 							// A limited pet counts as available only while that pet is not yet
 							// tamed.
-							if (inStock != null && inStock.Value > 0 && !flag2)
+							if (inStock != null && inStock.Value > 0 && !isTamed)
 							{
-								result = true;
-								return result;
+								return true;
 							}
-							flag = true;
+							hasLimitedReward = true;
 						}
 					}
 				}
-				if (flag)
+				if (hasLimitedReward)
 				{
-					result = false;
+					return false;
 				}
 				else
 				{
-					result = true;
+					return true;
 				}
 			}
-			return result;
 		}
 		/// <summary>
 		/// The end is the later of the offer's own window and, when bought, the end of its card.
@@ -382,45 +313,43 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public DateTime EndTime(Offer offer, DateTime time)
 		{
-			DateTime dateTime;
+			DateTime cardEnd;
 			if (this.BuyedOffers.Contains<Offer>(offer, new OfferChecker.OfferNameComparer()) && offer.Card != null)
 			{
 				if (offer.Card.Quantity != null)
 				{
-					dateTime = offer.Card.CardStart.AddSeconds((double)(offer.Card.IntervalDuration * offer.Card.Quantity.Value));
+					cardEnd = offer.Card.CardStart.AddSeconds((double)(offer.Card.IntervalDuration * offer.Card.Quantity.Value));
 				}
 				else
 				{
-					dateTime = offer.TimeParams.EndTime;
+					cardEnd = offer.TimeParams.EndTime;
 				}
 			}
 			else
 			{
-				dateTime = DateTime.MinValue;
+				cardEnd = DateTime.MinValue;
 			}
-			DateTime dateTime2;
+			DateTime offerEnd;
 			if (offer.TimeParams.Duration == null)
 			{
-				dateTime2 = offer.TimeParams.EndTime;
+				offerEnd = offer.TimeParams.EndTime;
 			}
-			else if (offer.TimeParams.Duration.Value < 1.40129846E-45f)
+			else if (offer.TimeParams.Duration.Value < float.Epsilon)
 			{
-				dateTime2 = new DateTime(3000, 1, 1);
+				offerEnd = new DateTime(3000, 1, 1);
 			}
 			else
 			{
-				dateTime2 = offer.TimeParams.ActualStartTime.AddSeconds((double)offer.TimeParams.Duration.Value);
+				offerEnd = offer.TimeParams.ActualStartTime.AddSeconds((double)offer.TimeParams.Duration.Value);
 			}
-			DateTime result;
-			if (dateTime2 > dateTime)
+			if (offerEnd > cardEnd)
 			{
-				result = dateTime2;
+				return offerEnd;
 			}
 			else
 			{
-				result = dateTime;
+				return cardEnd;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Time left until the current card interval ends. It reads the interval length from
@@ -429,16 +358,16 @@ namespace Survival.Interface.Game.Offer
 		public TimeSpan EndInterval(Offer offer, DateTime time)
 		{
 			this.CheckCardInterval();
-			DateTime dateTime;
+			DateTime intervalEnd;
 			if (offer.Card.Quantity != null)
 			{
-				dateTime = offer.Card.CardStart.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
+				intervalEnd = offer.Card.CardStart.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
 			}
 			else
 			{
-				dateTime = offer.TimeParams.StartTime.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
+				intervalEnd = offer.TimeParams.StartTime.AddSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * this.CardIntervalNum.Value));
 			}
-			return dateTime - time;
+			return intervalEnd - time;
 		}
 		public TimeSpan LeftDuration(Offer offer, DateTime time)
 		{
@@ -447,16 +376,14 @@ namespace Survival.Interface.Game.Offer
 		}
 		public DateTime StartTime(Offer offer)
 		{
-			DateTime result;
 			if (offer.TimeParams.Duration == null)
 			{
-				result = offer.TimeParams.StartTime;
+				return offer.TimeParams.StartTime;
 			}
 			else
 			{
-				result = offer.TimeParams.ActualStartTime;
+				return offer.TimeParams.ActualStartTime;
 			}
-			return result;
 		}
 		public TimeSpan AfterStartTime(Offer offer, DateTime time)
 		{
@@ -465,10 +392,9 @@ namespace Survival.Interface.Game.Offer
 		}
 		public bool DurationCheck(Offer offer, DateTime time)
 		{
-			bool result;
 			if (this.AfterStartTime(offer, time) >= TimeSpan.Zero && this.LeftDuration(offer, time) > TimeSpan.Zero)
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
@@ -478,9 +404,8 @@ namespace Survival.Interface.Game.Offer
 				{
 					this.AdsPropertyDelayCountSets(offer);
 				}
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		public bool OneBuyCheck(Offer offer)
 		{
@@ -496,55 +421,52 @@ namespace Survival.Interface.Game.Offer
 		}
 		public bool SimpleRewardCheck(Offer offer)
 		{
-			bool result;
 			if (offer.SimpleRewards == null)
 			{
-				result = false;
+				return false;
 			}
 			else if (offer.SimpleRewards.Items != null && offer.SimpleRewards.Items.Length > 0)
 			{
-				result = true;
+				return true;
 			}
 			else if (offer.SimpleRewards.Money != null && offer.SimpleRewards.Money.Length > 0)
 			{
-				result = true;
+				return true;
 			}
 			else if (offer.SimpleRewards.Pet != null && offer.SimpleRewards.Pet.Length > 0)
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		public bool TimedOfferFire(TimedOffer timedOffer, DateTime time)
 		{
-			bool result;
 			if (this.CurrentTimedOffers.Contains(timedOffer, new OfferChecker.TimedOfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.OneBuy && this.BuyedOffers.Contains(timedOffer, new OfferChecker.OfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.IsNoAds && Balance.noAds)
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.OneVision && this.ExpiredOffers.Contains(timedOffer, new OfferChecker.OfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.Currency == Currency.REAL && !MyIAP.instance.GetProductIsInit(timedOffer.Name))
 			{
-				result = false;
+				return false;
 			}
 			else if (!this.InstockCheck(timedOffer))
 			{
-				result = false;
+				return false;
 			}
 			else if (timedOffer.ChainParams != null && timedOffer.ChainParams.ChainName != string.Empty)
 			{
@@ -553,22 +475,21 @@ namespace Survival.Interface.Game.Offer
 				select q).ToList<Offer>();
 				if (matchedOffer.Any<Offer>() && time > timedOffer.ChainParams.CurrentChainTime)
 				{
-					result = true;
+					return true;
 				}
 				else
 				{
-					result = false;
+					return false;
 				}
 			}
 			else if (this.StartEndTimesCheck(timedOffer, time))
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Once a chain's parent offer is bought, each follower is scheduled for a random time
@@ -582,8 +503,8 @@ namespace Survival.Interface.Game.Offer
 			select q).ToList<TimedOffer>();
 			foreach (TimedOffer current in matchedOffer)
 			{
-				float num = (Math.Abs(current.ChainParams.TimeMax) < 1.40129846E-45f) ? current.ChainParams.TimeMin : UnityEngine.Random.Range(current.ChainParams.TimeMin, current.ChainParams.TimeMax);
-				current.ChainParams.CurrentChainTime = now.AddSeconds((double)num);
+				float delay = (Math.Abs(current.ChainParams.TimeMax) < float.Epsilon) ? current.ChainParams.TimeMin : UnityEngine.Random.Range(current.ChainParams.TimeMin, current.ChainParams.TimeMax);
+				current.ChainParams.CurrentChainTime = now.AddSeconds((double)delay);
 			}
 		}
 		private void TimedOfferCheck()
@@ -605,46 +526,44 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public bool AutoOfferConditionsCheck(AutoOffer offer, DateTime time)
 		{
-			bool result;
 			if (Balance.noAds && offer.IsNoAds)
 			{
-				result = false;
+				return false;
 			}
 			else if (offer.OneBuy && this.BuyedOffers.Contains(offer, new OfferChecker.OfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (offer.OneVision && this.ExpiredOffers.Contains(offer, new OfferChecker.OfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (this.ActiveAutoOffers.Contains(offer, new OfferChecker.AutoOfferNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (offer.Currency == Currency.REAL && !MyIAP.instance.GetProductIsInit(offer.Name))
 			{
-				result = false;
+				return false;
 			}
 			else if (!this.InstockCheck(offer))
 			{
-				result = false;
+				return false;
 			}
 			// Once the common after-start delay is over, the offer's own delay is waived but not its
 			// start and end times.
 			else if (time >= this.FirstTimeLaunch.AddSeconds((double)ParseObjects.instance.Offers.AfterStart) && time >= offer.TimeParams.StartTime && offer.TimeParams.EndTime >= time)
 			{
-				result = true;
+				return true;
 			}
 			else if (this.StartEndTimesCheck(offer, time))
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Picks one auto offer from the collection by weighted random choice among those that pass
@@ -659,17 +578,17 @@ namespace Survival.Interface.Game.Offer
 				return;
 			}
 
-			float num = 0f;
-			List<float> first = new List<float>();
-			List<AutoOffer> list = new List<AutoOffer>();
+			float totalWeight = 0f;
+			List<float> upperBounds = new List<float>();
+			List<AutoOffer> candidates = new List<AutoOffer>();
 			foreach (AutoOffer current in collection.IndividualAutoOffers)
 			{
 				if (this.AutoOfferConditionsCheck(current, time))
 				{
-					float num2 = num + current.Weight;
-					list.Add(current);
-					first.Add(num2);
-					num = num2;
+					float upperBound = totalWeight + current.Weight;
+					candidates.Add(current);
+					upperBounds.Add(upperBound);
+					totalWeight = upperBound;
 				}
 			}
 			// Any offer of this collection still in ActiveAutoOffers is retired before a new one
@@ -685,8 +604,8 @@ namespace Survival.Interface.Game.Offer
 			// The roll is taken before the empty check, so with no eligible offer it is discarded.
 			// The currently active offer of this collection has already been removed by then, so
 			// an empty round leaves the collection with nothing shown.
-			float num3 = UnityEngine.Random.Range(0f, num);
-			if (first.Count < 1)
+			float roll = UnityEngine.Random.Range(0f, totalWeight);
+			if (upperBounds.Count < 1)
 			{
 				return;
 			}
@@ -694,27 +613,27 @@ namespace Survival.Interface.Game.Offer
 			// Walks the running totals to the first bucket whose upper bound reaches the roll.
 			// Example: weights 2, 3, 5 give totals 2, 5, 10; a roll of 4.2 stops at index 1. A
 			// roll equal to a bound belongs to the lower bucket.
-			while (num3 > first[i])
+			while (roll > upperBounds[i])
 			{
 				i++;
 			}
-			list[i].ActiveNow = true;
-			list[i].TimeParams.ActualStartTime = MyNetworkTime.Instance.GetTimeUTC();
+			candidates[i].ActiveNow = true;
+			candidates[i].TimeParams.ActualStartTime = MyNetworkTime.Instance.GetTimeUTC();
 			// The down time reuses the roll variable. A DownTimeMax of about zero means a fixed
 			// DownTimeMin gap; otherwise the gap is drawn between min and max.
-			num3 = ((collection.DownTimeMax < 1.40129846E-45f) ? collection.DownTimeMin : UnityEngine.Random.Range(collection.DownTimeMin, collection.DownTimeMax));
+			roll = ((collection.DownTimeMax < float.Epsilon) ? collection.DownTimeMin : UnityEngine.Random.Range(collection.DownTimeMin, collection.DownTimeMax));
 			// Without a Duration the next draw waits for the offer's EndTime. With one it waits
 			// for start + Duration + down time. Example: Duration 3600 s and down time 600 s give
 			// a next start 4200 s after activation.
-			if (list[i].TimeParams.Duration == null)
+			if (candidates[i].TimeParams.Duration == null)
 			{
-				collection.NextStart = list[i].TimeParams.EndTime;
+				collection.NextStart = candidates[i].TimeParams.EndTime;
 			}
 			else
 			{
-				collection.NextStart = list[i].TimeParams.ActualStartTime.AddSeconds((double)list[i].TimeParams.Duration.Value).AddSeconds((double)num3);
+				collection.NextStart = candidates[i].TimeParams.ActualStartTime.AddSeconds((double)candidates[i].TimeParams.Duration.Value).AddSeconds((double)roll);
 			}
-			this.ActiveAutoOffers.Add(list[i]);
+			this.ActiveAutoOffers.Add(candidates[i]);
 		}
 		private void AutoOfferCheck()
 		{
@@ -726,22 +645,21 @@ namespace Survival.Interface.Game.Offer
 		}
 		public bool SubscriptionFire(Subscription subscription, DateTime time)
 		{
-			bool result;
 			if (this.CurrentSubscriptions.Contains(subscription, new OfferChecker.SubscriptionNameComparer()))
 			{
-				result = false;
+				return false;
 			}
 			else if (subscription.IsNoAds && Balance.noAds)
 			{
-				result = false;
+				return false;
 			}
 			else if (!MyIAP.instance.GetProductIsInit(subscription.Name))
 			{
-				result = false;
+				return false;
 			}
 			else if (!this.InstockCheck(subscription))
 			{
-				result = false;
+				return false;
 			}
 			else if (subscription.ChainParams != null && subscription.ChainParams.ChainName != string.Empty)
 			{
@@ -750,22 +668,21 @@ namespace Survival.Interface.Game.Offer
 				select q).ToList<Offer>();
 				if (matchedOffer.Any<Offer>() && time > subscription.ChainParams.CurrentChainTime)
 				{
-					result = true;
+					return true;
 				}
 				else
 				{
-					result = false;
+					return false;
 				}
 			}
 			else if (this.StartEndTimesCheck(subscription, time))
 			{
-				result = true;
+				return true;
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		private void SubscriptionsCheck()
 		{
@@ -832,16 +749,14 @@ namespace Survival.Interface.Game.Offer
 		}
 		public DateTime CardStartTime(Offer offer)
 		{
-			DateTime result;
 			if (offer.Card.Quantity == null)
 			{
-				result = offer.TimeParams.StartTime;
+				return offer.TimeParams.StartTime;
 			}
 			else
 			{
-				result = offer.Card.CardStart;
+				return offer.Card.CardStart;
 			}
-			return result;
 		}
 		public TimeSpan CardAfterStartTime(Offer offer, DateTime time)
 		{
@@ -856,12 +771,12 @@ namespace Survival.Interface.Game.Offer
 		public int GetInterval()
 		{
 			TimeSpan timeSpan = this.CardAfterStartTime(this.SelectedOffer.Value, MyNetworkTime.Instance.GetTimeUTC());
-			int num = 1;
-			while (TimeSpan.FromSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * num)) < timeSpan)
+			int interval = 1;
+			while (TimeSpan.FromSeconds((double)(this.SelectedOffer.Value.Card.IntervalDuration * interval)) < timeSpan)
 			{
-				num++;
+				interval++;
 			}
-			return num;
+			return interval;
 		}
 		/// <summary>
 		/// CardIntervalNum is 0 for an offer that has not been bought; interval numbers start at 1
@@ -889,13 +804,13 @@ namespace Survival.Interface.Game.Offer
 			{
 				return;
 			}
-			List<IndividualOffersCollection> list = (from q in this.CachedAutoOfferLists
+			List<IndividualOffersCollection> collections = (from q in this.CachedAutoOfferLists
 			where q.IndividualAutoOffers.Contains(autoOffer, new OfferChecker.AutoOfferNameComparer())
 			select q).ToList<IndividualOffersCollection>();
-			if (list.Any<IndividualOffersCollection>())
+			if (collections.Any<IndividualOffersCollection>())
 			{
-				float d = (list[0].DownTimeMax < 1.40129846E-45f) ? list[0].DownTimeMin : UnityEngine.Random.Range(list[0].DownTimeMin, list[0].DownTimeMax);
-				list[0].NextStart = MyNetworkTime.Instance.GetTimeUTC().AddSeconds((double)d);
+				float delay = (collections[0].DownTimeMax < float.Epsilon) ? collections[0].DownTimeMin : UnityEngine.Random.Range(collections[0].DownTimeMin, collections[0].DownTimeMax);
+				collections[0].NextStart = MyNetworkTime.Instance.GetTimeUTC().AddSeconds((double)delay);
 			}
 		}
 		public void CheckBuyOffer(Offer buyedOffer)
@@ -926,24 +841,22 @@ namespace Survival.Interface.Game.Offer
 		}
 		private bool CheckBuySimple()
 		{
-			bool result;
 			if (OfferChecker.Instance.SelectedOffer.Value == null)
 			{
-				result = false;
+				return false;
 			}
 			else if (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards == null)
 			{
-				result = false;
+				return false;
 			}
 			else if (!this.SimpleRewardCheck(OfferChecker.Instance.SelectedOffer.Value))
 			{
-				result = false;
+				return false;
 			}
 			else
 			{
-				result = true;
+				return true;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Returns every unweighted action plus one weighted action picked at random. A null input
@@ -951,42 +864,42 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		private T[] RandomReward<T>(T[] actions) where T : ShopTemplateAction
 		{
-			List<T> list = new List<T>();
+			List<T> rewards = new List<T>();
 			if (actions == null)
 			{
-				return list.ToArray();
+				return rewards.ToArray();
 			}
-			float num = 0f;
-			List<float> first = new List<float>();
+			float totalWeight = 0f;
+			List<float> upperBounds = new List<float>();
 			List<T> weighted = new List<T>();
 			foreach (T current in actions)
 			{
 				if (current.Weight == null)
 				{
-					list.Add(current);
+					rewards.Add(current);
 				}
 				else
 				{
-					float num2 = num + current.Weight.Value;
-					first.Add(num2);
+					float upperBound = totalWeight + current.Weight.Value;
+					upperBounds.Add(upperBound);
 					weighted.Add(current);
-					num = num2;
+					totalWeight = upperBound;
 				}
 			}
-			if (first.Count > 0)
+			if (upperBounds.Count > 0)
 			{
 				// Same cumulative-weight walk as in AutoOfferFire. Actions with no Weight are
 				// always granted; exactly one weighted action is added on top of them when any
 				// exist.
-				float num3 = UnityEngine.Random.Range(0f, num);
+				float roll = UnityEngine.Random.Range(0f, totalWeight);
 				int i = 0;
-				while (num3 > first[i])
+				while (roll > upperBounds[i])
 				{
 					i++;
 				}
-				list.Add(weighted[i]);
+				rewards.Add(weighted[i]);
 			}
-			return list.ToArray();
+			return rewards.ToArray();
 		}
 		public void GetGoodsCollections(Offer offer, out ShopTemplateActionsItems[] items, out ShopTemplateActionsMoney[] moneys, out ShopTemplateActionsPet[] pets)
 		{
@@ -1008,42 +921,42 @@ namespace Survival.Interface.Game.Offer
 			}
 			else
 			{
-				ShopTemplateAction[] args;
+				ShopTemplateAction[] drawnRewards;
 				if (this.CheckBuySimple())
 				{
-					List<ShopTemplateAction> first = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items);
-					List<ShopTemplateAction> second = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money);
-					List<ShopTemplateAction> second2 = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet);
-					args = this.RandomReward<ShopTemplateAction>(first.Union(second).Union(second2).ToArray<ShopTemplateAction>());
+					List<ShopTemplateAction> itemActions = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Items);
+					List<ShopTemplateAction> moneyActions = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Money);
+					List<ShopTemplateAction> petActions = (OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.SimpleRewards.Pet);
+					drawnRewards = this.RandomReward<ShopTemplateAction>(itemActions.Union(moneyActions).Union(petActions).ToArray<ShopTemplateAction>());
 				}
 				else
 				{
-					List<ShopTemplateAction> first2 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items);
-					List<ShopTemplateAction> second3 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money);
-					List<ShopTemplateAction> second4 = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet);
-					args = this.RandomReward<ShopTemplateAction>(first2.Union(second3).Union(second4).ToArray<ShopTemplateAction>());
+					List<ShopTemplateAction> itemActions = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Items == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Items);
+					List<ShopTemplateAction> moneyActions = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Money == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Money);
+					List<ShopTemplateAction> petActions = (OfferChecker.Instance.SelectedOffer.Value.ValuableRewards?.Pet == null) ? new List<ShopTemplateAction>() : new List<ShopTemplateAction>(OfferChecker.Instance.SelectedOffer.Value.ValuableRewards.Pet);
+					drawnRewards = this.RandomReward<ShopTemplateAction>(itemActions.Union(moneyActions).Union(petActions).ToArray<ShopTemplateAction>());
 				}
-				List<ShopTemplateActionsPet> list = new List<ShopTemplateActionsPet>();
-				List<ShopTemplateActionsItems> list2 = new List<ShopTemplateActionsItems>();
-				List<ShopTemplateActionsMoney> list3 = new List<ShopTemplateActionsMoney>();
-				foreach (ShopTemplateAction current in args)
+				List<ShopTemplateActionsPet> petRewards = new List<ShopTemplateActionsPet>();
+				List<ShopTemplateActionsItems> itemRewards = new List<ShopTemplateActionsItems>();
+				List<ShopTemplateActionsMoney> moneyRewards = new List<ShopTemplateActionsMoney>();
+				foreach (ShopTemplateAction current in drawnRewards)
 				{
 					if (current is ShopTemplateActionsItems)
 					{
-						list2.Add(current as ShopTemplateActionsItems);
+						itemRewards.Add(current as ShopTemplateActionsItems);
 					}
 					if (current is ShopTemplateActionsMoney)
 					{
-						list3.Add(current as ShopTemplateActionsMoney);
+						moneyRewards.Add(current as ShopTemplateActionsMoney);
 					}
 					if (current is ShopTemplateActionsPet)
 					{
-						list.Add(current as ShopTemplateActionsPet);
+						petRewards.Add(current as ShopTemplateActionsPet);
 					}
 				}
-				items = list2.ToArray();
-				moneys = list3.ToArray();
-				pets = list.ToArray();
+				items = itemRewards.ToArray();
+				moneys = moneyRewards.ToArray();
+				pets = petRewards.ToArray();
 			}
 		}
 		public void OnAdsShow(Offer offer)
@@ -1207,7 +1120,7 @@ namespace Survival.Interface.Game.Offer
 			}
 			// The view count refills only when Period is positive and the previous period is over;
 			// a Period of zero never refills it.
-			if (offer.AdsProperty.Period > 1.40129846E-45f && now > offer.AdsProperty.ResetTime)
+			if (offer.AdsProperty.Period > float.Epsilon && now > offer.AdsProperty.ResetTime)
 			{
 				offer.AdsProperty.SetTime = now;
 				offer.AdsProperty.ResetTime = now.AddSeconds((double)offer.AdsProperty.Period);
@@ -1225,8 +1138,8 @@ namespace Survival.Interface.Game.Offer
 				return;
 			}
 			DateTime timeUTC = MyNetworkTime.Instance.GetTimeUTC();
-			float num = (offer.AdsProperty.DelayMax > 1.40129846E-45f) ? UnityEngine.Random.Range(offer.AdsProperty.Delay, offer.AdsProperty.DelayMax) : offer.AdsProperty.Delay;
-			offer.AdsProperty.DelayStop = timeUTC.AddSeconds((double)num);
+			float delay = (offer.AdsProperty.DelayMax > float.Epsilon) ? UnityEngine.Random.Range(offer.AdsProperty.Delay, offer.AdsProperty.DelayMax) : offer.AdsProperty.Delay;
+			offer.AdsProperty.DelayStop = timeUTC.AddSeconds((double)delay);
 			if (offer.AdsProperty.CurrentCount > 0f)
 			{
 				offer.AdsProperty.CurrentCount -= 1f;
@@ -1238,31 +1151,29 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public bool CheckDelayDuration()
 		{
-			bool result;
 			if (this.SelectedOffer.Value.AdsProperty == null)
 			{
-				result = false;
+				return false;
 			}
 			else if (this.SelectedOffer.Value.AdsProperty.Count > 0f)
 			{
 				if (this.SelectedOffer.Value.AdsProperty.CurrentCount < 1f)
 				{
-					result = true;
+					return true;
 				}
 				else if (this.SelectedOffer.Value.AdsProperty.DelayStop - MyNetworkTime.Instance.GetTimeUTC() < TimeSpan.FromSeconds(1.0))
 				{
-					result = false;
+					return false;
 				}
 				else
 				{
-					result = true;
+					return true;
 				}
 			}
 			else
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 		/// <summary>
 		/// Walks each list backwards so that RemoveAt does not skip the next element. Each pass
@@ -1335,32 +1246,30 @@ namespace Survival.Interface.Game.Offer
 		/// </summary>
 		public ClaimButtonState ClaimButtonStateCheck()
 		{
-			ClaimButtonState result;
 			if (this.SelectedOffer.Value.Card == null)
 			{
-				result = ClaimButtonState.Buy;
+				return ClaimButtonState.Buy;
 			}
 			else if (this.BuyedOffers.Contains(this.SelectedOffer.Value, new OfferChecker.OfferNameComparer()))
 			{
 				this.CheckCardInterval();
 				if (this.SelectedOffer.Value.Card.ClaimedIntervals.Contains(this.CardIntervalNum.Value))
 				{
-					result = ClaimButtonState.Locked;
+					return ClaimButtonState.Locked;
 				}
 				else if (this.SelectedOffer.Value.Card.Quantity != null && this.CardIntervalNum.Value >= this.SelectedOffer.Value.Card.Quantity.Value)
 				{
-					result = ClaimButtonState.Buy;
+					return ClaimButtonState.Buy;
 				}
 				else
 				{
-					result = ClaimButtonState.Claim;
+					return ClaimButtonState.Claim;
 				}
 			}
 			else
 			{
-				result = ClaimButtonState.Buy;
+				return ClaimButtonState.Buy;
 			}
-			return result;
 		}
         public void CheckOffers()
         {
@@ -1377,30 +1286,23 @@ namespace Survival.Interface.Game.Offer
             this.CheckRemoveOffers<TimedOffer>(this.CurrentTimedOffers, now);
             this.CheckRemoveOffers<AutoOffer>(this.ActiveAutoOffers, now);
             this.HasOffers.Value = (this.ActiveAutoOffers.Any<AutoOffer>() || this.CurrentTimedOffers.Any<TimedOffer>());
-            List<Offer> first = new List<Offer>();
+            List<Offer> timedOffers = new List<Offer>();
             foreach (TimedOffer current in this.CurrentTimedOffers)
             {
-                first.Add(current);
+                timedOffers.Add(current);
             }
-            List<Offer> first2 = new List<Offer>();
+            List<Offer> autoOffers = new List<Offer>();
             foreach (AutoOffer current2 in this.ActiveAutoOffers)
             {
-                first2.Add(current2);
+                autoOffers.Add(current2);
             }
-            List<Offer> second = new List<Offer>();
+            List<Offer> subscriptions = new List<Offer>();
             foreach (Subscription current3 in this.CurrentSubscriptions)
             {
-                second.Add(current3);
+                subscriptions.Add(current3);
             }
-            IEnumerable<Offer> source = first.Union(first2).Union(second).Except(this.LookedOffers, new OfferChecker.OfferNameComparer());
-            if (source.Any<Offer>())
-            {
-                this._notLookedOffers.Value = true;
-            }
-            else
-            {
-                this._notLookedOffers.Value = false;
-            }
+            IEnumerable<Offer> notLookedOffers = timedOffers.Union(autoOffers).Union(subscriptions).Except(this.LookedOffers, new OfferChecker.OfferNameComparer());
+            this._notLookedOffers.Value = notLookedOffers.Any<Offer>();
             foreach (AutoOffer current4 in this.ActiveAutoOffers)
             {
                 this.SetAds(current4, now);
@@ -1418,9 +1320,9 @@ namespace Survival.Interface.Game.Offer
             }).AddTo(this._chainSubscription);
             // The auto offers are listed first so that, when Sort values are equal or missing, the
             // ordering keeps them ahead of timed offers.
-            List<Offer> list = first2.Union(first).Union(second).ToList<Offer>();
-            list.Sort(new OfferChecker.OfferSortComparer());
-            this.PresentedOffers = list.ToReactiveCollection<Offer>();
+            List<Offer> sortedOffers = autoOffers.Union(timedOffers).Union(subscriptions).ToList<Offer>();
+            sortedOffers.Sort(new OfferChecker.OfferSortComparer());
+            this.PresentedOffers = sortedOffers.ToReactiveCollection<Offer>();
             if (this.PresentedOffers.Count > 0)
             {
                 // Selection moves to the first offer only if the selected offer is no longer
@@ -1468,10 +1370,10 @@ namespace Survival.Interface.Game.Offer
 				this.OfferIndicatorObject.SetActive(x);
 				if (x)
 				{
-					Transform component = this.OfferIndicatorObject.GetComponent<Transform>();
-					component.DOKill();
-					component.localScale = Vector3.one;
-					component.DOScale(new Vector3(0.8f, 0.8f, -1f), 0.35f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true).SetEase(Ease.InOutBounce);
+					Transform indicator = this.OfferIndicatorObject.GetComponent<Transform>();
+					indicator.DOKill();
+					indicator.localScale = Vector3.one;
+					indicator.DOScale(new Vector3(0.8f, 0.8f, -1f), 0.35f).SetLoops(-1, LoopType.Yoyo).SetUpdate(true).SetEase(Ease.InOutBounce);
 				}
 			});
 			this.HasOffers = new BoolReactiveProperty();
@@ -1539,30 +1441,30 @@ namespace Survival.Interface.Game.Offer
 		}
 		public Offer GetOffer(string name)
 		{
-			List<Offer> first = new List<Offer>();
+			List<Offer> timedOffers = new List<Offer>();
 			foreach (TimedOffer current in this.CachedTimedOffers)
 			{
-				first.Add(current);
+				timedOffers.Add(current);
 			}
-			List<Offer> second = new List<Offer>();
+			List<Offer> subscriptions = new List<Offer>();
 			foreach (Subscription current2 in this.CachedSubscriptions)
 			{
-				second.Add(current2);
+				subscriptions.Add(current2);
 			}
-			List<Offer> list = first.Union(second).ToList<Offer>();
-			using (List<IndividualOffersCollection>.Enumerator enumerator3 = this.CachedAutoOfferLists.GetEnumerator())
+			List<Offer> offers = timedOffers.Union(subscriptions).ToList<Offer>();
+			using (List<IndividualOffersCollection>.Enumerator enumerator = this.CachedAutoOfferLists.GetEnumerator())
 			{
-				while (enumerator3.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					IndividualOffersCollection current3 = enumerator3.Current;
-					List<Offer> list2 = new List<Offer>();
-					foreach (AutoOffer current4 in current3.IndividualAutoOffers)
+					IndividualOffersCollection collection = enumerator.Current;
+					List<Offer> autoOffers = new List<Offer>();
+					foreach (AutoOffer autoOffer in collection.IndividualAutoOffers)
 					{
-						list2.Add(current4);
+						autoOffers.Add(autoOffer);
 					}
-					list = list.Union(list2).ToList<Offer>();
+					offers = offers.Union(autoOffers).ToList<Offer>();
 				}
-				return list.Find((Offer item) => item.Name == name);
+				return offers.Find((Offer item) => item.Name == name);
 			}
 		}
 		/// <summary>
@@ -1575,60 +1477,60 @@ namespace Survival.Interface.Game.Offer
 			{
 				Version = ParseObjects.instance.Offers.Version
 			};
-			List<Offer> list = new List<Offer>(this.BuyedOffers.Count);
+			List<Offer> offers = new List<Offer>(this.BuyedOffers.Count);
 			for (int i = 0; i < this.BuyedOffers.Count; i++)
 			{
-				list.Add(this.BuyedOffers[i]);
+				offers.Add(this.BuyedOffers[i]);
 			}
-			currentUserOffers.BuyedOffers = list.ToArray();
-			list = new List<Offer>(this.LookedOffers.Count);
+			currentUserOffers.BuyedOffers = offers.ToArray();
+			offers = new List<Offer>(this.LookedOffers.Count);
 			for (int j = 0; j < this.LookedOffers.Count; j++)
 			{
-				list.Add(this.LookedOffers[j]);
+				offers.Add(this.LookedOffers[j]);
 			}
-			currentUserOffers.LookedOffers = list.ToArray();
-			List<AutoOffer> list2 = new List<AutoOffer>(this.ActiveAutoOffers.Count);
+			currentUserOffers.LookedOffers = offers.ToArray();
+			List<AutoOffer> autoOffers = new List<AutoOffer>(this.ActiveAutoOffers.Count);
 			for (int k = 0; k < this.ActiveAutoOffers.Count; k++)
 			{
-				list2.Add(this.ActiveAutoOffers[k]);
+				autoOffers.Add(this.ActiveAutoOffers[k]);
 			}
-			currentUserOffers.ActiveAutoOffers = list2.ToArray();
-			list = new List<Offer>(this.ExpiredOffers.Count);
+			currentUserOffers.ActiveAutoOffers = autoOffers.ToArray();
+			offers = new List<Offer>(this.ExpiredOffers.Count);
 			for (int l = 0; l < this.ExpiredOffers.Count; l++)
 			{
-				list.Add(this.ExpiredOffers[l]);
+				offers.Add(this.ExpiredOffers[l]);
 			}
-			currentUserOffers.ExpiredOffers = list.ToArray();
-			List<TimedOffer> list3 = new List<TimedOffer>(this.CurrentTimedOffers.Count);
+			currentUserOffers.ExpiredOffers = offers.ToArray();
+			List<TimedOffer> timedOffers = new List<TimedOffer>(this.CurrentTimedOffers.Count);
 			for (int m = 0; m < this.CurrentTimedOffers.Count; m++)
 			{
-				list3.Add(this.CurrentTimedOffers[m]);
+				timedOffers.Add(this.CurrentTimedOffers[m]);
 			}
-			currentUserOffers.CurrentTimedOffers = list3.ToArray();
-			List<IndividualOffersCollection> list4 = new List<IndividualOffersCollection>(this.CachedAutoOfferLists.Count);
+			currentUserOffers.CurrentTimedOffers = timedOffers.ToArray();
+			List<IndividualOffersCollection> collections = new List<IndividualOffersCollection>(this.CachedAutoOfferLists.Count);
 			for (int n = 0; n < this.CachedAutoOfferLists.Count; n++)
 			{
-				list4.Add(this.CachedAutoOfferLists[n]);
+				collections.Add(this.CachedAutoOfferLists[n]);
 			}
-			currentUserOffers.CachedAutoOfferLists = list4.ToArray();
-			list3 = new List<TimedOffer>(this.CachedTimedOffers.Count);
-			for (int num = 0; num < this.CachedTimedOffers.Count; num++)
+			currentUserOffers.CachedAutoOfferLists = collections.ToArray();
+			timedOffers = new List<TimedOffer>(this.CachedTimedOffers.Count);
+			for (int i = 0; i < this.CachedTimedOffers.Count; i++)
 			{
-				list3.Add(this.CachedTimedOffers[num]);
+				timedOffers.Add(this.CachedTimedOffers[i]);
 			}
-			currentUserOffers.CachedTimedOffers = list3.ToArray();
-			List<Subscription> list5 = new List<Subscription>(this.CachedSubscriptions.Count);
-			for (int num2 = 0; num2 < this.CachedSubscriptions.Count; num2++)
+			currentUserOffers.CachedTimedOffers = timedOffers.ToArray();
+			List<Subscription> subscriptions = new List<Subscription>(this.CachedSubscriptions.Count);
+			for (int i = 0; i < this.CachedSubscriptions.Count; i++)
 			{
-				list5.Add(this.CachedSubscriptions[num2]);
+				subscriptions.Add(this.CachedSubscriptions[i]);
 			}
-			currentUserOffers.CachedSubscriptions = list5.ToArray();
-			list5 = new List<Subscription>(this.CurrentSubscriptions.Count);
-			for (int num3 = 0; num3 < this.CurrentSubscriptions.Count; num3++)
+			currentUserOffers.CachedSubscriptions = subscriptions.ToArray();
+			subscriptions = new List<Subscription>(this.CurrentSubscriptions.Count);
+			for (int i = 0; i < this.CurrentSubscriptions.Count; i++)
 			{
-				list5.Add(this.CurrentSubscriptions[num3]);
+				subscriptions.Add(this.CurrentSubscriptions[i]);
 			}
-			currentUserOffers.CurrentSubscriptions = list5.ToArray();
+			currentUserOffers.CurrentSubscriptions = subscriptions.ToArray();
 			currentUserOffers.FirstLaunch = this.FirstTimeLaunch;
 			ParseObjects.instance.CurrentUserOffers = currentUserOffers;
 		}
